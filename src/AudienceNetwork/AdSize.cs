@@ -1,0 +1,12 @@
+/*
+ * Banner and rectangle ad sizes for Audience Network, each named by its height.
+ */
+namespace AudienceNetwork
+{
+    public enum AdSize
+    {
+        BANNER_HEIGHT_50,
+        BANNER_HEIGHT_90,
+        RECTANGLE_HEIGHT_250
+    }
+}

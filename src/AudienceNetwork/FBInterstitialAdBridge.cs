@@ -1,0 +1,14 @@
+/*
+ * Interstitial ad callbacks in plain and error-string forms; the internal pair adds an integer
+ * uniqueId parameter to each.
+ */
+using UnityEngine;
+
+namespace AudienceNetwork
+{
+    public delegate void FBInterstitialAdBridgeCallback();
+    public delegate void FBInterstitialAdBridgeErrorCallback(string error);
+
+    internal delegate void FBInterstitialAdBridgeExternalCallback(int uniqueId);
+    internal delegate void FBInterstitialAdBridgeErrorExternalCallback(int uniqueId, string error);
+}

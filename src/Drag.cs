@@ -1,0 +1,45 @@
+/*
+ * Lets an object with a 2D collider follow the pointer while held, then glide back to its starting
+ * position over 0.2 seconds on release.
+ */
+using UnityEngine;
+using DG.Tweening;
+
+[RequireComponent(typeof(BoxCollider2D))]
+public class Drag : MonoBehaviour
+{
+	private Vector3 offset;
+	private Vector3 originPosition;
+	private bool draggingMode = false;
+
+
+	void OnMouseDown()
+	{
+		if (draggingMode)
+			return;
+
+		draggingMode = true;
+		originPosition = transform.position;
+		Vector3 v3 = Input.mousePosition;
+		// The offset keeps the grab point under the pointer. When OnMouseDrag adds it back, the
+		// object also keeps its own z.
+		offset = transform.position - Camera.main.ScreenToWorldPoint(new Vector3(v3.x, v3.y, 0));
+	}
+
+	void OnMouseDrag()
+	{
+		Vector3 v3 = Input.mousePosition;
+		Vector3 screenPosition = new Vector3(v3.x, v3.y, 0);
+		Vector3 vp = Camera.main.ScreenToWorldPoint(screenPosition) + offset;
+		transform.position = vp;	
+	}
+
+	void OnMouseUp()
+	{
+		transform.DOMove(originPosition, 0.2f);
+		draggingMode = false;
+	}
+
+
+
+}

@@ -1,0 +1,3949 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using UnityEngine;
+using UnityEngine.UI;
+using UnityEngine.SceneManagement;
+using DG.Tweening;
+using IxriTra;
+
+public delegate void CardActionCallback();
+
+public class LevelController : MonoBehaviour
+{
+	[Header("Prefabs & GameObjects")]
+	public GameObject cardPrefab;
+
+	public GameObject highlightPrefab;
+
+	public GameObject magicWandPrefab;
+
+	public Text scoreText;
+
+	public Text timeText;
+
+	public Text gameModeText;
+
+	public GameObject reuseSlot;
+
+	public GameObject arrowUp;
+
+	public GameObject bottomBar;
+
+	public GameObject magicbutton;
+
+	public GameObject netErrorDlg;
+
+	public GameObject titlePrefab;
+
+	public GameObject autoCollectButton;
+
+	public GameObject floatingVideoButton;
+
+	[Header("Panels")]
+	public GameObject autoCompletePanel;
+
+	public GameObject gameOverPanel;
+
+	public GameObject optionsPanel;
+
+	public GameObject playMenuPanel;
+
+	public GameObject themePanel;
+
+	public GameObject newGameADPanel_Full;
+
+	public GameObject maskPanel;
+
+	public GameObject magicstorePanel;
+
+	public GameObject loadingPanel;
+
+	public GameObject titlePanel;
+
+	public GameObject gameModePanel;
+
+	public GameObject loseDialogPanel;
+
+	public GameObject pausePanel;
+
+	[Header("Audios")]
+	public AudioClip[] scoreAudioClips;
+
+	public AudioSource scoreAudio;
+
+	public AudioSource collectAudio;
+
+	public AudioSource crownEarnedAudio;
+
+	public AudioSource popAudio;
+
+	public AudioSource closeAudio;
+
+	public AudioSource switchAudio;
+
+	public AudioSource dingAudio;
+
+	public AudioSource dateSelAudio;
+
+	public AudioSource hintAudio;
+
+	public AudioSource stockclickAudio;
+
+	[Header("Particle System")]
+	public ParticleSystem boomParticleSystem;
+
+	public ParticleSystem autoParticleSystem;
+
+	[Header("ADs")]
+	public Button newGameCallToAction_Full;
+
+	public Button newGameActionButton_Full;
+
+	public Button newGameIconButton_Full;
+
+	public Button menuADActionButton;
+
+	public GameObject newGameImpression;
+
+	public GameObject menuADImpressiomPrefab;
+
+	private const float CARD_WIDTH = 1.44f;
+
+	private const float CARD_HEIGHT = 2.18f;
+
+	private const float CARD_HIGHLIGHT_HEIGHT = 2.48f;
+
+	private const float PILE_SPACE_V = 0.34f;
+
+	private const float PILE_SPACE_H = 0.085f;
+
+	private const float REVEALED_PILE_SPACE_V = 0.68f;
+
+	private const float FOUNDATION_SPACE = 1.54f;
+
+	private const float WASTE_SPACE = 0.64f;
+
+	private const float PILE_START_Y = 4.58f;
+
+	private const float BANNER_TOP = -8.17f;
+
+	private const int DRAG_ORDER = 100;
+
+	private const int STOCK_ORDER = 30;
+
+	private const float ACTION_DURATION = 0.2f;
+
+	private const float AUTO_ACTION_DURATION = 0.1f;
+
+	private const float BOTTOM_BAR_Y = -876f;
+
+	private const float MAGIC_BUTTON_X = 441f;
+
+	private const float AUTO_HINT_INTERVAL = 15f;
+
+	private const float AUTO_HIDE_BOTTOM_INTERVAL = 10f;
+
+	private const float AUTO_HINT_COUNT = 2f;
+
+	private const float ANIMATION_DURATION = 0.2f;
+
+	private const float FLOATINGVIDEO_BUTTON_X = -415f;
+
+	private List<Card> cards;
+
+	private Stack<CardAction> actions;
+
+	private List<Card>[] tableauStacks;
+
+	private List<Card> stockCards;
+
+	private List<Card> wasteCards;
+
+	private Stack<Card>[] foundationStacks;
+
+	private int totalScore;
+
+	private float time;
+
+	private int moves;
+
+	private int reuseStockTimes;
+
+	private GameMode gameMode;
+
+	private bool isDragging;
+
+	private bool revealAfterMoving;
+
+	private List<Card> draggingCards;
+
+	private Vector3 draggingOffset;
+
+	private Vector3 originPosition;
+
+	private CardIndex draggingCardIndex;
+
+	private CardPlaceType draggingOriginType;
+
+	private float mouseDownTime;
+
+	private float autoHideBottomTime;
+
+	private float nextAutoHintTime;
+
+	private float lastCollectTime;
+
+	private int lastCollectAudioIndex;
+
+	private int autoHintCount;
+
+	private bool isTimeTicking;
+
+	private bool isAnimating;
+
+	private bool isPlayingGame;
+
+	private bool isAutoCompleting;
+
+	private bool isShowingDialog;
+
+	private bool isPresentingScene;
+
+	private bool autoDialongShown;
+
+	private bool isShowingHint;
+
+	private bool isMagicAnimating;
+
+	private int stockHintCount;
+
+	private bool dialogCancellable;
+
+	private bool bottomBarHidden;
+
+	private bool isSwitchingBar;
+
+	private bool shouldAddMoves;
+
+	private bool lastGameWin;
+
+	private bool draw3DialogOpen;
+
+	private bool isTapTitleShowed;
+
+	private bool beforePauseIsPlayingGame;
+
+	private bool getTime;
+
+	private DateTime networkTime;
+
+	private AudioSource errorAudio;
+
+	private AudioSource shuffleAudio;
+
+	private AudioSource moveAudio;
+
+	private AudioSource undoAudio;
+
+	private AudioSource victoryAudio;
+
+	private AudioSource bgAudio;
+
+	private bool ignoreNextNewGameAD;
+
+	private bool shouldShowNewGameADOnEnd;
+
+	private bool shouldShowResumeAD;
+
+	public static GameObject level;
+
+	private bool ignoreNextResumeAD = true;
+
+	private MultiBannerAD multiBannerAD;
+
+	private bool isRefreshingBannerAD;
+
+	private bool isBannerADLoaded;
+
+	private long bannerRefreshInterval = 120L;
+
+	private NativeAD menuAD;
+
+	private GameObject menuADImpression;
+
+	private bool isLoadingMenuAD;
+
+	private int menuADShownCount;
+
+	private MultiInterstitialAD flipCardAD;
+
+	private bool isLoadingFlipCardAD;
+
+	private int showFlipCardIndex;
+
+	private MultiInterstitialAD quitGameAD;
+
+	private bool isLoadingQuitAD;
+
+	private int tapStockCount;
+
+	private int tapCardCount;
+
+	private int dragCardCount;
+
+	private int hintCount;
+
+	private int undoCount;
+
+	private DateTime resumeTime = DateTime.Now;
+
+	private ChallengeInfo challengeInfo;
+
+	private Vector3 foundationPos = new Vector3(-4.56f, 6.91f);
+
+	private Vector3 wastePosition = new Vector3(1.72f, 6.91f);
+
+	private Vector3 stockPosition = new Vector3(4.56f, 6.91f);
+
+	private bool isFirstHint = true;
+
+	private bool showMagicHintBeforeLose = true;
+
+	public bool IsPlayingGame
+	{
+		get
+		{
+			return isPlayingGame;
+		}
+		set
+		{
+			isPlayingGame = value;
+		}
+	}
+
+	private void Awake()
+	{
+		level = base.gameObject;
+		errorAudio = GameObject.FindGameObjectWithTag("AudioError").GetComponent<AudioSource>();
+		shuffleAudio = GameObject.FindGameObjectWithTag("AudioShuffle").GetComponent<AudioSource>();
+		moveAudio = GameObject.FindGameObjectWithTag("AudioMove").GetComponent<AudioSource>();
+		undoAudio = GameObject.FindGameObjectWithTag("AudioUndo").GetComponent<AudioSource>();
+		victoryAudio = GameObject.FindGameObjectWithTag("AudioVictory").GetComponent<AudioSource>();
+		bgAudio = GameObject.FindGameObjectWithTag("AudioBg").GetComponent<AudioSource>();
+	}
+
+	private void Start()
+	{
+		MusicOptionChange();
+		GameState gameState = null;
+		if (IsDailyChallengePush())
+		{
+			AnalyticsHelper.ReportPDEvent("push", "daily_challenge", "launch");
+			AnalyticsHelper.TrackUserBehavior("game", "push_launch");
+			OpenDailyChallenge();
+		}
+		else
+		{
+			AnalyticsHelper.TrackUserBehavior("game", "normal_launch");
+			gameState = GameState.LoadState();
+		}
+		if (gameState != null)
+		{
+			gameMode = gameState.gameMode;
+		}
+		else if (GameOptions.options.IsVegasScore())
+		{
+			gameMode = GameMode.Vegas;
+		}
+		else
+		{
+			gameMode = GameMode.Winning;
+		}
+		string deck = null;
+		if (UserActiveInfo.IsFirstLaunch())
+		{
+			deck = "41K39493J48364313223K4913421Q1K14492116181T1T222J1Q251J224T372426313K28212Q3147374T443625352J3Q433718454";
+		}
+		InitializeCards(false, gameState, deck);
+		ignoreNextNewGameAD = true;
+		GenerateCards(gameState == null);
+		GameSession.currentSession.totalCount = 1;
+		gameModeText.text = GetGameModeText(gameMode);
+		ADBehavior.instance.SetADClickCallback(delegate
+		{
+			ignoreNextResumeAD = true;
+		});
+		GetNetworkTime();
+		LoadBanner();
+		LoadNewGameAD();
+	}
+
+	private void Destroy()
+	{
+		ADBehavior.instance.SetADClickCallback(null);
+	}
+
+	private void Update()
+	{
+		if (isPresentingScene)
+		{
+			return;
+		}
+		if (loadingPanel.activeSelf)
+		{
+			return;
+		}
+		if (Input.GetKeyDown(KeyCode.Escape))
+		{
+			OnEscape();
+		}
+		if (!isAnimating && !isAutoCompleting && !isShowingDialog)
+		{
+			HandleTouchUpdate();
+		}
+		if (isTimeTicking)
+		{
+			SetTime(time + Time.deltaTime);
+		}
+		if (IsPlayingGame && !isShowingDialog && !isAutoCompleting && !isAnimating && !isDragging && !isShowingHint && nextAutoHintTime < Time.time)
+		{
+			AutoShowHint();
+		}
+		if (IsPlayingGame && !isShowingDialog && !isAutoCompleting && !isAnimating && autoHideBottomTime < Time.time)
+		{
+			AutoHideBottomBar();
+		}
+	}
+
+	private void OnApplicationPause(bool pauseStatus)
+	{
+		if (pauseStatus)
+		{
+			SaveGame();
+		}
+		else if (ignoreNextResumeAD || playMenuPanel.activeSelf)
+		{
+			ignoreNextResumeAD = false;
+			shouldShowResumeAD = false;
+		}
+		else
+		{
+			ShowResumeAD();
+		}
+		ResetAutoHideBottomTime();
+	}
+
+	private void OnDailyChallenge(string message)
+	{
+		if (isShowingDialog || isAutoCompleting)
+		{
+			return;
+		}
+		OpenDailyChallenge();
+	}
+
+	private bool IsDailyChallengePush()
+	{
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.puzzlegame.card.solitaireseasons.UnityPlayerActivity");
+			if (androidJavaClass != null)
+			{
+				return androidJavaClass.CallStatic<bool>("isDailyChallenge", new object[0]);
+			}
+		}
+		return false;
+	}
+
+	private void SaveGame()
+	{
+		GameSession.SaveCurrentSession();
+		if (isAnimating || isDragging || isAutoCompleting)
+		{
+			return;
+		}
+		bool flag = true;
+		List<Card>[] array = tableauStacks;
+		foreach (List<Card> list in array)
+		{
+			if (list.Count > 0)
+			{
+				flag = false;
+				break;
+			}
+		}
+		if (flag)
+		{
+			GameState.SaveGameState(null);
+		}
+		else
+		{
+			GameState.SaveGameState(new GameState
+			{
+				cards = cards,
+				actions = actions,
+				tableauStacks = tableauStacks,
+				stockCards = stockCards,
+				wasteCards = wasteCards,
+				foundationStacks = foundationStacks,
+				time = time,
+				score = totalScore,
+				moves = moves,
+				reuseStockTimes = reuseStockTimes,
+				gameMode = gameMode,
+				challengeInfo = challengeInfo
+			});
+		}
+	}
+
+	public void SetIsShowingDialog(bool value)
+	{
+		isShowingDialog = value;
+		if (!value)
+		{
+			ResetAutoHideBottomTime();
+		}
+	}
+
+	public bool GetIsShowingDialog()
+	{
+		return isShowingDialog;
+	}
+
+	public void PlaySelectAudio()
+	{
+		if (!(dateSelAudio == null) && !GameOptions.options.soundOff)
+		{
+			dateSelAudio.Play();
+		}
+	}
+
+	public void PlayPopAudio()
+	{
+		if (!(popAudio == null) && !GameOptions.options.soundOff)
+		{
+			popAudio.Play();
+		}
+	}
+
+	public void PlayCloseAudio()
+	{
+		if (!(closeAudio == null) && !GameOptions.options.soundOff)
+		{
+			closeAudio.Play();
+		}
+	}
+
+	public void PlayPanelAnim(GameObject panel)
+	{
+		if (!(panel == null))
+		{
+			panel.SetActive(true);
+			float y = panel.transform.localPosition.y;
+			panel.transform.localPosition = new Vector3(0f, -1640f);
+			panel.transform.DOLocalMoveY(y, 0.3f).SetEase(Ease.OutCirc);
+		}
+	}
+
+	public void PlayAutoParticleSystem()
+	{
+		autoParticleSystem.Play();
+	}
+
+	public void ShowFloatingVideoButton()
+	{
+		if (floatingVideoButton.activeSelf)
+		{
+			floatingVideoButton.transform.DOLocalMoveX(-735f, 0f);
+			floatingVideoButton.GetComponent<Image>().DOFade(0f, 0f);
+			if (!bottomBarHidden)
+			{
+				floatingVideoButton.transform.DOLocalMoveX(-415f, 0.2f);
+				floatingVideoButton.GetComponent<Image>().DOFade(1f, 0.2f);
+			}
+		}
+	}
+
+	public void OnFloatingVideoButtonClick()
+	{
+		if (Magic.magic.CanLookADTime <= 0 || Magic.magic.isVideoAdLoading)
+		{
+			Magic.magic.CloseVideoButtonAndHighLight();
+			return;
+		}
+		if (isAutoCompleting || bottomBarHidden)
+		{
+			return;
+		}
+		if (RewardVideoAD.IsLoaded())
+		{
+			RewardVideoAD.ShowVideoAD();
+			AnalyticsHelper.ReportPDEvent("magic_store", "floating_video", string.Empty);
+		}
+		Magic.magic.CloseVideoButtonAndHighLight();
+	}
+
+	public void OnTopPauseButtonClick()
+	{
+		ShowPausePanel();
+		AnalyticsHelper.ReportPDEvent("ui_bar", "button_pause", "pause");
+	}
+
+	public void OnTopMagicButtonClick()
+	{
+		AnalyticsHelper.ReportPDEvent("ui_bar", "button_magic_top", "open_store");
+		OpenMagicStore();
+	}
+
+	public void OnPlayMenuClick()
+	{
+		if (!isAutoCompleting)
+		{
+			SetIsShowingDialog(true);
+			if (menuADImpression != null)
+			{
+				menuADImpression.SetActive(true);
+			}
+			playMenuPanel.SetActive(true);
+			playMenuPanel.SendMessage("ShowMenu");
+			if (menuAD != null && menuAD.IsValid())
+			{
+				playMenuPanel.SendMessage("ShowMenuAD", menuAD);
+				menuADShownCount++;
+			}
+			else
+			{
+				if (menuAD != null && !isLoadingMenuAD)
+				{
+					menuAD.Dispose();
+					menuAD = null;
+					LoadMenuAD();
+				}
+				menuADShownCount = 0;
+			}
+			AnalyticsHelper.ReportPDEvent("ui_bar", "button_new", string.Empty);
+			if (!(popAudio == null) && !GameOptions.options.soundOff)
+			{
+				popAudio.Play();
+			}
+			LoadNewGameAD();
+			ResetAutoHideBottomTime();
+		}
+	}
+
+	public void HidePlayMenu()
+	{
+		playMenuPanel.SendMessage("HideMenu");
+		SetIsShowingDialog(false);
+		if (menuAD != null && !isLoadingMenuAD && !menuAD.IsValid())
+		{
+			menuAD.Dispose();
+			menuAD = null;
+		}
+		if (menuAD == null || !menuAD.IsValid())
+		{
+			ReloadMenuAD();
+		}
+		else if (menuADShownCount > 2)
+		{
+			ReloadMenuAD();
+		}
+		if (!(closeAudio == null) && !GameOptions.options.soundOff)
+		{
+			closeAudio.Play();
+		}
+	}
+
+	public void OnMenuDailyClick()
+	{
+		HidePlayMenu();
+		if (!bottomBarHidden)
+		{
+			SwitchBottomBar();
+		}
+		OpenDailyChallenge();
+		AnalyticsHelper.ReportPDEvent("ui_play_menu", "daily_challenge", string.Empty);
+		AnalyticsHelper.TrackUserBehavior("game", "menu_daily");
+	}
+
+	public void OnMenuNewClick()
+	{
+		HidePlayMenu();
+		GameSession.currentSession.RestartAtMoves(moves);
+		AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), string.Empty);
+		if (GameOptions.options.IsVegasScore())
+		{
+			GameOptions.options.SetScoreStandard();
+			GameOptions.Save();
+		}
+		RestartGame(GameMode.Winning, false, "MenuNew");
+		AnalyticsHelper.ReportPDEvent("ui_play_menu", "new_deal", string.Empty);
+		AnalyticsHelper.TrackUserBehavior("game", "menu_new");
+	}
+
+	public void OnMenuRandomClick()
+	{
+		HidePlayMenu();
+		GameSession.currentSession.RestartAtMoves(moves);
+		AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), string.Empty);
+		if (GameOptions.options.IsVegasScore())
+		{
+			RestartGame(GameMode.Vegas, false, "MenuRandom");
+		}
+		else
+		{
+			RestartGame(GameMode.Random, false, "MenuRandom");
+		}
+		AnalyticsHelper.ReportPDEvent("ui_play_menu", "random_deal", string.Empty);
+		AnalyticsHelper.TrackUserBehavior("game", "menu_random");
+	}
+
+	public void OnMenuVegasClick()
+	{
+		HidePlayMenu();
+		GameSession.currentSession.RestartAtMoves(moves);
+		AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), string.Empty);
+		if (!GameOptions.options.IsVegasScore())
+		{
+			GameOptions.options.SetScoreVegas();
+			GameOptions.Save();
+		}
+		RestartGame(GameMode.Vegas, false, "MenuVegas");
+		AnalyticsHelper.ReportPDEvent("ui_play_menu", "vegas", "on");
+	}
+
+	public void OnMenuReplayClick()
+	{
+		HidePlayMenu();
+		GameSession.currentSession.RestartAtMoves(moves);
+		AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), moves.ToString());
+		RestartGame(gameMode, true, "MenuReplay");
+		AnalyticsHelper.ReportPDEvent("ui_play_menu", "replay_deal", string.Empty);
+		AnalyticsHelper.TrackUserBehavior("game", "menu_replay");
+	}
+
+	public void OnMenuQuickClick()
+	{
+		HidePlayMenu();
+		GameSession.currentSession.RestartAtMoves(moves);
+		AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), moves.ToString());
+		RestartGame(GameMode.Quick, true, "MenuQuick");
+		AnalyticsHelper.ReportPDEvent("ui_play_menu", "quick_deal", string.Empty);
+		AnalyticsHelper.TrackUserBehavior("game", "menu_quick");
+	}
+
+	public void OnMenuShareClick()
+	{
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.puzzlegame.card.solitaireseasons.UnityPlayerActivity");
+			if (androidJavaClass != null)
+			{
+				androidJavaClass.CallStatic("shareApp");
+				AnalyticsHelper.ReportPDEvent("ui_play_menu", "share_app", string.Empty);
+			}
+		}
+	}
+
+	public void GetNetworkTime()
+	{
+		StartCoroutine(HTTPClient.Timestamp(delegate(TimeModel model)
+		{
+			if (model != null && model.code == 0 && model.data != null && model.data.ts > 0)
+			{
+				networkTime = CalendarHelper.GetLocalDateTime(model.data.ts);
+				getTime = true;
+			}
+		}));
+	}
+
+	public void OpenDailyChallenge()
+	{
+		if (!DailyChallengeInfo.instance.HasToday())
+		{
+			MaskFadeIn();
+			loadingPanel.SetActive(true);
+			StartCoroutine(HTTPClient.Timestamp(delegate(TimeModel model)
+			{
+				loadingPanel.SetActive(false);
+				if (model != null && model.code == 0 && model.data != null && model.data.ts > 0)
+				{
+					MaskFadeOut();
+					AnalyticsHelper.TrackUserBehavior("daily", "load_ts_success");
+					DailyChallengeInfo.instance.today = CalendarHelper.GetLocalDateTime(model.data.ts);
+					SceneManager.LoadSceneAsync("Daily", LoadSceneMode.Additive);
+					isPresentingScene = true;
+				}
+				else
+				{
+					ShowNetErrorDialog();
+					DailyChallengeInfo.instance.winningChallenge = null;
+				}
+			}));
+		}
+		else
+		{
+			SceneManager.LoadSceneAsync("Daily", LoadSceneMode.Additive);
+			isPresentingScene = true;
+		}
+	}
+
+	public void OnOptionsClick()
+	{
+		if (!isAutoCompleting)
+		{
+			ShowOptions();
+			AnalyticsHelper.ReportPDEvent("ui_bar", "button_options", string.Empty);
+			AnalyticsHelper.TrackUserBehavior("game", "click_options");
+			if (!(popAudio == null) && !GameOptions.options.soundOff)
+			{
+				popAudio.Play();
+			}
+			ResetAutoHideBottomTime();
+		}
+	}
+
+	public void OnOptionsGetMagicClick()
+	{
+		optionsPanel.SetActive(false);
+		OpenMagicStore();
+		AnalyticsHelper.ReportPDEvent("ui_options", "magic_store", string.Empty);
+	}
+
+	public void OnThemeClick()
+	{
+		if (!isAutoCompleting)
+		{
+			SetIsShowingDialog(true);
+			MaskFadeIn();
+			themePanel.SetActive(true);
+			PlayPanelAnim(themePanel.transform.Find("ThemeDialog").gameObject);
+			AnalyticsHelper.ReportPDEvent("ui_bar", "button_theme", string.Empty);
+			if (!(popAudio == null) && !GameOptions.options.soundOff)
+			{
+				popAudio.Play();
+			}
+			ResetAutoHideBottomTime();
+		}
+	}
+
+	public void OnMagicUseClick()
+	{
+		if (isMagicAnimating || bottomBarHidden)
+		{
+			return;
+		}
+		if (Magic.magic.magicNum != 0)
+		{
+			bool flag = UseMagic();
+			if (flag)
+			{
+				Magic.magic.UseMagic();
+				AnalyticsHelper.ReportPDEvent("ui_bar", "button_magic", "use_magic");
+			}
+			else
+			{
+				OpenMagicStore();
+				AnalyticsHelper.ReportPDEvent("ui_bar", "button_magic", "open_store");
+			}
+		}
+		else
+		{
+			OpenMagicStore();
+			AnalyticsHelper.ReportPDEvent("ui_bar", "button_magic", "open_store");
+		}
+		ResetAutoHideBottomTime();
+	}
+
+	public void ShowPausePanel()
+	{
+		if (!isAutoCompleting)
+		{
+			isShowingDialog = true;
+			beforePauseIsPlayingGame = ((!IsPlayingGame) ? false : true);
+			IsPlayingGame = false;
+			isTimeTicking = false;
+			MaskFadeIn();
+			pausePanel.SetActive(true);
+		}
+	}
+
+	public void HidePausePanel()
+	{
+		isShowingDialog = false;
+		IsPlayingGame = beforePauseIsPlayingGame;
+		isTimeTicking = true;
+		MaskFadeOut();
+		pausePanel.SetActive(false);
+	}
+
+	public void OpenMagicStore()
+	{
+		if (isAutoCompleting)
+		{
+			return;
+		}
+		MaskFadeIn();
+		if (getTime)
+		{
+			Magic.magic.MagicStoreInit(networkTime);
+			OpenMagicPanel();
+			if (!(popAudio == null) && !GameOptions.options.soundOff)
+			{
+				popAudio.Play();
+			}
+			return;
+		}
+		loadingPanel.SetActive(true);
+		StartCoroutine(HTTPClient.Timestamp(delegate(TimeModel model)
+		{
+			loadingPanel.SetActive(false);
+			if (model != null && model.code == 0 && model.data != null && model.data.ts > 0)
+			{
+				networkTime = CalendarHelper.GetLocalDateTime(model.data.ts);
+				getTime = true;
+				Magic.magic.MagicStoreInit(networkTime);
+				OpenMagicPanel();
+				if (!(popAudio == null) && !GameOptions.options.soundOff)
+				{
+					popAudio.Play();
+				}
+			}
+			else
+			{
+				ShowNetErrorDialog();
+			}
+		}));
+	}
+
+	public void ShowTitle(string text)
+	{
+		GameObject gameObject = UnityEngine.Object.Instantiate(titlePrefab, titlePanel.transform);
+		gameObject.transform.Find("TitleText").GetComponent<Text>().text = text;
+		gameObject.transform.GetComponent<CanvasGroup>().DOFade(0f, 0.5f).SetDelay(2f)
+			.OnComplete(delegate
+			{
+				UnityEngine.Object.Destroy(gameObject);
+			});
+	}
+
+	public void ShowTapTitle()
+	{
+		if (UserActiveInfo.IsFirstLaunch() && tapCardCount == 0 && !isTapTitleShowed)
+		{
+			isTapTitleShowed = true;
+			GameObject gameObject = UnityEngine.Object.Instantiate(titlePrefab, titlePanel.transform);
+			gameObject.transform.GetComponent<CanvasGroup>().DOFade(0f, 0f);
+			gameObject.transform.Find("TitleText").GetComponent<Text>().text = LanguageManager.Instance.Get("teaching_tap");
+			gameObject.transform.GetComponent<CanvasGroup>().DOFade(1f, 0.25f).OnComplete(delegate
+			{
+				gameObject.transform.GetComponent<CanvasGroup>().DOFade(0f, 0.5f).SetDelay(10f)
+					.OnComplete(delegate
+					{
+						UnityEngine.Object.Destroy(gameObject);
+					});
+			});
+			AnalyticsHelper.ReportPDEvent("user_behavior", "tap_tip", string.Empty);
+		}
+	}
+
+	private void OpenMagicPanel()
+	{
+		SetIsShowingDialog(true);
+		magicstorePanel.SetActive(true);
+		PlayPanelAnim(magicstorePanel.transform.Find("MagicStoreDialog").gameObject);
+	}
+
+	private void ShowNetErrorDialog()
+	{
+		SetIsShowingDialog(true);
+		netErrorDlg.transform.localScale = new Vector3(0.01f, 0.01f, 0.01f);
+		netErrorDlg.SetActive(true);
+		netErrorDlg.transform.DOScale(new Vector3(1.1f, 1.1f, 1.1f), 0.1f).OnComplete(delegate
+		{
+			netErrorDlg.transform.DOScale(new Vector3(1f, 1f, 1f), 0.2f);
+		});
+	}
+
+	public void HideNetErrorDialog()
+	{
+		netErrorDlg.SetActive(false);
+		MaskFadeOut();
+		SetIsShowingDialog(false);
+	}
+
+	public void OnHintClick()
+	{
+		if (!isAnimating && !isShowingDialog && !isAutoCompleting && !IsComplete() && !isMagicAnimating)
+		{
+			ShowHint(false);
+			hintCount++;
+			AnalyticsHelper.ReportPDEvent("ui_bar", "button_hint", string.Empty);
+			AnalyticsHelper.TrackUserBehavior("game", "click_hint");
+			if (!(hintAudio == null) && !GameOptions.options.soundOff)
+			{
+				hintAudio.Play();
+			}
+			ResetAutoHideBottomTime();
+		}
+	}
+
+	public void OnUndoClick()
+	{
+		if (!isAutoCompleting && !IsComplete() && !isMagicAnimating && !isDragging && actions.Count != 0)
+		{
+			CardAction action = actions.Pop();
+			UndoCardAction(action);
+			undoCount++;
+			AnalyticsHelper.ReportPDEvent("ui_bar", "button_undo", string.Empty);
+			AnalyticsHelper.TrackUserBehavior("game", "click_undo");
+			if (!(undoAudio == null) && !GameOptions.options.soundOff)
+			{
+				undoAudio.Play();
+			}
+			ResetAutoHideBottomTime();
+		}
+	}
+
+	public void OnGameOverDoneClick()
+	{
+		gameOverPanel.SendMessage("HidePanel");
+		SetIsShowingDialog(false);
+		if (gameMode == GameMode.DailyChallenge)
+		{
+			DailyChallengeInfo.instance.winningChallenge = challengeInfo;
+			OpenDailyChallenge();
+		}
+		else
+		{
+			OnPlayMenuClick();
+		}
+		AnalyticsHelper.TrackUserBehavior("game", "click_done");
+	}
+
+	public void OnGameOverRetry()
+	{
+		SetIsShowingDialog(false);
+		gameOverPanel.SendMessage("HidePanel");
+		RestartGame(gameMode, true, "GameWin");
+	}
+
+	public void HideThemePanel()
+	{
+		MaskFadeOut();
+		themePanel.SetActive(false);
+		SetIsShowingDialog(false);
+		if (!(closeAudio == null) && !GameOptions.options.soundOff)
+		{
+			closeAudio.Play();
+		}
+	}
+
+	public void HideMagicStorePanel()
+	{
+		MaskFadeOut();
+		magicstorePanel.SetActive(false);
+		SetIsShowingDialog(false);
+		if (!(closeAudio == null) && !GameOptions.options.soundOff)
+		{
+			closeAudio.Play();
+		}
+	}
+
+	public void HideOptions()
+	{
+		MaskFadeOut();
+		optionsPanel.SetActive(false);
+		SetIsShowingDialog(false);
+		if (!(closeAudio == null) && !GameOptions.options.soundOff)
+		{
+			closeAudio.Play();
+		}
+	}
+
+	public void OnShareClick()
+	{
+		if (Application.platform == RuntimePlatform.Android)
+		{
+			AndroidJavaClass androidJavaClass = new AndroidJavaClass("com.puzzlegame.card.solitaireseasons.UnityPlayerActivity");
+			if (androidJavaClass != null)
+			{
+				androidJavaClass.CallStatic("shareApp");
+				AnalyticsHelper.ReportPDEvent("ui_options", "share_app", string.Empty);
+			}
+		}
+	}
+
+	public void UpdateCards()
+	{
+		foreach (Card card in cards)
+		{
+			card.obj.SendMessage("SetCard", card);
+		}
+	}
+
+	public void NewGameNativeADDidHide()
+	{
+		newGameImpression.SetActive(false);
+		MaskFadeOut();
+		SetIsShowingDialog(false);
+	}
+
+	public void DailyChallengeClosed()
+	{
+		isPresentingScene = false;
+		if (bottomBarHidden)
+		{
+			SwitchBottomBar();
+		}
+	}
+
+	public void PlayDailyChallenge(ChallengeInfo info)
+	{
+		DailyChallengeClosed();
+		challengeInfo = info;
+		RestartGame(GameMode.DailyChallenge, false, "PlayDailyChallenge");
+	}
+
+	public void StoreClosed()
+	{
+		isPresentingScene = false;
+		if (bottomBarHidden)
+		{
+			SwitchBottomBar();
+		}
+	}
+
+	public void StatisticsPanelClosed()
+	{
+		isPresentingScene = false;
+		if (bottomBarHidden)
+		{
+			SwitchBottomBar();
+		}
+	}
+
+	public void PlayCrownEarnedAudio()
+	{
+		if (!(crownEarnedAudio == null) && !GameOptions.options.soundOff)
+		{
+			crownEarnedAudio.Play();
+		}
+	}
+
+	public void PlayDingAudio()
+	{
+		if (!(dingAudio == null) && !GameOptions.options.soundOff)
+		{
+			dingAudio.Play();
+		}
+	}
+
+	public void PlayDateSelAudio()
+	{
+		if (!(dateSelAudio == null) && !GameOptions.options.soundOff)
+		{
+			dateSelAudio.Play();
+		}
+	}
+
+	private void PlayScoreAudio()
+	{
+		if (!(scoreAudio == null) && scoreAudioClips != null && scoreAudioClips.Length >= 10 && !GameOptions.options.soundOff)
+		{
+			int num = 0;
+			if (lastCollectTime > 0f && Time.time - lastCollectTime < 8f)
+			{
+				num = Mathf.Min(lastCollectAudioIndex + 1, 9);
+			}
+			else
+			{
+				num = 0;
+			}
+			scoreAudio.PlayOneShot(scoreAudioClips[num]);
+			lastCollectTime = Time.time;
+			lastCollectAudioIndex = num;
+		}
+	}
+
+	private void MusicOptionChange()
+	{
+		if (GameOptions.options.musicOff)
+		{
+			if (bgAudio.isPlaying)
+			{
+				bgAudio.Stop();
+			}
+		}
+		else if (!bgAudio.isPlaying)
+		{
+			bgAudio.Play();
+		}
+	}
+
+	public void MaskFadeIn()
+	{
+		if (!maskPanel.activeSelf)
+		{
+			maskPanel.GetComponent<CanvasGroup>().DOKill();
+			maskPanel.GetComponent<CanvasGroup>().alpha = 0f;
+			maskPanel.SetActive(true);
+			maskPanel.GetComponent<CanvasGroup>().DOFade(1f, 0.3f);
+		}
+	}
+
+	public void MaskFadeOut()
+	{
+		if (maskPanel.activeSelf)
+		{
+			maskPanel.GetComponent<CanvasGroup>().DOKill();
+			maskPanel.GetComponent<CanvasGroup>().alpha = 1f;
+			maskPanel.GetComponent<CanvasGroup>().DOFade(0f, 0.1f).OnComplete(delegate
+			{
+				maskPanel.SetActive(false);
+			});
+		}
+	}
+
+	private void OptionsChanged(bool scoreTypeChanged)
+	{
+		if (scoreTypeChanged)
+		{
+			HideOptions();
+			AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), string.Empty);
+			if (GameOptions.options.IsVegasScore())
+			{
+				RestartGame(GameMode.Vegas, false, "OptionChanged");
+			}
+			else
+			{
+				RestartGame(GameMode.Winning, false, "OptionChanged");
+			}
+			GameSession.currentSession.RestartAtMoves(moves);
+		}
+	}
+
+	private void OnEscape()
+	{
+		if (isPresentingScene)
+		{
+			return;
+		}
+		if (autoCompletePanel.activeSelf && draw3DialogOpen)
+		{
+			autoCompletePanel.SetActive(false);
+			draw3DialogOpen = false;
+			return;
+		}
+		if (optionsPanel.activeSelf && isShowingDialog)
+		{
+			HideOptions();
+			return;
+		}
+		if (playMenuPanel.activeSelf && isShowingDialog)
+		{
+			HidePlayMenu();
+			return;
+		}
+		if (themePanel.activeSelf && isShowingDialog)
+		{
+			HideThemePanel();
+			return;
+		}
+		if (magicstorePanel.activeSelf && isShowingDialog)
+		{
+			HideMagicStorePanel();
+			return;
+		}
+		if (isAutoCompleting)
+		{
+			return;
+		}
+		DialogAction action = new DialogAction(delegate
+		{
+			MaskFadeOut();
+			autoCompletePanel.SetActive(false);
+			SetIsShowingDialog(false);
+			dialogCancellable = false;
+		});
+		if (dialogCancellable && autoCompletePanel.activeSelf)
+		{
+			action.Invoke();
+		}
+		else if (!isShowingDialog)
+		{
+			string title = LanguageManager.Instance.Get("dlg_quit_game");
+			string message = LanguageManager.Instance.Get("dlg_quit_game_or_not");
+			ShowDialog(title, message, action, OnQuitGameConfirm);
+			dialogCancellable = true;
+			LoadQuitAD();
+		}
+	}
+
+	private void OnQuitGameConfirm()
+	{
+		MaskFadeOut();
+		autoCompletePanel.SetActive(false);
+		SetIsShowingDialog(false);
+		dialogCancellable = false;
+		SaveGame();
+		if (ShowQuitAD())
+		{
+			AnalyticsHelper.ReportPDEvent("ui_quit", "show_ad", "quit");
+		}
+		else
+		{
+			Application.Quit();
+		}
+	}
+
+	private bool UseMagic()
+	{
+		CardAction magicMoveAction = PlayStrategy.GetMagicMoveAction(tableauStacks, stockCards, wasteCards, foundationStacks);
+		if (magicMoveAction != null)
+		{
+			actions.Push(magicMoveAction);
+			RunCardAction(magicMoveAction);
+			return true;
+		}
+		return false;
+	}
+
+	private void ShowOptions()
+	{
+		SetIsShowingDialog(true);
+		MaskFadeIn();
+		optionsPanel.SetActive(true);
+		PlayPanelAnim(optionsPanel.transform.Find("DialogImage").gameObject);
+	}
+
+	private void ShowHintDebug()
+	{
+		if (isShowingHint)
+		{
+			return;
+		}
+		isShowingHint = true;
+		if (draggingCards != null)
+		{
+			PutBackDraggingCards(false);
+			draggingCards = null;
+		}
+		CardAction cardAction = GetHintAction();
+		if (cardAction == null)
+		{
+			if (stockHintCount > stockCards.Count + wasteCards.Count || (stockCards.Count == 0 && !ReuseWasteEnabled()))
+			{
+				ShowLose();
+				return;
+			}
+			cardAction = new CardAction(CardActionType.UseStock, 1);
+		}
+		actions.Push(cardAction);
+		RunCardAction(cardAction);
+		if (!ShowGameOverIfWin())
+		{
+			StartCoroutine(DelayShowHintDebug());
+		}
+	}
+
+	private IEnumerator DelayShowHintDebug()
+	{
+		yield return new WaitForSeconds(0.1f);
+		isShowingHint = false;
+		ShowHintDebug();
+	}
+
+	private void AutoShowHint()
+	{
+		if (!GameOptions.options.autoHintOff)
+		{
+			ShowHint(true);
+		}
+	}
+
+	private void AutoHideBottomBar()
+	{
+		if (!bottomBarHidden)
+		{
+			SwitchBottomBar(false);
+		}
+	}
+
+	private void ResetAutoHintTime()
+	{
+		if (isFirstHint)
+		{
+			nextAutoHintTime = Time.time + 3f;
+			isFirstHint = false;
+		}
+		else
+		{
+			nextAutoHintTime = Time.time + 15f;
+		}
+		autoHintCount = 0;
+	}
+
+	private void ResetAutoHideBottomTime()
+	{
+		autoHideBottomTime = Time.time + 10f;
+	}
+
+	private void ShowHint(bool ignoreLose)
+	{
+		if (isShowingHint)
+		{
+			return;
+		}
+		isShowingHint = true;
+		CardAction hintAction = GetHintAction();
+		if (hintAction != null)
+		{
+			ShowCardActionHint(hintAction);
+		}
+		else if (stockHintCount > stockCards.Count + wasteCards.Count || (stockCards.Count == 0 && !ReuseWasteEnabled()))
+		{
+			isShowingHint = false;
+			if (showMagicHintBeforeLose)
+			{
+				showMagicHintBeforeLose = false;
+				ShakeMagicButton();
+			}
+			else if (!ignoreLose)
+			{
+				ShowLose();
+			}
+		}
+		else
+		{
+			ShowCardActionHint(new CardAction(CardActionType.UseStock, 1));
+		}
+		autoHintCount++;
+		if (autoHintCount >= 2)
+		{
+			ResetAutoHintTime();
+		}
+		else
+		{
+			nextAutoHintTime = Time.time + 2f;
+		}
+	}
+
+	private void ShakeMagicButton()
+	{
+		magicbutton.transform.DOScale(Vector3.one * 1.25f, 0.2f).OnComplete(delegate
+		{
+			magicbutton.transform.DOScale(Vector3.one * 0.85f, 0.2f).OnComplete(delegate
+			{
+				magicbutton.transform.DOScale(Vector3.one * 1.2f, 0.2f).OnComplete(delegate
+				{
+					magicbutton.transform.DOScale(Vector3.one * 0.9f, 0.2f).OnComplete(delegate
+					{
+						magicbutton.transform.DOScale(Vector3.one, 0.1f);
+					});
+				});
+			});
+		});
+	}
+
+	private void ShowGameOver()
+	{
+		SetIsShowingDialog(true);
+		autoCollectButton.SetActive(false);
+		gameOverPanel.SetActive(true);
+		string value = LanguageManager.Instance.Get("dlg_done");
+		gameOverPanel.SendMessage("SetNewDealButtonText", value);
+		gameOverPanel.SendMessage("ShowPanel");
+		int num = totalScore;
+		int num2 = 0;
+		if (gameMode == GameMode.Vegas)
+		{
+			num = 208;
+		}
+		else if (time >= 30f)
+		{
+			num2 = 700000 / (int)time;
+		}
+		GameResult value2 = new GameResult(num, time, moves, num2, gameMode == GameMode.Vegas);
+		gameOverPanel.SendMessage("SetResult", value2);
+		SetScore(num + num2);
+		if (gameMode == GameMode.DailyChallenge && challengeInfo != null)
+		{
+			LocalDailyRecord localDailyRecord = new LocalDailyRecord();
+			localDailyRecord.deck = challengeInfo.deck;
+			localDailyRecord.id = challengeInfo.id;
+			localDailyRecord.score = num;
+			localDailyRecord.time = (int)time;
+			localDailyRecord.moves = moves;
+			string text = challengeInfo.dateTime.ToString("yyyy-MM-dd");
+			if (!DailyRecord.instance.IsDateSolved(text))
+			{
+				Magic.magic.AddMagic(2);
+				Magic.magic.UpdateMagicNumText();
+				AnalyticsHelper.ReportPDEvent("get_magic", "challenge", string.Empty);
+				DailyRecord.instance.SetDateSolved(text, localDailyRecord);
+				DailyRecord.Save();
+			}
+			if (challengeInfo.dateTime == DailyChallengeInfo.instance.today)
+			{
+				PlayerPrefs.SetString("last_challenge_date", text);
+			}
+		}
+		PlatformUtility.RecordGameWinForRating();
+		AnalyticsHelper.ReportPDEvent("play_win", GetAnalyticsPlayDealName(), string.Empty);
+		string eventLabel = "win_time(" + time + "),moves(" + moves + "),tap(" + tapCardCount + "),drag(" + dragCardCount + ")";
+		AnalyticsHelper.TrackUserBehavior("game", eventLabel);
+		if (!(victoryAudio == null) && !GameOptions.options.soundOff)
+		{
+			victoryAudio.Play();
+		}
+	}
+
+	private void GameOverDidShow()
+	{
+		bool flag = PlatformUtility.ShowRatingIfNecessary();
+		if (!flag)
+		{
+			ShowGameWinAD();
+		}
+	}
+
+	private void ShowAutoComplete()
+	{
+		autoCollectButton.SetActive(true);
+		PlayPopAudio();
+		PlayAutoParticleSystem();
+		if (!autoDialongShown)
+		{
+			autoDialongShown = true;
+			LoadGameWinAD();
+			AnalyticsHelper.ReportPDEvent("ui_auto_button", "show", string.Empty);
+		}
+	}
+
+	public void OnAutoCollectButtonClick()
+	{
+		if (!(collectAudio == null) && !GameOptions.options.soundOff)
+		{
+			collectAudio.Play();
+		}
+		AutoComplete();
+		autoCollectButton.SetActive(false);
+		AnalyticsHelper.ReportPDEvent("ui_auto_button", "click", string.Empty);
+	}
+
+	private void ShowLose()
+	{
+		LoadNewGameAD();
+		ShowLoseDialog();
+		GameSession.currentSession.loseCount++;
+		AnalyticsHelper.ReportPDEvent("play_lose", GetAnalyticsPlayDealName(), string.Empty);
+		string eventLabel = "lose_time(" + time + "),moves(" + moves + "),tap(" + tapCardCount + "),drag(" + dragCardCount + ")";
+		AnalyticsHelper.TrackUserBehavior("game", eventLabel);
+	}
+
+	private void ShowDialog(string title, string message, DialogAction noAction, DialogAction yesAction, string noText = null, string yesText = null)
+	{
+		if (noText == null)
+		{
+			noText = LanguageManager.Instance.Get("dlg_no");
+		}
+		if (yesText == null)
+		{
+			yesText = LanguageManager.Instance.Get("dlg_yes");
+		}
+		DialogAction closeAction = new DialogAction(delegate
+		{
+			SetIsShowingDialog(false);
+			dialogCancellable = false;
+			autoCompletePanel.SetActive(false);
+		});
+		SetIsShowingDialog(true);
+		autoCompletePanel.SetActive(true);
+		autoCompletePanel.SendMessage("SetTitle", title);
+		autoCompletePanel.SendMessage("SetMessage", message);
+		autoCompletePanel.SendMessage("SetNegtiveAction", noAction);
+		autoCompletePanel.SendMessage("SetPositiveAction", yesAction);
+		autoCompletePanel.SendMessage("SetNegtiveText", noText);
+		autoCompletePanel.SendMessage("SetPositiveText", yesText);
+		autoCompletePanel.SendMessage("SetCloseAction", closeAction);
+	}
+
+	private void ShowLoseDialog()
+	{
+		string value = LanguageManager.Instance.Get("continue");
+		string value2 = LanguageManager.Instance.Get("dlg_new_deal");
+		string value3 = LanguageManager.Instance.Get("dlg_replay");
+		string value4 = LanguageManager.Instance.Get("dlg_no_moves") + ". " + LanguageManager.Instance.Get("dlg_no_moves_message");
+		string value5 = LanguageManager.Instance.Get("app_name");
+		DialogAction magicAction = new DialogAction(delegate
+		{
+			if (Magic.magic.magicNum != 0)
+			{
+				MaskFadeOut();
+			}
+			loseDialogPanel.SetActive(false);
+			SetIsShowingDialog(false);
+			OnMagicUseClick();
+			AnalyticsHelper.ReportPDEvent("ui_lose", "magic", string.Empty);
+		});
+		DialogAction yesAction = new DialogAction(delegate
+		{
+			MaskFadeOut();
+			loseDialogPanel.SetActive(false);
+			SetIsShowingDialog(false);
+			if (gameMode == GameMode.DailyChallenge)
+			{
+				OpenDailyChallenge();
+			}
+			else
+			{
+				RestartGame(gameMode, false, "loseDialog");
+			}
+			AnalyticsHelper.ReportPDEvent("ui_lose", "newgame", string.Empty);
+		});
+		DialogAction noAction = new DialogAction(delegate
+		{
+			MaskFadeOut();
+			loseDialogPanel.SetActive(false);
+			SetIsShowingDialog(false);
+			RestartGame(gameMode, true, "loseDialog");
+			AnalyticsHelper.ReportPDEvent("ui_lose", "replay", string.Empty);
+		});
+		DialogAction closeAction = new DialogAction(delegate
+		{
+			MaskFadeOut();
+			SetIsShowingDialog(false);
+			loseDialogPanel.SetActive(false);
+		});
+		SetIsShowingDialog(true);
+		loseDialogPanel.SetActive(true);
+		loseDialogPanel.SendMessage("SetTitle", value5);
+		loseDialogPanel.SendMessage("SetMessage", value4);
+		loseDialogPanel.SendMessage("SetNegtiveAction", noAction);
+		loseDialogPanel.SendMessage("SetPositiveAction", yesAction);
+		loseDialogPanel.SendMessage("SetMagicAction", magicAction);
+		loseDialogPanel.SendMessage("SetCloseAction", closeAction);
+		loseDialogPanel.SendMessage("SetNegtiveText", value3);
+		loseDialogPanel.SendMessage("SetPositiveText", value2);
+		loseDialogPanel.SendMessage("SetMagicText", value);
+	}
+
+	public void ShowDraw3Dialog()
+	{
+		string value = LanguageManager.Instance.Get("dlg_no");
+		string value2 = LanguageManager.Instance.Get("dlg_yes");
+		string value3 = LanguageManager.Instance.Get("app_name");
+		string value4 = LanguageManager.Instance.Get("dlg_draw3_message");
+		DialogAction negtiveAction = new DialogAction(delegate
+		{
+			draw3DialogOpen = false;
+			RestartGame(GameMode.Vegas, false, "Draw3");
+			GameOptionsDialog.gameoptionsdialog.SendMessage("Draw3Change");
+			reuseSlot.SendMessage("SetEnabled", ReuseWasteEnabled());
+			autoCompletePanel.SetActive(false);
+			HideOptions();
+		});
+		DialogAction dialogAction = new DialogAction(delegate
+		{
+			draw3DialogOpen = false;
+			autoCompletePanel.SetActive(false);
+		});
+		draw3DialogOpen = true;
+		autoCompletePanel.SetActive(true);
+		autoCompletePanel.SendMessage("SetTitle", value3);
+		autoCompletePanel.SendMessage("SetMessage", value4);
+		autoCompletePanel.SendMessage("SetNegtiveAction", dialogAction);
+		autoCompletePanel.SendMessage("SetPositiveAction", negtiveAction);
+		autoCompletePanel.SendMessage("SetNegtiveText", value);
+		autoCompletePanel.SendMessage("SetPositiveText", value2);
+		autoCompletePanel.SendMessage("SetCloseAction", dialogAction);
+	}
+
+	private void SwitchBottomBar(bool playSound = true)
+	{
+		if (isSwitchingBar)
+		{
+			return;
+		}
+		isSwitchingBar = true;
+		bottomBarHidden = !bottomBarHidden;
+		float endValue = (bottomBarHidden ? (-1062f) : (-876f));
+		bottomBar.transform.DOLocalMoveY(endValue, 0.2f).OnComplete(delegate
+		{
+			isSwitchingBar = false;
+		});
+		float endValue2 = (bottomBarHidden ? (-9.26f) : (-10.26f));
+		arrowUp.transform.DOLocalMoveY(endValue2, 0.2f);
+		float endValue3 = (bottomBarHidden ? 641f : 441f);
+		int endValue4 = ((!bottomBarHidden) ? 1 : 0);
+		magicbutton.transform.DOLocalMoveX(endValue3, 0.2f);
+		magicbutton.GetComponent<CanvasGroup>().DOFade(endValue4, 0.2f);
+		float endValue5 = (bottomBarHidden ? (-750) : (-415));
+		int endValue6 = ((!bottomBarHidden) ? 1 : 0);
+		gameModePanel.transform.DOLocalMoveX(endValue5, 0.2f);
+		gameModePanel.GetComponent<CanvasGroup>().DOFade(endValue6, 0.2f);
+		if (bottomBarHidden)
+		{
+			ShowBannerAdmob();
+			AnalyticsHelper.TrackUserBehavior("game", "show_bar");
+		}
+		else
+		{
+			HideBannerAdmob();
+			AnalyticsHelper.TrackUserBehavior("game", "hide_bar");
+		}
+		if (playSound && !(switchAudio == null) && !GameOptions.options.soundOff)
+		{
+			switchAudio.Play();
+		}
+		ResetAutoHideBottomTime();
+	}
+
+	private void RestartGame(GameMode gamemode, bool retry, string eventTrigger)
+	{
+		gameMode = gamemode;
+		gameModeText.text = GetGameModeText(gamemode);
+		if (cards != null)
+		{
+			foreach (Card card in cards)
+			{
+				card.revealed = false;
+				UnityEngine.Object.Destroy(card.obj);
+				card.obj = null;
+			}
+		}
+		autoCollectButton.SetActive(false);
+		lastGameWin = CheckIfWin();
+		if (!lastGameWin && moves > 0)
+		{
+			GameRecord gameRecord = GameRecord.record;
+			gameRecord.totalGames++;
+			gameRecord.totalGamesTrue++;
+			if (gameRecord.totalGamesTrue % 10 == 0)
+			{
+				AppEventsUtil.logDealEvent(gameRecord.totalGamesTrue.ToString());
+			}
+			if (gameRecord.totalGamesTrue == 5)
+			{
+				AppEventsUtil.logEvent("new_game");
+			}
+			GameRecord.SaveRecord();
+		}
+		if (gameMode == GameMode.DailyChallenge)
+		{
+			InitializeCards(false, null, challengeInfo.deck);
+		}
+		else if (gamemode == GameMode.Quick)
+		{
+			List<Card> cardsForTry = ((!retry) ? Card.SovableCards(lastGameWin) : cards);
+			GameState gameState = GameModeStrategy.GenerateQuickModeGameState(cardsForTry);
+			InitializeCards(false, gameState);
+		}
+		else
+		{
+			InitializeCards(retry);
+		}
+		GenerateCards(true);
+		GameSession.currentSession.totalCount++;
+		if (GameSession.currentSession.totalCount == 3 && UserActiveInfo.IsFirstLaunch())
+		{
+			AppEventsUtil.logEvent("first_3_deals");
+		}
+	}
+
+	private void InitializeCards(bool retry, GameState restoredState = null, string deck = null)
+	{
+		if (restoredState != null)
+		{
+			cards = restoredState.cards;
+			actions = restoredState.actions;
+			tableauStacks = restoredState.tableauStacks;
+			stockCards = restoredState.stockCards;
+			wasteCards = restoredState.wasteCards;
+			foundationStacks = restoredState.foundationStacks;
+			totalScore = restoredState.score;
+			time = restoredState.time;
+			moves = restoredState.moves;
+			reuseStockTimes = restoredState.reuseStockTimes;
+			challengeInfo = restoredState.challengeInfo;
+		}
+		else
+		{
+			int num = 0;
+			if (!retry || cards == null)
+			{
+				if (deck != null)
+				{
+					cards = Card.GetCardsFromDeck(deck);
+				}
+				else if (gameMode == GameMode.Random || gameMode == GameMode.Vegas)
+				{
+					cards = Card.RandomCards();
+				}
+				else
+				{
+					bool win = lastGameWin;
+					cards = Card.SovableCards(win);
+				}
+			}
+			actions = new Stack<CardAction>();
+			tableauStacks = new List<Card>[7];
+			for (int i = 0; i < 7; i++)
+			{
+				tableauStacks[i] = new List<Card>();
+			}
+			for (int j = 0; j < 7; j++)
+			{
+				for (int k = j; k < 7; k++)
+				{
+					Card card = cards[num];
+					card.revealed = k == j;
+					tableauStacks[k].Add(card);
+					num++;
+				}
+			}
+			stockCards = cards.GetRange(num, cards.Count - num);
+			wasteCards = new List<Card>();
+			foundationStacks = new Stack<Card>[4];
+			for (int l = 0; l < 4; l++)
+			{
+				foundationStacks[l] = new Stack<Card>();
+			}
+			totalScore = 0;
+			time = 0f;
+			moves = 0;
+			reuseStockTimes = 0;
+		}
+		tapStockCount = 0;
+		tapCardCount = 0;
+		dragCardCount = 0;
+		hintCount = 0;
+		undoCount = 0;
+		IsPlayingGame = false;
+		autoHideBottomTime = 0f;
+		nextAutoHintTime = 0f;
+		lastCollectTime = 0f;
+		lastCollectAudioIndex = 0;
+		showFlipCardIndex = 0;
+		shouldShowNewGameADOnEnd = false;
+		AnalyticsHelper.ReportPDEvent("play_start", GetAnalyticsPlayDealName(), string.Empty);
+	}
+
+	private string GetAnalyticsPlayDealName()
+	{
+		return gameMode.ToString();
+	}
+
+	private void GenerateCards(bool startNewDeal)
+	{
+		if (startNewDeal)
+		{
+			Sequence s = DOTween.Sequence();
+			for (int col = 0; col < 7; col++)
+			{
+				for (int k2 = col; k2 < 7; k2++)
+				{
+					List<Card> list2 = tableauStacks[k2];
+					if (col < list2.Count)
+					{
+						Card card = list2[col];
+						card.obj = SpawnCard(card, stockPosition);
+						card.SetSortingOrder(col);
+						s.Append(card.obj.transform.DOMove(GetCardPosition(col, k2), 0.067f));
+						if (col == k2 && col == 4)
+						{
+							s.AppendCallback(delegate
+							{
+								if (!ignoreNextNewGameAD)
+								{
+									bool flag2 = ShowNewGameAD();
+									if (!flag2)
+									{
+										shouldShowNewGameADOnEnd = true;
+									}
+								}
+								ignoreNextNewGameAD = false;
+							});
+						}
+					}
+				}
+			}
+			s.AppendCallback(delegate
+			{
+				isAnimating = false;
+				IsPlayingGame = true;
+				ResetAutoHintTime();
+				ResetAutoHideBottomTime();
+				if (shouldShowNewGameADOnEnd)
+				{
+					ShowNewGameAD();
+					shouldShowNewGameADOnEnd = false;
+				}
+			});
+			isAnimating = true;
+		}
+		else
+		{
+			for (int i = 0; i < tableauStacks.Length; i++)
+			{
+				List<Card> list = tableauStacks[i];
+				for (int j = 0; j < list.Count; j++)
+				{
+					Card card2 = list[j];
+					card2.obj = SpawnCard(card2, GetCardPosition(j, i));
+					card2.SetSortingOrder(j);
+				}
+			}
+			ignoreNextNewGameAD = false;
+			IsPlayingGame = true;
+			ResetAutoHintTime();
+			ResetAutoHideBottomTime();
+		}
+		isAutoCompleting = false;
+		autoDialongShown = false;
+		isTimeTicking = false;
+		isShowingHint = false;
+		showMagicHintBeforeLose = true;
+		for (int k = 0; k < stockCards.Count; k++)
+		{
+			Card card3 = stockCards[k];
+			card3.obj = SpawnCard(card3, stockPosition);
+			card3.SetSortingOrder(30 + k);
+		}
+		for (int l = 0; l < wasteCards.Count; l++)
+		{
+			Vector3 vector = wastePosition;
+			if (wasteCards.Count > 2 && l == wasteCards.Count - 1)
+			{
+				vector += new Vector3(1.28f, 0f);
+			}
+			else if ((wasteCards.Count == 2 && l == 1) || (wasteCards.Count > 2 && l == wasteCards.Count - 2))
+			{
+				vector += new Vector3(0.64f, 0f);
+			}
+			Card card4 = wasteCards[l];
+			card4.obj = SpawnCard(card4, vector);
+			card4.SetSortingOrder(l);
+		}
+		for (int m = 0; m < foundationStacks.Length; m++)
+		{
+			Stack<Card> stack = foundationStacks[m];
+			Vector3 vector2 = new Vector3(foundationPos.x + 1.54f * (float)m, foundationPos.y);
+			int num = stack.Count;
+			foreach (Card item in stack)
+			{
+				item.obj = SpawnCard(item, vector2);
+				item.SetSortingOrder(num);
+				num--;
+			}
+		}
+		isDragging = false;
+		draggingCards = null;
+		SetScore(totalScore);
+		SetTime(time);
+		SetMoves(moves);
+		reuseSlot.SendMessage("SetEnabled", ReuseWasteEnabled());
+		if (startNewDeal && !(shuffleAudio == null) && !GameOptions.options.soundOff)
+		{
+			shuffleAudio.Play();
+		}
+	}
+
+	private bool IsComplete()
+	{
+		if (foundationStacks == null || foundationStacks.Length != 4)
+		{
+			return false;
+		}
+		for (int i = 0; i < 4; i++)
+		{
+			if (foundationStacks[i].Count != 13)
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	private GameObject SpawnCard(Card card, Vector3 pos)
+	{
+		GameObject gameObject = UnityEngine.Object.Instantiate(cardPrefab, pos, Quaternion.identity);
+		gameObject.SendMessage("SetCard", card);
+		return gameObject;
+	}
+
+	private GameObject SpawnHighlight(Vector3 pos)
+	{
+		return UnityEngine.Object.Instantiate(highlightPrefab, pos, Quaternion.identity);
+	}
+
+	private void SetMoves(int moves)
+	{
+		this.moves = moves;
+	}
+
+	private void SetTime(float time)
+	{
+		this.time = time;
+		int num = (int)time;
+		timeText.text = string.Format("{0}:{1:D2}", num / 60, num % 60);
+	}
+
+	private void SetScore(int score)
+	{
+		totalScore = score;
+		int num = score;
+		if (gameMode == GameMode.Vegas)
+		{
+			num = -52;
+			Stack<Card>[] array = foundationStacks;
+			foreach (Stack<Card> stack in array)
+			{
+				num += stack.Count * 5;
+			}
+		}
+		scoreText.text = $"{num}";
+	}
+
+	private Vector3 GetStockCardPosition()
+	{
+		float x = 4.58f;
+		float y = 8.410001f;
+		return new Vector3(x, y);
+	}
+
+	private Vector3 GetCardPosition(int row, int col)
+	{
+		if (col >= tableauStacks.Length)
+		{
+			return Vector3.zero;
+		}
+		List<Card> list = tableauStacks[col];
+		float num = -4.5950003f;
+		float num2 = 4.58f;
+		for (int i = 0; i < row && i < list.Count; i++)
+		{
+			Card card = list[i];
+			num2 -= ((!card.revealed) ? 0.34f : 0.68f);
+		}
+		float x = num + (float)col * 1.5250001f;
+		return new Vector3(x, num2);
+	}
+
+	private Vector3 GetWasteTopPosition()
+	{
+		Vector3 result = wastePosition;
+		if (wasteCards.Count == 2)
+		{
+			result += new Vector3(0.64f, 0f);
+		}
+		else if (wasteCards.Count >= 3)
+		{
+			result += new Vector3(1.28f, 0f);
+		}
+		return result;
+	}
+
+	private Vector3 GetFoundationCardsPosition(int index)
+	{
+		Vector3 result = new Vector3(foundationPos.x + 1.54f * (float)index, foundationPos.y);
+		return result;
+	}
+
+	private void HandleTouchUpdate()
+	{
+		Vector3 position = Input.mousePosition;
+		position = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
+		if (!IsPlayingGame)
+		{
+			if (Input.GetMouseButtonDown(0) && position.y < 4.58f && (!isBannerADLoaded || position.y > -8.17f) && !HitBottomBar(position))
+			{
+				SwitchBottomBar();
+			}
+			return;
+		}
+		if (Input.GetMouseButtonDown(0))
+		{
+			bool flag = HitStockCard(position);
+			if (flag)
+			{
+				if (stockCards.Count > 0 || (wasteCards.Count > 0 && ReuseWasteEnabled()))
+				{
+					CardAction cardAction = new CardAction(CardActionType.UseStock, 1);
+					actions.Push(cardAction);
+					RunCardAction(cardAction);
+					tapStockCount++;
+					if (tapStockCount == 1)
+					{
+						AnalyticsHelper.TrackUserBehavior("game", "action_first_stock");
+						AnalyticsHelper.ReportPDEvent("play", "first_action", "stock");
+					}
+				}
+			}
+			else if (!isDragging)
+			{
+				CardIndex cardIndex = HitTableauCard(position);
+				if (cardIndex != null)
+				{
+					Vector3 cardPosition = GetCardPosition(cardIndex.row, cardIndex.col);
+					List<Card> list = tableauStacks[cardIndex.col];
+					draggingCards = list.GetRange(cardIndex.row, list.Count - cardIndex.row);
+					list.RemoveRange(cardIndex.row, draggingCards.Count);
+					for (int i = 0; i < draggingCards.Count; i++)
+					{
+						Card card = draggingCards[i];
+						card.obj.SendMessage("AddSortingOrder", 100 + i);
+					}
+					isDragging = true;
+					originPosition = cardPosition;
+					draggingOffset = originPosition - position;
+					draggingCardIndex = cardIndex;
+					draggingOriginType = CardPlaceType.Tableau;
+					revealAfterMoving = list.Count > 0 && !list[list.Count - 1].revealed;
+				}
+				else if (HitWasteCard(position))
+				{
+					Vector3 wasteTopPosition = GetWasteTopPosition();
+					Card item = wasteCards[wasteCards.Count - 1];
+					wasteCards.RemoveAt(wasteCards.Count - 1);
+					item.obj.SendMessage("AddSortingOrder", 100);
+					draggingCards = new List<Card>(1);
+					draggingCards.Add(item);
+					isDragging = true;
+					originPosition = wasteTopPosition;
+					draggingOffset = originPosition - position;
+					draggingCardIndex = new CardIndex(wasteCards.Count, 0);
+					draggingOriginType = CardPlaceType.Waste;
+					revealAfterMoving = false;
+				}
+				else
+				{
+					int? num = HitFoundationCard(position);
+					if (num.HasValue)
+					{
+						int value = num.Value;
+						Stack<Card> stack = foundationStacks[value];
+						if (stack.Count > 0)
+						{
+							Card card2 = stack.Pop();
+							card2.SetSortingOrder(100);
+							draggingCards = new List<Card>(1);
+							draggingCards.Add(card2);
+							isDragging = true;
+							originPosition = GetFoundationCardsPosition(value);
+							draggingOffset = originPosition - position;
+							draggingCardIndex = new CardIndex(stack.Count, value);
+							draggingOriginType = CardPlaceType.Foundation;
+							revealAfterMoving = false;
+						}
+					}
+					else if (position.y < 4.58f && (!isBannerADLoaded || position.y > -8.17f) && !HitBottomBar(position))
+					{
+						SwitchBottomBar();
+					}
+				}
+				if (isDragging)
+				{
+					mouseDownTime = Time.time;
+				}
+			}
+		}
+		if (Input.GetMouseButtonUp(0) && isDragging)
+		{
+			CardAction cardAction2 = null;
+			Vector3 value2 = draggingCards[0].obj.transform.position - originPosition;
+			bool flag2 = false;
+			if (Time.time - mouseDownTime < 0.2f && Mathf.Abs(value2.x) < 0.1f && Mathf.Abs(value2.y) < 0.1f)
+			{
+				cardAction2 = ArrangeDraggingCardAction();
+				flag2 = true;
+			}
+			else
+			{
+				cardAction2 = DropCardAction();
+			}
+			if (cardAction2 == null)
+			{
+				if (!(errorAudio == null) && !GameOptions.options.soundOff)
+				{
+					errorAudio.Play();
+				}
+				PutBackDraggingCards(flag2);
+			}
+			if (cardAction2 != null)
+			{
+				if (flag2)
+				{
+					tapCardCount++;
+					if (tapCardCount == 1)
+					{
+						AnalyticsHelper.TrackUserBehavior("game", "action_first_tap");
+						AnalyticsHelper.ReportPDEvent("play", "first_action", "tap");
+					}
+				}
+				else
+				{
+					dragCardCount++;
+					if (dragCardCount == 1)
+					{
+						AnalyticsHelper.TrackUserBehavior("game", "action_first_dragdrop");
+						AnalyticsHelper.ReportPDEvent("play", "first_action", "drag");
+					}
+				}
+				actions.Push(cardAction2);
+				RunCardAction(cardAction2, draggingCards);
+				CardDidMove();
+			}
+			isDragging = false;
+			draggingCards = null;
+			originPosition = Vector3.zero;
+			mouseDownTime = 0f;
+		}
+		if (!Input.GetMouseButton(0) || !isDragging)
+		{
+			return;
+		}
+		Vector3 vector = position + draggingOffset;
+		if (draggingCards[0].GetSortingOrder() < 100)
+		{
+			for (int j = 0; j < draggingCards.Count; j++)
+			{
+				Card card3 = draggingCards[j];
+				card3.obj.SendMessage("AddSortingOrder", 100 + j);
+			}
+		}
+		for (int k = 0; k < draggingCards.Count; k++)
+		{
+			Card card4 = draggingCards[k];
+			card4.obj.transform.position = new Vector3(vector.x, vector.y - (float)k * 0.68f);
+		}
+	}
+
+	private bool HitBottomBar(Vector3 pos)
+	{
+		float num = -9.6f;
+		float num2 = num + 1.86f;
+		bool flag = pos.y < num2 && pos.y > num;
+		RectTransform rectTransform = magicbutton.transform as RectTransform;
+		Vector3 vector = Camera.main.ScreenToWorldPoint(rectTransform.position);
+		float num3 = vector.x - rectTransform.sizeDelta.x / 200f;
+		float num4 = vector.y + rectTransform.sizeDelta.y / 200f;
+		bool flag2 = pos.x > num3 && pos.y < num4;
+		bool flag3 = false;
+		if (floatingVideoButton.activeSelf)
+		{
+			RectTransform rectTransform2 = floatingVideoButton.transform as RectTransform;
+			Vector3 vector2 = Camera.main.ScreenToWorldPoint(rectTransform2.position);
+			float num5 = vector2.x - rectTransform2.sizeDelta.x / 200f;
+			float num6 = vector2.x + rectTransform2.sizeDelta.x / 200f;
+			float num7 = vector2.y + rectTransform2.sizeDelta.y / 200f;
+			float num8 = vector2.y - rectTransform2.sizeDelta.y / 200f;
+			flag3 = pos.x > num5 && pos.x < num6 && pos.y < num7 && pos.y > num8;
+		}
+		bool flag4 = false;
+		if (autoCollectButton.activeSelf)
+		{
+			RectTransform rectTransform3 = autoCollectButton.transform as RectTransform;
+			Vector3 vector3 = Camera.main.ScreenToWorldPoint(rectTransform3.position);
+			float num9 = vector3.x - rectTransform3.sizeDelta.x / 200f;
+			float num10 = vector3.x + rectTransform3.sizeDelta.x / 200f;
+			float num11 = vector3.y + rectTransform3.sizeDelta.y / 200f;
+			float num12 = vector3.y - rectTransform3.sizeDelta.y / 200f;
+			flag4 = pos.x > num9 && pos.x < num10 && pos.y < num11 && pos.y > num12;
+		}
+		if ((!bottomBarHidden && (flag || flag2 || flag3)) || flag4)
+		{
+			return true;
+		}
+		return false;
+	}
+
+	private int? HitFoundationCard(Vector3 pos)
+	{
+		for (int i = 0; i < 4; i++)
+		{
+			float num = foundationPos.x + 1.54f * (float)i;
+			if (CardContainsPoint(new Vector3(num, foundationPos.y), pos))
+			{
+				return i;
+			}
+		}
+		return null;
+	}
+
+	private bool HitWasteCard(Vector3 pos)
+	{
+		if (wasteCards.Count == 0)
+		{
+			return false;
+		}
+		Card card = wasteCards[wasteCards.Count - 1];
+		return CardContainsPoint(card.obj.transform.position, pos);
+	}
+
+	private bool HitStockCard(Vector3 pos)
+	{
+		return CardContainsPoint(stockPosition, pos);
+	}
+
+	private CardIndex HitTableauCard(Vector3 pos)
+	{
+		if (pos.y > 5.67f)
+		{
+			return null;
+		}
+		int column = GetColumn(pos.x);
+		if (column < 0 || column >= tableauStacks.Length)
+		{
+			return null;
+		}
+		List<Card> list = tableauStacks[column];
+		for (int num = list.Count - 1; num >= 0; num--)
+		{
+			Card card = list[num];
+			Vector3 position = card.obj.transform.position;
+			if (!card.revealed)
+			{
+				break;
+			}
+			if (Mathf.Abs(position.x - pos.x) < 0.72f && Mathf.Abs(position.y - pos.y) < 1.09f)
+			{
+				return new CardIndex(num, column);
+			}
+		}
+		return null;
+	}
+
+	private void PopWasteStack(int count = 1)
+	{
+		if (wasteCards.Count < count)
+		{
+			return;
+		}
+		float num = (isAutoCompleting ? 0.1f : 0.2f);
+		for (int i = 0; i < count; i++)
+		{
+			Card card = wasteCards[wasteCards.Count - 1 - i];
+			card.obj.transform.DOMove(stockPosition, num);
+			card.FlipAndUnreveal();
+		}
+		List<Card> collection = wasteCards.GetRange(wasteCards.Count - count, count);
+		wasteCards.RemoveRange(wasteCards.Count - count, count);
+		stockCards.InsertRange(0, collection);
+		WasteDidPop();
+	}
+
+	private void PopStockStack(int count = 1)
+	{
+		if (stockCards.Count < count)
+		{
+			return;
+		}
+		for (int i = 0; i < count; i++)
+		{
+			Card card = stockCards[i];
+			card.SetReveal(true);
+			MoveToWaste(card);
+		}
+		stockCards.RemoveRange(0, count);
+	}
+
+	private void UndoReuseWasteCards(int leftCount = 0)
+	{
+		if (stockCards.Count > 2)
+		{
+			wasteCards = stockCards.GetRange(0, stockCards.Count - 3);
+			for (int i = 0; i < wasteCards.Count; i++)
+			{
+				Card card = wasteCards[i];
+				card.obj.transform.DOMove(wastePosition, 0.2f);
+				card.SetReveal(true);
+				card.SetSortingOrder(i);
+			}
+			stockCards[stockCards.Count - 3].SetReveal(true);
+			MoveToWaste(stockCards[stockCards.Count - 3]);
+		}
+		if (stockCards.Count > 1)
+		{
+			stockCards[stockCards.Count - 2].SetReveal(true);
+			MoveToWaste(stockCards[stockCards.Count - 2]);
+		}
+		if (stockCards.Count > 0)
+		{
+			stockCards[stockCards.Count - 1].SetReveal(true);
+			MoveToWaste(stockCards[stockCards.Count - 1]);
+		}
+		stockCards.Clear();
+		reuseStockTimes--;
+		if (ReuseWasteEnabled())
+		{
+			reuseSlot.SendMessage("SetEnabled", true);
+		}
+	}
+
+	private void ReuseWasteCards()
+	{
+		if (!ReuseWasteEnabled())
+		{
+			shouldAddMoves = false;
+			return;
+		}
+		float d = ((!isAutoCompleting) ? 0.2f : 0.1f);
+		for (int i = 0; i < wasteCards.Count; i++)
+		{
+			Card card = wasteCards[i];
+			card.obj.transform.DOMove(stockPosition, d);
+			card.SetReveal(false);
+		}
+		stockCards = wasteCards;
+		wasteCards = new List<Card>();
+		reuseStockTimes++;
+		if (!ReuseWasteEnabled())
+		{
+			reuseSlot.SendMessage("SetEnabled", false);
+		}
+	}
+
+	private bool ReuseWasteEnabled()
+	{
+		if (gameMode == GameMode.Vegas)
+		{
+			if (GameOptions.options.draw3)
+			{
+				return reuseStockTimes < 2;
+			}
+			return false;
+		}
+		return true;
+	}
+
+	private string GetGameModeText(GameMode gamemode)
+	{
+		switch (gamemode)
+		{
+		case GameMode.Winning:
+			return LanguageManager.Instance.Get("mode_winning");
+		case GameMode.DailyChallenge:
+			return LanguageManager.Instance.Get("mode_daily_challenge");
+		case GameMode.Random:
+			return LanguageManager.Instance.Get("mode_random");
+		case GameMode.Vegas:
+			return LanguageManager.Instance.Get("mode_vegas");
+		case GameMode.Quick:
+			return "QUICK";
+		default:
+			return LanguageManager.Instance.Get("mode_winning");
+		}
+	}
+
+	private void WasteDidPop()
+	{
+		if (wasteCards.Count >= 3)
+		{
+			Card card = wasteCards[wasteCards.Count - 3];
+			Card card2 = wasteCards[wasteCards.Count - 2];
+			Card card3 = wasteCards[wasteCards.Count - 1];
+			Vector3 endValue = new Vector3(wastePosition.x + 0.64f, wastePosition.y);
+			Vector3 endValue2 = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
+			float num = ((!isAutoCompleting) ? 0.2f : 0.1f);
+			card2.obj.transform.DOMove(endValue, num);
+			card3.obj.transform.DOMove(endValue2, num);
+		}
+	}
+
+	private void MoveToWaste(Card card)
+	{
+		Vector3 vector = wastePosition;
+		Vector3 vector2 = new Vector3(wastePosition.x + 0.64f, wastePosition.y);
+		Vector3 vector3 = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
+		Vector3 endValue = vector;
+		float num = ((!isAutoCompleting) ? 0.2f : 0.1f);
+		if (wasteCards.Count >= 3)
+		{
+			Card card2 = wasteCards[wasteCards.Count - 3];
+			Card card3 = wasteCards[wasteCards.Count - 2];
+			Card card4 = wasteCards[wasteCards.Count - 1];
+			card3.obj.transform.DOMove(vector, num);
+			card4.obj.transform.DOMove(vector2, num);
+			endValue = vector3;
+		}
+		else if (wasteCards.Count == 2)
+		{
+			endValue = vector3;
+		}
+		else if (wasteCards.Count == 1)
+		{
+			endValue = vector2;
+		}
+		card.obj.transform.DOMove(endValue, num);
+		card.SetSortingOrder(wasteCards.Count);
+		wasteCards.Add(card);
+	}
+
+	private CardAction ArrangeDraggingCardAction()
+	{
+		CardPlaceType target = CardPlaceType.Tableau;
+		CardIndex targetIndex = null;
+		Card card = draggingCards[0];
+		bool flag = false;
+		if (draggingCards.Count == 1)
+		{
+			for (int i = 0; i < foundationStacks.Length; i++)
+			{
+				Stack<Card> stack = foundationStacks[i];
+				Card card2 = ((stack.Count <= 0) ? null : stack.Peek());
+				if (card2 == null && card.IsAce())
+				{
+					if (draggingOriginType == CardPlaceType.Foundation && draggingCardIndex.col == i)
+					{
+						continue;
+					}
+					target = CardPlaceType.Foundation;
+					targetIndex = new CardIndex(0, i);
+					flag = true;
+					break;
+				}
+				if (card2 != null && card2.suit == card.suit)
+				{
+					if (card2.value + 1 == card.value && draggingOriginType != CardPlaceType.Foundation)
+					{
+						target = CardPlaceType.Foundation;
+						targetIndex = new CardIndex(stack.Count, i);
+						flag = true;
+					}
+					break;
+				}
+			}
+		}
+		if (!flag)
+		{
+			for (int j = 0; j < 7; j++)
+			{
+				if (draggingOriginType == CardPlaceType.Tableau && j == draggingCardIndex.col)
+				{
+					continue;
+				}
+				List<Card> list = tableauStacks[j];
+				if (list.Count == 0)
+				{
+					if (card.IsKing())
+					{
+						target = CardPlaceType.Tableau;
+						targetIndex = new CardIndex(0, j);
+						flag = true;
+						break;
+					}
+					continue;
+				}
+				Card card3 = list[list.Count - 1];
+				if (card3.IsBlack() != card.IsBlack() && card3.value == card.value + 1)
+				{
+					target = CardPlaceType.Tableau;
+					targetIndex = new CardIndex(list.Count, j);
+					flag = true;
+					break;
+				}
+			}
+		}
+		if (flag)
+		{
+			CardActionType type = ((!revealAfterMoving) ? CardActionType.MoveCard : CardActionType.MoveAndReveal);
+			CardAction result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type);
+			return result;
+		}
+		return null;
+	}
+
+	private CardAction DropCardAction()
+	{
+		CardAction result = null;
+		int? num = DraggingMatchFoundation();
+		int? num2 = null;
+		if (!num.HasValue)
+		{
+			num2 = DraggingMatchTableau();
+		}
+		CardPlaceType target = CardPlaceType.Tableau;
+		CardIndex targetIndex = null;
+		if (num.HasValue)
+		{
+			int value = num.Value;
+			Stack<Card> stack = foundationStacks[value];
+			target = CardPlaceType.Foundation;
+			targetIndex = new CardIndex(stack.Count, value);
+			CardActionType type = ((!revealAfterMoving) ? CardActionType.MoveCard : CardActionType.MoveAndReveal);
+			result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type);
+		}
+		else if (num2.HasValue)
+		{
+			int value2 = num2.Value;
+			List<Card> list = tableauStacks[value2];
+			target = CardPlaceType.Tableau;
+			targetIndex = new CardIndex(list.Count, value2);
+			CardActionType type2 = ((!revealAfterMoving) ? CardActionType.MoveCard : CardActionType.MoveAndReveal);
+			result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type2);
+		}
+		return result;
+	}
+
+	private void PutBackDraggingCards(bool shake)
+	{
+		Vector3 dropPos = Vector3.zero;
+		int num = 1;
+		if (draggingOriginType == CardPlaceType.Tableau)
+		{
+			List<Card> list = tableauStacks[draggingCardIndex.col];
+			dropPos = originPosition;
+			num = draggingCardIndex.row;
+			list.AddRange(draggingCards);
+		}
+		else if (draggingOriginType == CardPlaceType.Waste)
+		{
+			dropPos = originPosition;
+			num = wasteCards.Count;
+			wasteCards.Add(draggingCards[0]);
+		}
+		else if (draggingOriginType == CardPlaceType.Foundation)
+		{
+			dropPos = originPosition;
+			num = draggingCards[0].value;
+			Stack<Card> stack = foundationStacks[draggingCardIndex.col];
+			stack.Push(draggingCards[0]);
+		}
+		for (int i = 0; i < draggingCards.Count; i++)
+		{
+			GameObject cardObj = draggingCards[i].obj;
+			int order = num + i;
+			float targetY = dropPos.y - 0.68f * (float)i;
+			if (shake)
+			{
+				cardObj.transform.DOMove(new Vector3(dropPos.x + 0.1f, targetY), 0.05f).OnComplete(delegate
+				{
+					cardObj.transform.DOMove(new Vector3(dropPos.x - 0.1f, targetY), 0.05f).OnComplete(delegate
+					{
+						cardObj.transform.DOMove(new Vector3(dropPos.x + 0.1f, targetY), 0.05f).OnComplete(delegate
+						{
+							cardObj.transform.DOMove(new Vector3(dropPos.x, targetY), 0.05f).OnComplete(delegate
+							{
+								cardObj.SendMessage("SetSortingOrder", order);
+							});
+						});
+					});
+				});
+			}
+			else
+			{
+				cardObj.transform.DOMove(new Vector3(dropPos.x, targetY), 0.2f).OnComplete(delegate
+				{
+					cardObj.SendMessage("SetSortingOrder", order);
+				});
+			}
+		}
+	}
+
+	private void UndoCardAction(CardAction action)
+	{
+		if (action.type == CardActionType.MoveCard || action.type == CardActionType.MoveAndReveal)
+		{
+			UndoMoveAction(action);
+		}
+		else if (action.type == CardActionType.UseStock)
+		{
+			UndoStockAction(action);
+		}
+		else if (action.type == CardActionType.MagicMove || action.type == CardActionType.MagicMoveAndReveal)
+		{
+			UndoMagicAction(action);
+		}
+		stockHintCount = 0;
+		if (autoCollectButton.activeSelf)
+		{
+			bool flag = true;
+			List<Card>[] array = tableauStacks;
+			foreach (List<Card> list in array)
+			{
+				if (list.Count > 0 && !list[0].revealed)
+				{
+					flag = false;
+					break;
+				}
+			}
+			if (!flag)
+			{
+				autoCollectButton.SetActive(false);
+			}
+		}
+		ResetAutoHintTime();
+	}
+
+	private void RunCardAction(CardAction action, List<Card> cardsToMove = null)
+	{
+		shouldAddMoves = true;
+		if (!isTimeTicking)
+		{
+			isTimeTicking = true;
+		}
+		if (action.type == CardActionType.MoveCard || action.type == CardActionType.MoveAndReveal)
+		{
+			RunMoveAction(action, cardsToMove);
+			stockHintCount = 0;
+		}
+		else if (action.type == CardActionType.UseStock)
+		{
+			RunStockAction(action);
+		}
+		else if (action.type == CardActionType.MagicMove || action.type == CardActionType.MagicMoveAndReveal)
+		{
+			RunMagicAction(action);
+			stockHintCount = 0;
+		}
+		if (shouldAddMoves)
+		{
+			SetMoves(moves + 1);
+			if (moves == 50)
+			{
+				LoadNewGameAD();
+			}
+			if (moves == 5)
+			{
+				ShowTapTitle();
+			}
+		}
+		if (!isAutoCompleting)
+		{
+			if (ShowGameOverIfWin())
+			{
+				return;
+			}
+			if (GetHintAction() == null)
+			{
+				stockHintCount++;
+				if (stockHintCount > stockCards.Count + wasteCards.Count)
+				{
+					LoadNewGameAD();
+				}
+			}
+			else
+			{
+				stockHintCount = 0;
+			}
+		}
+		ResetAutoHintTime();
+	}
+
+	private void UndoMoveAction(CardAction action)
+	{
+		Vector3 vector = Vector3.zero;
+		int order = 0;
+		int num = 0;
+		List<Card> list = null;
+		if (action.target == CardPlaceType.Foundation)
+		{
+			list = new List<Card>(1);
+			list.Add(foundationStacks[action.targetIndex.col].Pop());
+			if (action.origin != CardPlaceType.Foundation)
+			{
+				num = -10;
+				if (gameMode != GameMode.Vegas)
+				{
+					ScoreEffectShow.score.ShowScoreEffect(-10, GetFoundationCardsPosition(action.targetIndex.col), 0f);
+				}
+			}
+		}
+		else if (action.target == CardPlaceType.Tableau)
+		{
+			List<Card> list2 = tableauStacks[action.targetIndex.col];
+			list = list2.GetRange(action.targetIndex.row, list2.Count - action.targetIndex.row);
+			list2.RemoveRange(action.targetIndex.row, list2.Count - action.targetIndex.row);
+			if (action.origin == CardPlaceType.Waste)
+			{
+				num = -5;
+				if (gameMode != GameMode.Vegas)
+				{
+					ScoreEffectShow.score.ShowScoreEffect(-5, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0f);
+				}
+			}
+			else if (action.origin == CardPlaceType.Foundation)
+			{
+				num = 10;
+				if (gameMode != GameMode.Vegas)
+				{
+					ScoreEffectShow.score.ShowScoreEffect(10, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0f);
+				}
+			}
+		}
+		if (action.type == CardActionType.MoveAndReveal)
+		{
+			num += -5;
+			if (gameMode != GameMode.Vegas)
+			{
+				ScoreEffectShow.score.ShowScoreEffect(-5, GetCardPosition(action.originIndex.row, action.originIndex.col), 0.2f);
+			}
+		}
+		if (num != 0)
+		{
+			SetScore(totalScore + num);
+		}
+		if (action.type == CardActionType.MoveAndReveal)
+		{
+			List<Card> list3 = tableauStacks[action.originIndex.col];
+			if (list3.Count > action.originIndex.row - 1)
+			{
+				Card card = list3[action.originIndex.row - 1];
+				card.FlipAndUnreveal();
+			}
+		}
+		if (action.origin == CardPlaceType.Waste)
+		{
+			MoveToWaste(list[0]);
+			return;
+		}
+		else if (action.origin == CardPlaceType.Foundation)
+		{
+			int col = action.originIndex.col;
+			Stack<Card> stack = foundationStacks[col];
+			vector = foundationPos + new Vector3(1.54f * (float)col, 0f);
+			order = stack.Count + 1;
+			stack.Push(list[0]);
+		}
+		else if (action.origin == CardPlaceType.Tableau)
+		{
+			List<Card> list4 = tableauStacks[action.originIndex.col];
+			vector = GetCardPosition(action.originIndex.row, action.originIndex.col);
+			order = list4.Count;
+			list4.AddRange(list);
+		}
+		for (int i = 0; i < list.Count; i++)
+		{
+			GameObject cardObj = list[i].obj;
+			int order2 = order + i;
+			cardObj.transform.DOMove(new Vector3(vector.x, vector.y - 0.68f * (float)i), 0.2f).OnComplete(delegate
+			{
+				cardObj.SendMessage("SetSortingOrder", order2);
+			});
+		}
+	}
+
+	private Card GetCardFromAction(CardPlaceType placeType, CardIndex cardIndex, bool remove)
+	{
+		Card result = null;
+		if (placeType == CardPlaceType.Foundation)
+		{
+			Stack<Card> stack = foundationStacks[cardIndex.col];
+			result = stack.Peek();
+			if (remove)
+			{
+				stack.Pop();
+			}
+		}
+		else if (placeType == CardPlaceType.Waste)
+		{
+			result = wasteCards[cardIndex.row];
+			if (remove)
+			{
+				wasteCards.RemoveAt(cardIndex.row);
+			}
+		}
+		else if (placeType == CardPlaceType.Tableau)
+		{
+			List<Card> list = tableauStacks[cardIndex.col];
+			result = list[cardIndex.row];
+			if (remove)
+			{
+				list.RemoveAt(cardIndex.row);
+			}
+		}
+		else if (placeType == CardPlaceType.Stock)
+		{
+			result = stockCards[cardIndex.row];
+			if (remove)
+			{
+				stockCards.RemoveAt(cardIndex.row);
+			}
+		}
+		return result;
+	}
+
+	private List<Card> GetMovableCardsFromAction(CardAction action, bool remove)
+	{
+		List<Card> result = null;
+		if (action.origin == CardPlaceType.Foundation)
+		{
+			Stack<Card> stack = foundationStacks[action.originIndex.col];
+			result = new List<Card>();
+			result.Add(stack.Peek());
+			if (remove)
+			{
+				stack.Pop();
+			}
+		}
+		else if (action.origin == CardPlaceType.Waste)
+		{
+			result = new List<Card>();
+			result.Add(wasteCards[action.originIndex.row]);
+			if (remove)
+			{
+				wasteCards.RemoveAt(action.originIndex.row);
+			}
+		}
+		else if (action.origin == CardPlaceType.Tableau)
+		{
+			List<Card> list = tableauStacks[action.originIndex.col];
+			result = list.GetRange(action.originIndex.row, list.Count - action.originIndex.row);
+			if (remove)
+			{
+				list.RemoveRange(action.originIndex.row, list.Count - action.originIndex.row);
+			}
+		}
+		return result;
+	}
+
+	private void RunMagicAction(CardAction action)
+	{
+		Card card = GetCardFromAction(action.origin, action.originIndex, true);
+		if (card == null)
+		{
+			return;
+		}
+		Stack<Card> stack = foundationStacks[action.targetIndex.col];
+		stack.Push(card);
+		int order = stack.Count;
+		Vector3 pos = card.obj.transform.position - new Vector3(1f, 1f);
+		GameObject wand = UnityEngine.Object.Instantiate(magicWandPrefab, pos, Quaternion.identity);
+		isMagicAnimating = true;
+		wand.transform.DOLocalRotate(new Vector3(0f, 0f, -20f), 0f).OnComplete(delegate
+		{
+			wand.transform.DOLocalRotate(new Vector3(0f, 0f, 0f), 0.15f).OnComplete(delegate
+			{
+				wand.transform.DOLocalRotate(new Vector3(0f, 0f, -45f), 0.25f).OnComplete(delegate
+				{
+					wand.transform.GetChild(0).GetComponent<SpriteRenderer>().DOFade(0f, 0.2f).OnComplete(delegate
+					{
+						isMagicAnimating = false;
+						UnityEngine.Object.Destroy(wand);
+					});
+					boomParticleSystem.transform.position = card.obj.transform.position;
+					boomParticleSystem.GetComponent<Renderer>().sortingLayerName = "Particle";
+					boomParticleSystem.Play();
+					card.SetReveal(true);
+					Vector3 endValue = foundationPos + new Vector3(1.54f * (float)action.targetIndex.col, 0f);
+					card.SetSortingOrder(100);
+					card.obj.transform.DOMove(endValue, 0.4f).OnComplete(delegate
+					{
+						card.SetSortingOrder(order);
+						if (gameMode != GameMode.Vegas)
+						{
+							ScoreEffectShow.score.ShowScoreEffect(15, GetFoundationCardsPosition(action.targetIndex.col), 0f);
+						}
+						SetScore(totalScore + 15);
+					});
+					AdjustActionOriginPile(action);
+					PlayScoreAudio();
+				});
+			});
+		});
+	}
+
+	private void UndoMagicAction(CardAction action)
+	{
+		Card card = GetCardFromAction(action.target, action.targetIndex, true);
+		if (card == null)
+		{
+			return;
+		}
+		Vector3 endValue = Vector3.zero;
+		int order = 0;
+		bool shouldUnrevealSelf = true;
+		int row = action.originIndex.row;
+		int col = action.originIndex.col;
+		if (action.origin == CardPlaceType.Tableau)
+		{
+			List<Card> list = tableauStacks[col];
+			if (row <= list.Count)
+			{
+				list.Insert(row, card);
+			}
+			endValue = GetCardPosition(row, col);
+			order = row;
+			shouldUnrevealSelf = row != list.Count - 1;
+			if (action.type == CardActionType.MagicMoveAndReveal)
+			{
+				list[list.Count - 2].FlipAndUnreveal();
+			}
+		}
+		else if (action.origin == CardPlaceType.Stock)
+		{
+			if (row <= stockCards.Count)
+			{
+				stockCards.Insert(row, card);
+			}
+			endValue = stockPosition;
+			order = 30 + row;
+		}
+		else if (action.origin == CardPlaceType.Waste)
+		{
+			if (row <= wasteCards.Count)
+			{
+				wasteCards.Insert(row, card);
+			}
+			int num = 0;
+			if (wasteCards.Count > 2)
+			{
+				if (row == wasteCards.Count - 1)
+				{
+					num = 2;
+				}
+				else if (row == wasteCards.Count - 2)
+				{
+					num = 1;
+				}
+			}
+			else if (wasteCards.Count == 2 && row == 1)
+			{
+				num = 1;
+			}
+			endValue = new Vector3(wastePosition.x + 0.64f * (float)num, wastePosition.y);
+			order = row;
+			shouldUnrevealSelf = false;
+		}
+		card.obj.transform.DOMove(endValue, 0.2f).OnComplete(delegate
+		{
+			card.SetSortingOrder(order);
+			if (gameMode != GameMode.Vegas)
+			{
+				ScoreEffectShow.score.ShowScoreEffect(-15, GetFoundationCardsPosition(action.targetIndex.col), 0f);
+			}
+			SetScore(totalScore - 15);
+			if (shouldUnrevealSelf)
+			{
+				card.SetReveal(false);
+			}
+			AdjustActionOriginPile(action);
+		});
+	}
+
+	private void AdjustActionOriginPile(CardAction action)
+	{
+		if (action.origin == CardPlaceType.Tableau)
+		{
+			List<Card> list = tableauStacks[action.originIndex.col];
+			for (int i = 0; i < list.Count; i++)
+			{
+				Card card = list[i];
+				card.obj.transform.DOMove(GetCardPosition(i, action.originIndex.col), 0.1f);
+				card.SetSortingOrder(i);
+			}
+			if (list.Count > 0)
+			{
+				Card card2 = list[list.Count - 1];
+				if (!card2.revealed)
+				{
+					card2.FlipAndReveal();
+				}
+			}
+		}
+		else if (action.origin == CardPlaceType.Waste)
+		{
+			float d = 0.1f;
+			Vector3 vector = new Vector3(wastePosition.x + 0.64f, wastePosition.y);
+			Vector3 vector2 = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
+			if (wasteCards.Count > 0)
+			{
+				Card card3 = wasteCards[Math.Max(0, wasteCards.Count - 3)];
+				card3.obj.transform.DOMove(wastePosition, d);
+				if (wasteCards.Count > 1)
+				{
+					Card card4 = wasteCards[Math.Max(1, wasteCards.Count - 2)];
+					card4.obj.transform.DOMove(vector, d);
+					if (wasteCards.Count > 2)
+					{
+						Card card5 = wasteCards[wasteCards.Count - 1];
+						card5.obj.transform.DOMove(vector2, d);
+					}
+				}
+			}
+			for (int j = action.originIndex.row; j < wasteCards.Count; j++)
+			{
+				Card card6 = wasteCards[j];
+				card6.SetSortingOrder(j);
+			}
+		}
+	}
+
+	private void RunMoveAction(CardAction action, List<Card> cardsToMove = null)
+	{
+		if (cardsToMove == null)
+		{
+			cardsToMove = GetMovableCardsFromAction(action, true);
+			if (cardsToMove != null)
+			{
+				for (int i = 0; i < cardsToMove.Count; i++)
+				{
+					Card card = cardsToMove[i];
+					card.SetSortingOrder(100 + i);
+				}
+			}
+		}
+		float num = (isAutoCompleting ? 0.1f : 0.2f);
+		Vector3 targetPos = Vector3.zero;
+		int order = 0;
+		int num2 = 0;
+		bool flag = false;
+		if (action.target == CardPlaceType.Foundation)
+		{
+			int col = action.targetIndex.col;
+			Stack<Card> stack = foundationStacks[col];
+			targetPos = foundationPos + new Vector3(1.54f * (float)col, 0f);
+			order = stack.Count + 1;
+			stack.Push(cardsToMove[0]);
+			if (action.origin != CardPlaceType.Foundation)
+			{
+				num2 = 10;
+				if (gameMode != GameMode.Vegas)
+				{
+					ScoreEffectShow.score.ShowScoreEffect(10, GetFoundationCardsPosition(action.targetIndex.col), num);
+				}
+				flag = true;
+			}
+			else
+			{
+				shouldAddMoves = false;
+			}
+		}
+		else if (action.target == CardPlaceType.Tableau)
+		{
+			List<Card> list = tableauStacks[action.targetIndex.col];
+			targetPos = GetCardPosition(action.targetIndex.row, action.targetIndex.col);
+			order = list.Count;
+			list.AddRange(cardsToMove);
+			if (action.origin == CardPlaceType.Foundation)
+			{
+				num2 = ((totalScore < 15) ? (-totalScore) : (-15));
+				if (gameMode != GameMode.Vegas)
+				{
+					ScoreEffectShow.score.ShowScoreEffect(num2, GetCardPosition(action.targetIndex.row, action.targetIndex.col), num);
+				}
+			}
+			else if (action.origin == CardPlaceType.Waste)
+			{
+				num2 = 5;
+				if (gameMode != GameMode.Vegas)
+				{
+					ScoreEffectShow.score.ShowScoreEffect(5, GetCardPosition(action.targetIndex.row, action.targetIndex.col), num);
+				}
+			}
+		}
+		if (action.type == CardActionType.MoveAndReveal)
+		{
+			num2 += 5;
+			if (gameMode != GameMode.Vegas)
+			{
+				ScoreEffectShow.score.ShowScoreEffect(5, GetCardPosition(action.originIndex.row, action.originIndex.col), 0f);
+			}
+		}
+		if (num2 != 0)
+		{
+			SetScore(totalScore + num2);
+		}
+		for (int j = 0; j < cardsToMove.Count; j++)
+		{
+			GameObject cardObj = cardsToMove[j].obj;
+			int order2 = order + j;
+			cardObj.transform.DOMove(new Vector3(targetPos.x, targetPos.y - 0.68f * (float)j), num).OnComplete(delegate
+			{
+				cardObj.SendMessage("SetSortingOrder", order2);
+			});
+		}
+		if (action.type == CardActionType.MoveAndReveal)
+		{
+			List<Card> list2 = tableauStacks[action.originIndex.col];
+			if (list2.Count > 0)
+			{
+				Card card = list2[list2.Count - 1];
+				if (!card.revealed)
+				{
+					card.FlipAndReveal();
+				}
+			}
+		}
+		if (GameOptions.options.soundOff)
+		{
+			return;
+		}
+		if (flag)
+		{
+			if (!isAutoCompleting)
+			{
+				PlayScoreAudio();
+			}
+		}
+		else if (moveAudio != null)
+		{
+			moveAudio.Play();
+		}
+	}
+
+	private void UndoStockAction(CardAction action)
+	{
+		if (wasteCards.Count == 0)
+		{
+			UndoReuseWasteCards();
+		}
+		else if (wasteCards.Count > 0)
+		{
+			PopWasteStack(action.popCount);
+		}
+	}
+
+	private void RunStockAction(CardAction action)
+	{
+		if (action.popCount == 0)
+		{
+		}
+		else if (action.popCount == 1)
+		{
+			if (stockCards.Count > 0)
+			{
+				int num = 1;
+				if (GameOptions.options.draw3)
+				{
+					num = Mathf.Min(3, stockCards.Count);
+				}
+				action.popCount = num;
+				PopStockStack(num);
+			}
+			else if (wasteCards.Count > 0)
+			{
+				ReuseWasteCards();
+			}
+			else
+			{
+				shouldAddMoves = false;
+			}
+		}
+		else
+		{
+			int num2 = wasteCards.Count - 1 + action.popCount;
+			if (action.popCount < 0)
+			{
+				float num3 = (isAutoCompleting ? 0.1f : 0.2f);
+				for (int i = num2 + 1; i < wasteCards.Count; i++)
+				{
+					Card card = wasteCards[i];
+					card.obj.transform.DOMove(stockPosition, num3);
+					card.SetReveal(false);
+				}
+				stockCards.AddRange(wasteCards.GetRange(num2 + 1, -action.popCount));
+				wasteCards.RemoveRange(num2 + 1, -action.popCount);
+			}
+			else
+			{
+				PopStockStack(action.popCount);
+			}
+		}
+		if (!isAutoCompleting)
+		{
+			if (reuseStockTimes == 0 && stockCards.Count == 6)
+			{
+				LoadFlipCardAD();
+				int num4 = stockCards.Count + wasteCards.Count;
+				showFlipCardIndex = UnityEngine.Random.Range(1, num4);
+			}
+			if (reuseStockTimes == 1 && (stockCards.Count == showFlipCardIndex || (GameOptions.options.draw3 && showFlipCardIndex >= stockCards.Count - 1 && showFlipCardIndex <= stockCards.Count + 1)))
+			{
+				ShowFlipCardAD();
+			}
+		}
+		if (!(stockclickAudio == null) && !GameOptions.options.soundOff && !isAutoCompleting)
+		{
+			stockclickAudio.Play();
+		}
+	}
+
+	private void ShowCardActionHint(CardAction action)
+	{
+		if (action.type == CardActionType.MoveCard || action.type == CardActionType.MoveAndReveal)
+		{
+			ShowMoveActionHint(action);
+		}
+		else if (action.type == CardActionType.UseStock)
+		{
+			ShowStockActionHint(action);
+		}
+	}
+
+	private void ShowMoveActionHint(CardAction action)
+	{
+		List<Card> movableCardsFromAction = GetMovableCardsFromAction(action, false);
+		GameObject topCardObj = null;
+		List<GameObject> cardObjs = new List<GameObject>();
+		for (int i = 0; i < movableCardsFromAction.Count; i++)
+		{
+			Card card = movableCardsFromAction[i];
+			GameObject gameObject = SpawnCard(card, card.obj.transform.position);
+			gameObject.SendMessage("SetSortingOrder", 100 + i);
+			if (i == 0)
+			{
+				topCardObj = gameObject;
+			}
+			else
+			{
+				gameObject.transform.SetParent(topCardObj.transform);
+			}
+			cardObjs.Add(gameObject);
+		}
+		Vector3 endValue = Vector3.zero;
+		if (action.target == CardPlaceType.Foundation)
+		{
+			int col = action.targetIndex.col;
+			endValue = foundationPos + new Vector3(1.54f * (float)col, 0f);
+		}
+		else if (action.target == CardPlaceType.Tableau)
+		{
+			endValue = GetCardPosition(action.targetIndex.row, action.targetIndex.col);
+		}
+		if (!(topCardObj != null))
+		{
+			return;
+		}
+		GameObject highlight = SpawnHighlight(topCardObj.transform.position);
+		highlight.transform.SetParent(topCardObj.transform);
+		highlight.SendMessage("FadeIn", 0.2f);
+		highlight.SendMessage("SetSortingOrder", 100 + movableCardsFromAction.Count);
+		float num = 2.48f + 0.68f * (float)(movableCardsFromAction.Count - 1);
+		float num2 = (num - 2.48f) / 2f;
+		highlight.transform.position = new Vector3(highlight.transform.position.x, highlight.transform.position.y - num2);
+		SpriteRenderer component = highlight.GetComponent<SpriteRenderer>();
+		component.size = new Vector2(component.size.x, num);
+		float num3 = Mathf.Abs(endValue.x - topCardObj.transform.position.x);
+		float endValue2 = ((!(num3 > 2f)) ? 0.4f : 0.6f);
+		Sequence sequence = DOTween.Sequence();
+		sequence.AppendInterval(0.1f);
+		sequence.Append(topCardObj.transform.DOMove(endValue, endValue2));
+		sequence.AppendInterval(0.1f);
+		sequence.AppendCallback(delegate
+		{
+			highlight.SendMessage("FadeAway", 0.3f);
+			foreach (GameObject cardObj in cardObjs)
+			{
+				if (cardObj == topCardObj)
+				{
+					cardObj.SendMessage("FadeAndDestroy", 0.4f);
+				}
+				else
+				{
+					cardObj.SendMessage("FadeAway", 0.35f);
+				}
+			}
+			isShowingHint = false;
+		});
+	}
+
+	private void ShowStockActionHint(CardAction action)
+	{
+		GameObject highlight = SpawnHighlight(stockPosition);
+		highlight.SendMessage("SetSortingOrder", 102);
+		if (stockCards.Count == 0)
+		{
+			highlight.SendMessage("ShineAndDestroy");
+			isShowingHint = false;
+			return;
+		}
+		GameObject cardObj = SpawnCard(new Card(CardSuit.Spade, 1, false), stockPosition);
+		cardObj.SendMessage("SetSortingOrder", 101);
+		highlight.transform.SetParent(cardObj.transform);
+		int num = ((wasteCards.Count <= 2) ? wasteCards.Count : 2);
+		Vector3 endValue = new Vector3(wastePosition.x + 0.64f * (float)num, wastePosition.y);
+		highlight.SendMessage("FadeIn", 0.15f);
+		cardObj.transform.DOMove(endValue, 0.4f).OnComplete(delegate
+		{
+			highlight.SendMessage("FadeAway", 0.3f);
+			cardObj.SendMessage("FadeAndDestroy", 0.4f);
+			isShowingHint = false;
+		});
+	}
+
+	private CardAction GetHintAction()
+	{
+		return PlayStrategy.GetNextHintAction(tableauStacks, stockCards, wasteCards, foundationStacks);
+	}
+
+	private int? DraggingMatchFoundation()
+	{
+		if (draggingCards.Count != 1)
+		{
+			return null;
+		}
+		Card card = draggingCards[0];
+		Vector3 position = card.obj.transform.position;
+		bool flag = card.IsAce();
+		int? result = null;
+		for (int i = 0; i < 4; i++)
+		{
+			float num = foundationPos.x + 1.54f * (float)i;
+			if (!CardIntersect(new Vector3(num, foundationPos.y), position))
+			{
+				continue;
+			}
+			if (foundationStacks[i].Count > 0)
+			{
+				Card card2 = foundationStacks[i].Peek();
+				if (card2.suit == card.suit && card2.value + 1 == card.value && draggingOriginType != CardPlaceType.Foundation)
+				{
+					return i;
+				}
+			}
+			else if (flag)
+			{
+				if (!result.HasValue)
+				{
+					result = i;
+					continue;
+				}
+				float num2 = foundationPos.x + 1.54f * (float)result.Value;
+				if (num - position.x > position.x - num2)
+				{
+					return result;
+				}
+				return i;
+			}
+		}
+		return result;
+	}
+
+	private int? DraggingMatchTableau()
+	{
+		Card card = draggingCards[0];
+		Vector3 position = card.obj.transform.position;
+		int column = GetColumn(position.x - 0.72f);
+		int column2 = GetColumn(position.x + 0.72f);
+		float? num = null;
+		if (draggingOriginType != CardPlaceType.Tableau || draggingCardIndex.col != column)
+		{
+			num = DistanceMatchTableauColumn(card, column);
+		}
+		float? num2 = null;
+		if (column != column2 && (draggingOriginType != CardPlaceType.Tableau || draggingCardIndex.col != column2))
+		{
+			num2 = DistanceMatchTableauColumn(card, column2);
+		}
+		if (num.HasValue && num2.HasValue)
+		{
+			if (num.Value > num2.Value)
+			{
+				num = null;
+			}
+			else
+			{
+				num2 = null;
+			}
+		}
+		if (num.HasValue)
+		{
+			return column;
+		}
+		if (num2.HasValue)
+		{
+			return column2;
+		}
+		return null;
+	}
+
+	private float? DistanceMatchTableauColumn(Card card, int col)
+	{
+		if (col >= 0 && col < tableauStacks.Length)
+		{
+			Vector3 position = card.obj.transform.position;
+			List<Card> list = tableauStacks[col];
+			Card lastCard = null;
+			Vector3 top;
+			if (list.Count > 0)
+			{
+				lastCard = list[list.Count - 1];
+				top = lastCard.obj.transform.position;
+			}
+			else
+			{
+				lastCard = null;
+				top = GetCardPosition(0, col);
+			}
+			if (CardIntersect(top, position) && PlayStrategy.CanAppendCard(lastCard, card))
+			{
+				return position.x - top.x;
+			}
+		}
+		return null;
+	}
+
+	private void CardDidMove()
+	{
+		if (draggingOriginType == CardPlaceType.Waste)
+		{
+			WasteDidPop();
+		}
+		bool flag = true;
+		Stack<Card>[] array = foundationStacks;
+		foreach (Stack<Card> stack in array)
+		{
+			if (stack.Count != 13)
+			{
+				flag = false;
+				break;
+			}
+		}
+		if (flag)
+		{
+			print("Win!!!");
+			return;
+		}
+		if (isAutoCompleting)
+		{
+			return;
+		}
+		bool flag2 = true;
+		List<Card>[] array2 = tableauStacks;
+		foreach (List<Card> list in array2)
+		{
+			if (list.Count > 0 && !list[0].revealed)
+			{
+				flag2 = false;
+				break;
+			}
+		}
+		if (flag2 && !autoCollectButton.activeSelf)
+		{
+			ShowAutoComplete();
+		}
+	}
+
+	private void AutoComplete()
+	{
+		isAutoCompleting = true;
+		IsPlayingGame = false;
+		List<CardAction> actions = NextMoveActions();
+		if (actions != null && actions.Count > 0)
+		{
+			CardActionCallback callback = null;
+			callback = delegate
+			{
+				actions.RemoveAt(0);
+				if (actions.Count == 0)
+				{
+					AutoComplete();
+				}
+				else
+				{
+					StartCoroutine(RunCardActionWithCallback(actions[0], 0.1f, callback));
+				}
+			};
+			StartCoroutine(RunCardActionWithCallback(actions[0], 0.1f, callback));
+		}
+		else
+		{
+			isAutoCompleting = false;
+			if (collectAudio != null)
+			{
+				collectAudio.Stop();
+			}
+			ShowGameOverIfWin();
+		}
+	}
+
+	private bool ShowGameOverIfWin()
+	{
+		bool flag = CheckIfWin();
+		if (flag)
+		{
+			GameSession.currentSession.winCount++;
+			isTimeTicking = false;
+			IsPlayingGame = false;
+			if (!isShowingDialog)
+			{
+				ShowGameOver();
+			}
+		}
+		return flag;
+	}
+
+	private bool CheckIfWin()
+	{
+		bool result = true;
+		Stack<Card>[] array = foundationStacks;
+		foreach (Stack<Card> stack in array)
+		{
+			if (stack.Count != 13)
+			{
+				result = false;
+				break;
+			}
+		}
+		return result;
+	}
+
+	private List<CardAction> NextMoveActions()
+	{
+		List<CardAction> list = new List<CardAction>();
+		CardSuit? suitFix = null;
+		CardIndex cardIndex = null;
+		for (int i = 0; i < foundationStacks.Length; i++)
+		{
+			Stack<Card> stack = foundationStacks[i];
+			if (stack.Count == 0)
+			{
+				cardIndex = new CardIndex(0, i);
+				suitFix = null;
+				break;
+			}
+			if (cardIndex == null)
+			{
+				cardIndex = new CardIndex(stack.Count, i);
+				suitFix = stack.Peek().suit;
+			}
+			else if (stack.Count < cardIndex.row)
+			{
+				cardIndex.row = stack.Count;
+				cardIndex.col = i;
+				suitFix = stack.Peek().suit;
+			}
+		}
+		int value = cardIndex.row + 1;
+		CardIndex cardIndex2 = null;
+		for (int j = 0; j < tableauStacks.Length; j++)
+		{
+			List<Card> list2 = tableauStacks[j];
+			if (list2.Count <= 0)
+			{
+				continue;
+			}
+			Card card = list2[list2.Count - 1];
+			if (card.value == value && (!suitFix.HasValue || card.suit == suitFix.Value))
+			{
+				cardIndex2 = new CardIndex(list2.Count - 1, j);
+				break;
+			}
+		}
+		if (cardIndex2 != null)
+		{
+			list.Add(new CardAction(CardPlaceType.Tableau, cardIndex2, CardPlaceType.Foundation, cardIndex));
+		}
+		else
+		{
+			for (int k = 0; k < wasteCards.Count; k++)
+			{
+				Card card2 = wasteCards[k];
+				if (card2.value == value && (!suitFix.HasValue || card2.suit == suitFix.Value))
+				{
+					cardIndex2 = new CardIndex(k, 0);
+					break;
+				}
+			}
+			for (int l = 0; cardIndex2 == null && l < stockCards.Count; l++)
+			{
+				Card card3 = stockCards[l];
+				if (card3.value == value && (!suitFix.HasValue || card3.suit == suitFix.Value))
+				{
+					cardIndex2 = new CardIndex(wasteCards.Count + l, 0);
+					break;
+				}
+			}
+			if (cardIndex2 != null)
+			{
+				if (cardIndex2.row != wasteCards.Count - 1)
+				{
+					list.Add(new CardAction(CardActionType.UseStock, cardIndex2.row - wasteCards.Count + 1));
+				}
+				list.Add(new CardAction(CardPlaceType.Waste, cardIndex2, CardPlaceType.Foundation, cardIndex));
+			}
+		}
+		return list;
+	}
+
+	private IEnumerator RunCardActionWithCallback(CardAction action, float duration, CardActionCallback callback)
+	{
+		RunCardAction(action);
+		yield return new WaitForSeconds(duration);
+		if (callback != null)
+		{
+			callback();
+		}
+	}
+
+	private bool CardIntersect(Vector3 p1, Vector3 p2)
+	{
+		return Mathf.Abs(p1.x - p2.x) < 1.44f && Mathf.Abs(p1.y - p2.y) < 2.18f;
+	}
+
+	private bool CardContainsPoint(Vector3 cardPos, Vector3 point)
+	{
+		return Mathf.Abs(point.x - cardPos.x) < 0.72f && Mathf.Abs(point.y - cardPos.y) < 1.09f;
+	}
+
+	private int GetColumn(float x)
+	{
+		float num = -5.315f;
+		int num2 = (int)((x - num) / 1.5250001f);
+		return num2;
+	}
+
+	private void LoadNewGameAD()
+	{
+		ADConfig aDConfig = ADControl.NewGameADConfig();
+		if (aDConfig != null && aDConfig.ads != null)
+		{
+			CachableInterstitialAD.newgame.LoadAD(aDConfig, newGameImpression, new Button[3] { newGameCallToAction_Full, newGameActionButton_Full, newGameIconButton_Full });
+		}
+	}
+
+	private bool ShowNewGameAD()
+	{
+		InterstitialAD aDToShow = CachableInterstitialAD.newgame.GetADToShow();
+		if (aDToShow != null)
+		{
+			ignoreNextResumeAD = true;
+			if (aDToShow.ADStyle == InterstitialADStyle.Interstial)
+			{
+				aDToShow.Show();
+			}
+			else
+			{
+				newGameImpression.SetActive(true);
+				MaskFadeIn();
+				newGameADPanel_Full.SetActive(true);
+				newGameADPanel_Full.SendMessage("ShowAD", aDToShow.FBNativeAD);
+				SetIsShowingDialog(true);
+			}
+			return true;
+		}
+		return false;
+	}
+
+	private void LoadBanner()
+	{
+		ADConfig aDConfig = ADControl.PlayBannerADConfig();
+		if (aDConfig != null && !isBannerADLoaded)
+		{
+			bannerRefreshInterval = Mathf.Max(10, aDConfig.display_interval);
+			MultiBannerAD multiBannerAD = new MultiBannerAD(aDConfig);
+			multiBannerAD.Load(base.gameObject);
+			this.multiBannerAD = multiBannerAD;
+			isBannerADLoaded = true;
+		}
+	}
+
+	private void LoadBannerAdmob()
+	{
+		ADConfig aDConfig = ADControl.PlayBannerADConfig();
+		if (aDConfig != null && !isBannerADLoaded)
+		{
+			BannerAD bannerAD = new BannerAD(aDConfig.ads[0]);
+			bannerAD.loadedHandler = delegate
+			{
+				isBannerADLoaded = true;
+				isRefreshingBannerAD = false;
+				if (bottomBarHidden)
+				{
+					ShowBannerAdmob();
+				}
+			};
+			bannerAD.failedHandler = delegate
+			{
+			};
+			bannerAD.Load(base.gameObject);
+		}
+	}
+
+	private void RefreshBannerAdmobIfNeeded()
+	{
+		if (!isRefreshingBannerAD)
+		{
+			isRefreshingBannerAD = true;
+			StartCoroutine(RefreshBannerAdmob());
+		}
+	}
+
+	private IEnumerator RefreshBannerAdmob()
+	{
+		yield return new WaitForSeconds((float)bannerRefreshInterval);
+		isRefreshingBannerAD = false;
+		if (multiBannerAD != null)
+		{
+			Debug.Log("Refreshing banner...");
+			multiBannerAD.SwitchNext(base.gameObject);
+			if (bottomBarHidden)
+			{
+				ShowBannerAdmob();
+			}
+		}
+	}
+
+	private void HideBannerAdmob()
+	{
+		if (multiBannerAD != null)
+		{
+			multiBannerAD.Hide();
+		}
+	}
+
+	private void ShowBannerAdmob()
+	{
+		if (isBannerADLoaded && multiBannerAD != null)
+		{
+			multiBannerAD.Show();
+			RefreshBannerAdmobIfNeeded();
+			AnalyticsHelper.TrackUserBehavior("game", "ad_show_banner");
+		}
+	}
+
+	private void ShowResumeAD()
+	{
+	}
+
+	private void LoadGameWinAD()
+	{
+		ADConfig aDConfig = ADControl.GameWinADConfig();
+		if (aDConfig != null && aDConfig.ads != null)
+		{
+			CachableInterstitialAD.win.LoadAD(aDConfig, base.gameObject);
+		}
+	}
+
+	private void ShowGameWinAD()
+	{
+		InterstitialAD aDToShow = CachableInterstitialAD.win.GetADToShow();
+		if (aDToShow != null)
+		{
+			ignoreNextResumeAD = true;
+			ignoreNextNewGameAD = true;
+			if (aDToShow.ADStyle == InterstitialADStyle.Interstial)
+			{
+				aDToShow.Show();
+			}
+		}
+	}
+
+	private IEnumerator IgnoreResumeADTimeOut()
+	{
+		yield return new WaitForSeconds(5f);
+		shouldShowResumeAD = false;
+	}
+
+	private void ReloadMenuAD()
+	{
+		if (!isLoadingMenuAD)
+		{
+			if (menuADImpression != null)
+			{
+				UnityEngine.Object.DestroyObject(menuADImpression);
+				menuADImpression = null;
+			}
+			LoadMenuAD();
+		}
+	}
+
+	private void LoadMenuAD()
+	{
+		string text = ADControl.PlayMenuKey();
+		if (text == null || isLoadingMenuAD)
+		{
+			return;
+		}
+		Debug.Log("menuAD is loading...");
+		isLoadingMenuAD = true;
+		menuADImpression = UnityEngine.Object.Instantiate(menuADImpressiomPrefab);
+		NativeAD nativeAD = new NativeAD(text);
+		nativeAD.OnADLoaded = delegate
+		{
+			isLoadingMenuAD = false;
+			if (menuAD != null && menuAD != nativeAD)
+			{
+				menuAD.Dispose();
+			}
+			menuAD = nativeAD;
+			Debug.Log("menuAD is loaded:" + nativeAD.Title());
+			StartCoroutine(nativeAD.LoadIconImage(nativeAD.IconImageURL()));
+			if (isShowingDialog && playMenuPanel.activeSelf)
+			{
+				playMenuPanel.SendMessage("ShowMenuAD", nativeAD);
+				menuADShownCount = 0;
+			}
+		};
+		nativeAD.OnADFailedToLoad = delegate
+		{
+			Debug.Log("menuAD load failed");
+			isLoadingMenuAD = false;
+		};
+		nativeAD.OnADWillLogImpression = delegate
+		{
+			AnalyticsHelper.ReportPDOnImpression(text, 5, 1);
+		};
+		nativeAD.LoadAD(menuADImpression, menuADActionButton);
+	}
+
+	private void LoadFlipCardAD()
+	{
+		ADConfig aDConfig = ADControl.FlipCardADConfig();
+		if (aDConfig != null && !isLoadingFlipCardAD && flipCardAD == null)
+		{
+			isLoadingFlipCardAD = true;
+			MultiInterstitialAD ad = new MultiInterstitialAD(aDConfig);
+			ad.OnADLoaded = delegate
+			{
+				isLoadingFlipCardAD = false;
+				flipCardAD = ad;
+			};
+			ad.OnADFailedToLoad = delegate
+			{
+				isLoadingFlipCardAD = false;
+			};
+			ad.LogViewID = 15;
+			ad.LoadAD(base.gameObject);
+		}
+	}
+
+	private void ShowFlipCardAD()
+	{
+		if (!isLoadingFlipCardAD && flipCardAD != null)
+		{
+			ignoreNextResumeAD = true;
+			flipCardAD.ShowAD();
+			flipCardAD = null;
+		}
+	}
+
+	private void LoadQuitAD()
+	{
+		ADConfig aDConfig = ADControl.QuitGameADConfig();
+		if (aDConfig != null && (quitGameAD == null || !quitGameAD.IsValid()) && !isLoadingQuitAD)
+		{
+			isLoadingQuitAD = true;
+			quitGameAD = new MultiInterstitialAD(aDConfig.ads, ADLoadType.Concurrency);
+			quitGameAD.OnADClosed = delegate
+			{
+				Application.Quit();
+			};
+			quitGameAD.OnADLoaded = delegate
+			{
+				isLoadingQuitAD = false;
+			};
+			quitGameAD.OnADFailedToLoad = delegate
+			{
+				isLoadingQuitAD = false;
+			};
+			quitGameAD.LogViewID = 16;
+			quitGameAD.LoadAD(base.gameObject);
+		}
+	}
+
+	private bool ShowQuitAD()
+	{
+		if (quitGameAD != null && quitGameAD.IsValid())
+		{
+			quitGameAD.ShowAD();
+			quitGameAD = null;
+			return true;
+		}
+		return false;
+	}
+}

@@ -1,0 +1,6 @@
+/*
+ * Declares a callback type that receives a list of Unity sprites.
+ */
+using System.Collections.Generic;
+
+public delegate void ThemeLoaderCardfacesCallback (List<UnityEngine.Sprite> cardfaces);
