@@ -7,8 +7,6 @@ using UnityEngine.SceneManagement;
 using DG.Tweening;
 using IxriTra;
 
-public delegate void CardActionCallback();
-
 public class LevelController : MonoBehaviour
 {
 	[Header("Prefabs & GameObjects")]
@@ -35,6 +33,8 @@ public class LevelController : MonoBehaviour
 	public GameObject netErrorDlg;
 
 	public GameObject titlePrefab;
+
+	public GameObject howToPlayPrefab;
 
 	public GameObject autoCollectButton;
 
@@ -310,6 +310,8 @@ public class LevelController : MonoBehaviour
 
 	private bool showMagicHintBeforeLose = true;
 
+	private GameObject howToPlayPanel;
+
 	public bool IsPlayingGame
 	{
 		get
@@ -325,6 +327,8 @@ public class LevelController : MonoBehaviour
 	private void Awake()
 	{
 		level = base.gameObject;
+		UserActiveInfo.Launch();
+		ThemeManager.Instance.LoadThemeResource();
 		errorAudio = GameObject.FindGameObjectWithTag("AudioError").GetComponent<AudioSource>();
 		shuffleAudio = GameObject.FindGameObjectWithTag("AudioShuffle").GetComponent<AudioSource>();
 		moveAudio = GameObject.FindGameObjectWithTag("AudioMove").GetComponent<AudioSource>();
@@ -1060,6 +1064,19 @@ public class LevelController : MonoBehaviour
 		{
 			closeAudio.Play();
 		}
+	}
+
+	public void ShowHowToPlayPanel()
+	{
+		howToPlayPanel = UnityEngine.Object.Instantiate(howToPlayPrefab, optionsPanel.transform.parent);
+	}
+
+	public void HideHowToPlayPanel()
+	{
+		UnityEngine.Object.Destroy(howToPlayPanel);
+		howToPlayPanel = null;
+		MaskFadeOut();
+		SetIsShowingDialog(false);
 	}
 
 	public void OnShareClick()

@@ -65,7 +65,7 @@ namespace IxriTra
             cachedADs = new List<PriorityInterstitialAD>();
         }
 
-        public void LoadAD(ADConfig adConfig, GameObject impressionObject, Button[] buttons)
+        public void LoadAD(ADConfig adConfig, GameObject impressionObject, Button[] buttons = null)
         {
             if (isLoading || adConfig == null || adConfig.ads == null || adConfig.ads.Length == 0)
             {

@@ -19,7 +19,7 @@ namespace IxriTra
         public ADEventHandler OnADWillLogImpression { get; set; }
         public ADEventHandler OnADClicked { get; set; }
 
-        public void LoadAD(GameObject gameObject, Button[] clickableButtons) {
+        public void LoadAD(GameObject gameObject, params Button[] clickableButtons) {
             AudienceNetwork.NativeAd nativeAd = new AudienceNetwork.NativeAd(this.ADKey);
             audienceAD = nativeAd;
             nativeAd.NativeAdDidLoad = () => {
