@@ -398,7 +398,11 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>A GET request, done for real by HttpClient (which honours http_proxy).</summary>
+    /// <summary>
+    /// A GET request, done for real by HttpClient (which honours http_proxy). Frames run faster
+    /// than the clock here, so asking whether it is done waits for the answer: a request takes one
+    /// frame of game time.
+    /// </summary>
     public class WWW : CustomYieldInstruction
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
@@ -414,7 +418,11 @@ namespace UnityEngine
 
         public bool isDone
         {
-            get { return request.IsCompleted; }
+            get
+            {
+                ((IAsyncResult)request).AsyncWaitHandle.WaitOne();
+                return true;
+            }
         }
 
         public override bool keepWaiting

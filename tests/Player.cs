@@ -1,0 +1,172 @@
+/*
+ * Plays the game as a player would: the host example in a process of its own, with its own data
+ * folder and device language, the card server stand-in on loopback (started once for the whole
+ * run), typed commands, and what the program printed.
+ */
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.Serialization.Formatters.Binary;
+using System.Text.RegularExpressions;
+using Newtonsoft.Json;
+using Xunit;
+
+public sealed class Player
+{
+    private static readonly string Root = FindRoot();
+    private static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
+    private static readonly Lazy<string> Server = new Lazy<string>(StartServer);
+
+    public readonly string DataDir = Directory.CreateTempSubdirectory("cardgame-test").FullName;
+    public string Proxy = Server.Value;
+    public string Language = "en_US.UTF-8";
+    public string Output;
+
+    /// <summary>A proxy on a closed loopback port: the card server is down.</summary>
+    public const string NoServer = "http://127.0.0.1:9";
+
+    public string Play(params string[] commands)
+    {
+        var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "host", "bin", Config, "net10.0", "Host.dll"))
+        {
+            RedirectStandardInput = true,
+            RedirectStandardOutput = true,
+            RedirectStandardError = true,
+        };
+        start.Environment["XDG_DATA_HOME"] = DataDir;
+        start.Environment["http_proxy"] = Proxy;
+        start.Environment["LANG"] = Language;
+        using (Process host = Process.Start(start))
+        {
+            var error = host.StandardError.ReadToEndAsync();
+            host.StandardInput.Write(string.Join("\n", commands.Append("quit")) + "\n");
+            host.StandardInput.Close();
+            Output = host.StandardOutput.ReadToEnd();
+            Assert.True(host.WaitForExit(120000), "the game did not end");
+            Assert.True(error.Result.Length == 0, error.Result);
+        }
+        return Output;
+    }
+
+    /// <summary>What the last `screen` command printed.</summary>
+    public string Screen
+    {
+        get
+        {
+            string[] lines = Output.Split('\n');
+            int at = Array.FindLastIndex(lines, l => l == "> screen");
+            return string.Join("\n", lines.Skip(at + 1).TakeWhile(l => !l.StartsWith("> ")));
+        }
+    }
+
+    /// <summary>The cards on the table as the last `screen` showed them.</summary>
+    public string Cards
+    {
+        get { return string.Join("\n", Screen.Split('\n').Where(l => l.Contains("/card"))); }
+    }
+
+    /// <summary>The screen's line for an object path, or null when it does not show.</summary>
+    public string Shown(string path)
+    {
+        return Screen.Split('\n').FirstOrDefault(l => l.TrimStart().StartsWith(path + "  ") || l.Trim() == path);
+    }
+
+    /// <summary>The text an object shows.</summary>
+    public string Text(string path)
+    {
+        string line = Shown(path);
+        Assert.True(line != null, path + " does not show on:\n" + Screen);
+        return Regex.Match(line, "\"(.*)\"").Groups[1].Value;
+    }
+
+    /// <summary>The top sprite of the table at a place, as "name #order".</summary>
+    public string At(float x, float y)
+    {
+        string line = Screen.Split('\n').FirstOrDefault(l => l.Contains(string.Format("  ({0:F2}, {1:F2})  ", x, y)));
+        Assert.True(line != null, "nothing at " + x + ", " + y + " on:\n" + Screen);
+        return Regex.Replace(line.Trim(), "  \\(.*?\\)  ", " ");
+    }
+
+    public int Count(string text)
+    {
+        return Regex.Matches(Output, Regex.Escape(text)).Count;
+    }
+
+    public string File(string name)
+    {
+        return Path.Combine(DataDir, "cardgame", name);
+    }
+
+    /// <summary>Lays a deal down as the game's own save, so the next start resumes it.</summary>
+    public void Save(GameState state)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(File("gs.dat")));
+        using (FileStream stream = System.IO.File.Create(File("gs.dat")))
+        {
+            new BinaryFormatter().Serialize(stream, state);
+        }
+    }
+
+    public T Load<T>(string name)
+    {
+        using (FileStream stream = System.IO.File.OpenRead(File(name)))
+        {
+            return (T)new BinaryFormatter().Deserialize(stream);
+        }
+    }
+
+    public Dictionary<string, object> Prefs()
+    {
+        return JsonConvert.DeserializeObject<Dictionary<string, object>>(System.IO.File.ReadAllText(File("playerprefs.json")));
+    }
+
+    public void SetPrefs(Dictionary<string, object> prefs)
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(File("playerprefs.json")));
+        System.IO.File.WriteAllText(File("playerprefs.json"), JsonConvert.SerializeObject(prefs));
+    }
+
+    private static string FindRoot()
+    {
+        string dir = AppContext.BaseDirectory;
+        while (!System.IO.File.Exists(Path.Combine(dir, "Game.slnx")))
+        {
+            dir = Path.GetDirectoryName(dir);
+        }
+        return dir;
+    }
+
+    private static string StartServer()
+    {
+        var listener = new TcpListener(IPAddress.Loopback, 0);
+        listener.Start();
+        int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+        listener.Stop();
+        string url = "http://127.0.0.1:" + port;
+        var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs", "CardServer", "bin", Config, "net10.0", "CardServer.dll") + " --urls " + url)
+        {
+            RedirectStandardOutput = true,
+        };
+        Process server = Process.Start(start);
+        AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+        for (int i = 0; i < 200 && !server.HasExited; i++)
+        {
+            try
+            {
+                using (new TcpClient("127.0.0.1", port))
+                {
+                    return url;
+                }
+            }
+            catch (SocketException)
+            {
+                System.Threading.Thread.Sleep(100);
+            }
+        }
+        throw new InvalidOperationException("the card server did not start: " + server.StandardOutput.ReadToEnd());
+    }
+}
