@@ -17,8 +17,6 @@ using Xunit;
 
 public sealed class Player
 {
-    private static readonly string Root = FindRoot();
-    private static readonly string Config = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar)).Parent.Name;
     private static readonly Lazy<string> Server = new Lazy<string>(StartServer);
 
     public readonly string DataDir = Directory.CreateTempSubdirectory("cardgame-test").FullName;
@@ -31,7 +29,7 @@ public sealed class Player
 
     public string Play(params string[] commands)
     {
-        var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "host", "bin", Config, "net10.0", "Host.dll"))
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "Host.dll"))
         {
             RedirectStandardInput = true,
             RedirectStandardOutput = true,
@@ -130,16 +128,6 @@ public sealed class Player
         System.IO.File.WriteAllText(File("playerprefs.json"), JsonConvert.SerializeObject(prefs));
     }
 
-    private static string FindRoot()
-    {
-        string dir = AppContext.BaseDirectory;
-        while (!System.IO.File.Exists(Path.Combine(dir, "Game.slnx")))
-        {
-            dir = Path.GetDirectoryName(dir);
-        }
-        return dir;
-    }
-
     private static string StartServer()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
@@ -147,7 +135,7 @@ public sealed class Player
         int port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
         string url = "http://127.0.0.1:" + port;
-        var start = new ProcessStartInfo("dotnet", Path.Combine(Root, "stubs", "CardServer", "bin", Config, "net10.0", "CardServer.dll") + " --urls " + url)
+        var start = new ProcessStartInfo("dotnet", Path.Combine(AppContext.BaseDirectory, "CardServer.dll") + " --urls " + url)
         {
             RedirectStandardOutput = true,
         };
