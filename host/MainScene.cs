@@ -290,8 +290,8 @@ public static class MainScene
         Label("Title", pause.transform, 0, 300, "pause");
         pauseDialog.switchOn = Art("switch_on");
         pauseDialog.switchOff = Art("switch_off");
-        pauseDialog.soundButton = Switch("SoundSwitch", pause.transform, 150, "sound");
-        pauseDialog.musicButton = Switch("MusicSwitch", pause.transform, 50, "music");
+        pauseDialog.soundButton = Switch("SoundSwitch", pause.transform, 150, "sound", false);
+        pauseDialog.musicButton = Switch("MusicSwitch", pause.transform, 50, "music", false);
         Button("ContinueButton", pause.transform, 0, -150, pauseDialog.OnContinueButtonClick, "continue");
         lc.pausePanel = pause;
     }

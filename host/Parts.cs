@@ -77,12 +77,15 @@ public static class Parts
         return button;
     }
 
-    /// <summary>An option's on/off switch, with the check mark the dialogs look for.</summary>
-    public static Button Switch(string name, Transform parent, float y, string localizedId)
+    /// <summary>An option's on/off switch, with the check mark the options dialog looks for.</summary>
+    public static Button Switch(string name, Transform parent, float y, string localizedId, bool checkMark = true)
     {
         Label(name + "Label", parent, -150, y, localizedId);
         Button button = Button(name, parent, 250, y, null, null, "switch_off");
-        Picture("CheckImage", button.transform, 0, 0, "check");
+        if (checkMark)
+        {
+            Picture("CheckImage", button.transform, 0, 0, "check");
+        }
         return button;
     }
 

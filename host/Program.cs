@@ -151,9 +151,11 @@ public static class Program
         {
             SpriteRenderer top = pile.OrderBy(r => r.sortingOrder).Last();
             float alpha = Alpha(top.transform, top.color.a);
-            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0}  ({1:F2}, {2:F2})  #{3}{4}{5}", top.sprite.name,
+            Vector3 scale = top.transform.lossyScale;
+            Console.WriteLine(string.Format(CultureInfo.InvariantCulture, "  {0}  ({1:F2}, {2:F2})  #{3}{4}{5}{6}", top.sprite.name,
                 top.transform.position.x, top.transform.position.y, top.sortingOrder,
-                pile.Count() > 1 ? "  (+" + (pile.Count() - 1) + " under)" : "", alpha < 0.99f ? string.Format(CultureInfo.InvariantCulture, "  alpha {0:F2}", alpha) : ""));
+                pile.Count() > 1 ? "  (+" + (pile.Count() - 1) + " under)" : "", alpha < 0.99f ? string.Format(CultureInfo.InvariantCulture, "  alpha {0:F2}", alpha) : "",
+                Math.Abs(scale.x - 1) > 0.01f || Math.Abs(scale.y - 1) > 0.01f ? string.Format(CultureInfo.InvariantCulture, "  scale {0:F2}, {1:F2}", scale.x, scale.y) : ""));
         }
         Console.WriteLine("screen:");
         foreach (Transform root in UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null))
@@ -172,7 +174,7 @@ public static class Program
         Text text = t.GetComponent<Text>();
         bool button = t.GetComponent<Button>() != null;
         Graphic graphic = (Graphic)text ?? image;
-        bool visible = graphic == null || Alpha(t, graphic.color.a * graphic.canvasRenderer.GetAlpha()) > 0.01f;
+        bool visible = (graphic == null || Alpha(t, graphic.color.a * graphic.canvasRenderer.GetAlpha()) > 0.01f) && OnScreen(t);
         if (visible && (button || (image != null && image.sprite != null) || (text != null && text.text.Length > 0)))
         {
             Console.WriteLine("  " + path + (button ? "  [button]" : "") + (image != null && image.sprite != null ? "  " + image.sprite.name : "")
@@ -193,6 +195,12 @@ public static class Program
             alpha *= group == null ? 1 : group.alpha;
         }
         return alpha;
+    }
+
+    /// <summary>A UI element is seen while its centre lies on the screen.</summary>
+    private static bool OnScreen(Transform t)
+    {
+        return !(t is RectTransform) || (t.position.x >= 0 && t.position.x <= Screen.width && t.position.y >= 0 && t.position.y <= Screen.height);
     }
 
     private static bool Scaled(Transform t)

@@ -19,7 +19,7 @@ public class AppEventsUtil {
     public static void logEvent(string name) {
         if (Application.platform == RuntimePlatform.Android) {
             // A new AndroidJavaClass handle is created on every call.
-            AndroidJavaClass jc = new AndroidJavaClass("com.nornelio.card.solitaireseasons.UnityPlayerActivity");
+            AndroidJavaClass jc = new AndroidJavaClass("com.puzzlegame.card.solitaireseasons.UnityPlayerActivity");
             
             if (jc != null) {
                 jc.CallStatic("logEvent", name);
@@ -29,7 +29,7 @@ public class AppEventsUtil {
 
     public static void logDealEvent(string dealCount) {
         if (Application.platform == RuntimePlatform.Android) {
-            AndroidJavaClass jc = new AndroidJavaClass("com.nornelio.card.solitaireseasons.UnityPlayerActivity");
+            AndroidJavaClass jc = new AndroidJavaClass("com.puzzlegame.card.solitaireseasons.UnityPlayerActivity");
             
             if (jc != null) {
                 jc.CallStatic("logDealEvent", dealCount);

@@ -128,6 +128,24 @@ public sealed class Player
         System.IO.File.WriteAllText(File("playerprefs.json"), JsonConvert.SerializeObject(prefs));
     }
 
+    /// <summary>Turns ads on with the README's example adsconfig.json.</summary>
+    public void UseAds()
+    {
+        Directory.CreateDirectory(Path.GetDirectoryName(File("adsconfig.json")));
+        System.IO.File.WriteAllText(File("adsconfig.json"), """
+        {
+          "launch":      { "enable": 1, "ads": [ { "ad_network": 1, "key": "launch_fb", "priority": 1 } ] },
+          "new_game":    { "enable": 1, "load_type": 1, "ads": [ { "ad_network": 2, "key": "newgame_admob", "priority": 1 } ] },
+          "game_win":    { "enable": 1, "load_type": 1, "ads": [ { "ad_network": 1, "key": "win_fb", "priority": 1 } ] },
+          "play_banner": { "enable": 1, "display_interval": 60, "ads": [ { "ad_network": 2, "key": "banner_admob", "priority": 1, "key_style": 1 } ] },
+          "play_menu":   { "enable": 1, "ads": [ { "ad_network": 1, "key": "menu_fb", "priority": 1 } ] },
+          "flip_card":   { "enable": 1, "load_type": 2, "ads": [ { "ad_network": 2, "key": "flip_admob", "priority": 1 } ] },
+          "quit_game":   { "enable": 1, "ads": [ { "ad_network": 1, "key": "quit_fb", "priority": 1 } ] },
+          "magic_video": { "enable": 1, "ads": [ { "ad_network": 2, "key": "video_admob", "priority": 1 }, { "ad_network": 1, "key": "video_fb", "priority": 2 } ] }
+        }
+        """);
+    }
+
     private static string StartServer()
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);

@@ -58,7 +58,7 @@ namespace IxriTra
         public bool IsValid() {
             if (ADType == InterstitialADType.AdMobInterstial) {
                 return interstitialAdMob != null && interstitialAdMob.IsLoaded() && IsCacheTimeValid();
-            } else if (ADType == InterstitialADType.FBInterstial) {
+            } else if (ADType == InterstitialADType.FBInterstial && ADStyle == InterstitialADStyle.Interstial) {
                 return interstitialFB != null && isLoaded && IsCacheTimeValid();
             } else {
                 return FBNativeAD != null && isLoaded && IsCacheTimeValid();

@@ -2,8 +2,8 @@
  * Stand-in for the Unity engine's player loop (which can't be had here). Engine is not Unity API:
  * it is the part a host program drives, as the Unity player would: build a scene, run frames of a
  * fixed Time.deltaTime, pass on the application's pause. A frame runs Start, FixedUpdate, the mouse
- * messages, Update, coroutines, tweens, LateUpdate, OnGUI and then the destroys, as Unity does; an
- * exception in any of them is logged and the frame goes on.
+ * messages, Update, the tweens (DOTween updates in the Update phase), coroutines, LateUpdate, OnGUI
+ * and then the destroys, as Unity does; an exception in any of them is logged and the frame goes on.
  */
 using System;
 using System.Collections;
@@ -80,8 +80,8 @@ namespace UnityEngine
             MouseMessages();
             RunStarts();
             Broadcast("Update");
-            RunCoroutines();
             DG.Tweening.DOTween.Update(Time.deltaTime);
+            RunCoroutines();
             Broadcast("LateUpdate");
             Broadcast("OnGUI");
             ProcessDestroys();
@@ -140,7 +140,7 @@ namespace UnityEngine
             {
                 return;
             }
-            foreach (GameObject item in Hierarchy(go).Where(x => x.activeSelf).ToList())
+            foreach (GameObject item in ActivePart(go).ToList())
             {
                 foreach (Component component in item.components.ToList())
                 {
@@ -182,6 +182,19 @@ namespace UnityEngine
             foreach (Transform child in go.transform.children.ToList())
             {
                 foreach (GameObject item in Hierarchy(child.gameObject))
+                {
+                    yield return item;
+                }
+            }
+        }
+
+        /// <summary>The object and the children under it that are active of themselves.</summary>
+        private static IEnumerable<GameObject> ActivePart(GameObject go)
+        {
+            yield return go;
+            foreach (Transform child in go.transform.children.Where(c => c.gameObject.activeSelf).ToList())
+            {
+                foreach (GameObject item in ActivePart(child.gameObject))
                 {
                     yield return item;
                 }
