@@ -12,27 +12,6 @@ public class DeviceJobTests
     private const string MENU = "Canvas/PlayMenuPanel/MenuDialog/";
     private const string BUBBLE = "(-4.60, 8.90)";
 
-    // All but the king of hearts on the foundations; that king alone on the first column.
-    private static GameState OneMoveFromWin()
-    {
-        List<Card> cards = Card.GetCardsFromDeck(string.Concat(Enumerable.Range(1, 4).SelectMany(s => "123456789TJQK".Select(r => r + s.ToString()))));
-        cards.ForEach(c => c.revealed = true);
-        var state = new GameState
-        {
-            cards = cards,
-            actions = new Stack<CardAction>(),
-            tableauStacks = Enumerable.Range(0, 7).Select(i => new List<Card>()).ToArray(),
-            stockCards = new List<Card>(),
-            wasteCards = new List<Card>(),
-            foundationStacks = Enumerable.Range(0, 4).Select(s => new Stack<Card>(cards.Skip(13 * s).Take(s == 0 ? 12 : 13))).ToArray(),
-            time = 100,
-            score = 500,
-            moves = 90,
-        };
-        state.tableauStacks[0].Add(cards[12]);
-        return state;
-    }
-
     /// <summary>What each `screen` command printed, in order.</summary>
     private static string[] Screens(Player player)
     {
@@ -152,7 +131,7 @@ public class DeviceJobTests
         const string ACTIVITY = "Android: com.puzzlegame.card.solitaireseasons.UnityPlayerActivity.";
         for (int win = 1; win <= 4; win++)
         {
-            player.Save(OneMoveFromWin());
+            player.Save(Player.Deal(GameMode.Winning, "Q1K2K3K4", "", "", "/K1"));
             player.Play("click Canvas/BottomBar/OptionsButton", "click " + OPTIONS + "ShareButton", "click " + OPTIONS + "CloseButton",
                 "tap -4.60 4.58", "wait 5");
             Assert.Equal(1, player.Count(ACTIVITY + "shareApp()"));

@@ -99,15 +99,56 @@ public sealed class Player
         return Path.Combine(DataDir, "cardgame", name);
     }
 
-    /// <summary>Lays a deal down as the game's own save, so the next start resumes it.</summary>
-    public void Save(GameState state)
+    /// <summary>Keeps a game file as the game saves it: by default a deal, which the next start resumes.</summary>
+    public void Save(object value, string name = "gs.dat")
     {
-        Directory.CreateDirectory(Path.GetDirectoryName(File("gs.dat")));
-        using (FileStream stream = System.IO.File.Create(File("gs.dat")))
+        Directory.CreateDirectory(Path.GetDirectoryName(File(name)));
+        using (FileStream stream = System.IO.File.Create(File(name)))
         {
-            new BinaryFormatter().Serialize(stream, state);
+            new BinaryFormatter().Serialize(stream, value);
         }
     }
+
+    /// <summary>
+    /// A deal to lay down with Save: foundations by their top cards, stock and waste, and columns as
+    /// "face-down/face-up", all in deck notation (rank 1-9, T, J, Q, K, then suit 1-4).
+    /// </summary>
+    public static GameState Deal(GameMode mode, string foundations, string stock, string waste, params string[] columns)
+    {
+        var state = new GameState
+        {
+            gameMode = mode, actions = new Stack<CardAction>(), cards = new List<Card>(),
+            tableauStacks = new List<Card>[7], foundationStacks = new Stack<Card>[4],
+        };
+        for (int i = 0; i < 7; i++)
+        {
+            string[] pile = (i < columns.Length ? columns[i] : "/").Split('/');
+            state.tableauStacks[i] = Pile(state, pile[0], false).Concat(Pile(state, pile[1], true)).ToList();
+        }
+        state.stockCards = Pile(state, stock, false);
+        state.wasteCards = Pile(state, waste, true);
+        List<Card> tops = Card.GetCardsFromDeck(foundations);
+        for (int i = 0; i < 4; i++)
+        {
+            state.foundationStacks[i] = new Stack<Card>();
+            for (int value = 1; i < tops.Count && value <= tops[i].value; value++)
+            {
+                var card = new Card(tops[i].suit, value, true);
+                state.foundationStacks[i].Push(card);
+                state.cards.Add(card);
+            }
+        }
+        return state;
+    }
+
+    private static List<Card> Pile(GameState state, string deck, bool faceUp)
+    {
+        List<Card> cards = Card.GetCardsFromDeck(deck);
+        cards.ForEach(c => c.revealed = faceUp);
+        state.cards.AddRange(cards);
+        return cards;
+    }
+
 
     public T Load<T>(string name)
     {

@@ -20,30 +20,6 @@ public class ServiceJobTests
 
     private static readonly DateTime Today = DateTime.Now.Date;
 
-    // Every card on its foundation but the last kings, face up on the first columns.
-    private static GameState NearWin(GameMode mode, ChallengeInfo challenge, int kingsOut = 1)
-    {
-        List<Card> cards = Card.GetCardsFromDeck(string.Concat("1234".SelectMany(s => "123456789TJQK".Select(r => "" + r + s))));
-        cards.ForEach(c => c.revealed = true);
-        var state = new GameState
-        {
-            cards = cards,
-            actions = new Stack<CardAction>(),
-            tableauStacks = Enumerable.Range(0, 7).Select(i => new List<Card>()).ToArray(),
-            stockCards = new List<Card>(),
-            wasteCards = new List<Card>(),
-            foundationStacks = Enumerable.Range(0, 4).Select(s => new Stack<Card>(cards.Skip(13 * s).Take(13))).ToArray(),
-            moves = 90,
-            gameMode = mode,
-            challengeInfo = challenge,
-        };
-        for (int i = 0; i < kingsOut; i++)
-        {
-            state.tableauStacks[i].Add(state.foundationStacks[3 - i].Pop());
-        }
-        return state;
-    }
-
     [Fact]
     public async Task DailyChallengeDealsTheServersDayAndAWinMarksItSolvedWithTwoMagic()
     {
@@ -62,7 +38,9 @@ public class ServiceJobTests
         Assert.Contains("\"deck\":\"" + dealt.deck + "\"", reply);
         Assert.Equal(date, dealt.dateTime.ToString("yyyy-MM-dd"));
 
-        player.Save(NearWin(GameMode.DailyChallenge, dealt));
+        GameState won = Player.Deal(GameMode.DailyChallenge, "K1K2K3Q4", "", "", "/K4");
+        won.challengeInfo = dealt;
+        player.Save(won);
         player.Play("tap -4.60 4.58", "wait 3", "click Canvas/GameOverPanel/ResultPanel/NewDealButton", "wait 1", "screen");
         Assert.True(player.Load<DailyRecord>("dr.dat").IsDateSolved(date));
         Assert.Equal(4L, player.Prefs()["magic_num"]);
@@ -137,7 +115,7 @@ public class ServiceJobTests
         Assert.Contains("ad: admob banner banner_admob shown", player.Output);
         Assert.InRange(player.Output.IndexOf("ad: audience interstitial quit_fb shown"), 0, player.Output.IndexOf("Application.Quit"));
 
-        player.Save(NearWin(GameMode.Winning, null, 2));
+        player.Save(Player.Deal(GameMode.Winning, "K1K2Q3Q4", "", "", "/K4", "/K3"));
         player.Play("tap -4.60 4.58", "tap -3.07 4.58", "wait 4");
         Assert.Equal(1, player.Count("ad: audience interstitial win_fb shown"));
     }

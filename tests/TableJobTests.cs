@@ -4,9 +4,7 @@
  * foundations by their top cards.
  */
 using System.Collections.Generic;
-using System.IO;
 using System.Linq;
-using System.Runtime.Serialization.Formatters.Binary;
 using Xunit;
 
 public class TableJobTests
@@ -23,14 +21,14 @@ public class TableJobTests
     public void StockDrawsAndRecyclesTheWasteWithinTheVegasLimit()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "", "112131", "", "/K4"));
+        player.Save(Player.Deal(GameMode.Winning, "", "112131", "", "/K4"));
         player.Play(STOCK, STOCK, "screen");
         Assert.Contains("heart_2", player.At(2.36f, 6.91f));
         player.Play(Draw(5, "screen"));
         Assert.Contains("heart_A", player.At(1.72f, 6.91f));
         Assert.DoesNotContain("(2.36, 6.91)", player.Screen);
 
-        player.Save(Deal(GameMode.Vegas, "", "11213141", "", "/K4"));
+        player.Save(Player.Deal(GameMode.Vegas, "", "11213141", "", "/K4"));
         player.Play(OPTIONS, "click Canvas/OptionsPanel/DialogImage/Draw3Switch", CLOSE_OPTIONS, STOCK, "screen");
         Assert.Contains("heart_3 #2", player.At(3.00f, 6.91f));
         player.Play(Draw(3, "screen"));
@@ -41,7 +39,7 @@ public class TableJobTests
         Assert.Contains("heart_4", player.At(3.00f, 6.91f));
 
         player.Play(OPTIONS, "click Canvas/OptionsPanel/DialogImage/Draw3Switch", CLOSE_OPTIONS);
-        player.Save(Deal(GameMode.Vegas, "", "", "1121", "/K4"));
+        player.Save(Player.Deal(GameMode.Vegas, "", "", "1121", "/K4"));
         player.Play(STOCK, "screen");
         Assert.Equal("slot_reuse_disabled #-1", player.At(4.56f, 6.91f));
         Assert.Contains("heart_2", player.At(2.36f, 6.91f));
@@ -52,7 +50,7 @@ public class TableJobTests
     public void TappedCardGoesToItsFoundationFirstRevealsAndScores()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "", "", "", "52/11", "/21", "/34", "/91"));
+        player.Save(Player.Deal(GameMode.Winning, "", "", "", "52/11", "/21", "/34", "/91"));
         player.Play("tap -4.60 4.24", "tap -3.07 4.58", "tap -0.02 4.58", "screen");
         Assert.Contains("heart_2 #2", player.At(-4.56f, 6.91f));
         Assert.Contains("diamond_5", player.At(-4.60f, 4.58f));
@@ -67,7 +65,7 @@ public class TableJobTests
     public void DraggedCardsLandOnAColumnOrFoundation()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "", "", "12", "52/Q1J4", "/K4", "/33"));
+        player.Save(Player.Deal(GameMode.Winning, "", "", "12", "52/Q1J4", "/K4", "/33"));
         player.Play("drag -4.60 4.84 -3.07 5.18", "drag 1.72 6.91 -3.02 6.91", "drag -1.55 4.58 2 0", "screen");
         Assert.Contains("heart_Q #1", player.At(-3.07f, 3.90f));
         Assert.Contains("spade_J #2", player.At(-3.07f, 3.22f));
@@ -82,7 +80,7 @@ public class TableJobTests
     public void UndoTakesBackRecycleDrawsAndMovesWithTheirScore()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "", "3141", "", "52/11", "/K4"));
+        player.Save(Player.Deal(GameMode.Winning, "", "3141", "", "52/11", "/K4"));
         string[] play = { "tap -4.60 4.24", STOCK, STOCK, STOCK, UNDO };
         player.Play(play.Append("screen").ToArray());
         Assert.Contains("heart_4", player.At(2.36f, 6.91f));
@@ -102,7 +100,7 @@ public class TableJobTests
     public void HintShowsTheMoveOnTheButtonAndAfterIdleTimeUnlessTurnedOff()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "", "", "", "52/11", "/K4"));
+        player.Save(Player.Deal(GameMode.Winning, "", "", "", "52/11", "/K4"));
         player.Play("wait 1.2", "screen");
         Assert.StartsWith("highlight", player.At(-4.56f, 6.91f));
 
@@ -118,7 +116,7 @@ public class TableJobTests
     public void AutoCollectPlaysEveryCardToTheFoundationsOnceAllAreFaceUp()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "91929394", "T4", "", "/K1Q4J1", "/K4Q1J4T1", "/K2Q3J2T3", "/K3Q2J3T2"));
+        player.Save(Player.Deal(GameMode.Winning, "91929394", "T4", "", "/K1Q4J1", "/K4Q1J4T1", "/K2Q3J2T3", "/K3Q2J3T2"));
         player.Play("tap -3.07 2.54", "screen");
         Assert.NotNull(player.Shown("Canvas/AutoCollectButton"));
 
@@ -137,15 +135,15 @@ public class TableJobTests
     public void WinScreenShowsTheResultKeepsTheTopTenAndOffersDoneAndRetry()
     {
         var player = new Player();
-        GameState state = Deal(GameMode.Winning, "K1K2K3Q4", "", "", "/K4");
+        GameState state = Player.Deal(GameMode.Winning, "K1K2K3Q4", "", "", "/K4");
         state.score = 500;
         state.time = 100;
         player.Save(state);
-        Keep(player, "gr.dat", new GameRecord
+        player.Save(new GameRecord
         {
             bestScore = 9000, bestTime = 200, gamesWon = 4, totalGames = 9,
             scoreRecordList = Enumerable.Range(1, 10).Select(i => new ScoreRecord(i * 900, System.DateTime.Now)).ToList(),
-        });
+        }, "gr.dat");
         player.Play("tap -4.60 4.58", "wait 4", "screen");
         string board = RESULT + "NormalScoreBoard/";
         Assert.Equal("510", player.Text(board + "PointsValue"));
@@ -179,7 +177,7 @@ public class TableJobTests
     public void NoMovesLeftShakesTheMagicButtonThenOffersMagicNewDealOrReplay()
     {
         var player = new Player();
-        player.Save(Deal(GameMode.Winning, "", "", "", "1131415161718191T1J1Q1/22", "1232425262728292T2J2Q2K2/23",
+        player.Save(Player.Deal(GameMode.Winning, "", "", "", "1131415161718191T1J1Q1/22", "1232425262728292T2J2Q2K2/23",
             "1333435363738393T3J3Q3K3/24", "1434445464748494T4J4K4/21", "/Q4", "/K1"));
         string[] lose = { "tap 1.51 4.58", HINT, HINT };
         player.Play("tap 1.51 4.58", HINT, "screen");
@@ -210,49 +208,5 @@ public class TableJobTests
     private static string[] Draw(int times, params string[] then)
     {
         return Enumerable.Repeat(STOCK, times).Concat(then).ToArray();
-    }
-
-    private static GameState Deal(GameMode mode, string foundations, string stock, string waste, params string[] columns)
-    {
-        var state = new GameState
-        {
-            gameMode = mode, actions = new Stack<CardAction>(), cards = new List<Card>(),
-            tableauStacks = new List<Card>[7], foundationStacks = new Stack<Card>[4],
-        };
-        for (int i = 0; i < 7; i++)
-        {
-            string[] pile = (i < columns.Length ? columns[i] : "/").Split('/');
-            state.tableauStacks[i] = Cards(state, pile[0], false).Concat(Cards(state, pile[1], true)).ToList();
-        }
-        state.stockCards = Cards(state, stock, false);
-        state.wasteCards = Cards(state, waste, true);
-        List<Card> tops = Card.GetCardsFromDeck(foundations);
-        for (int i = 0; i < 4; i++)
-        {
-            state.foundationStacks[i] = new Stack<Card>();
-            for (int value = 1; i < tops.Count && value <= tops[i].value; value++)
-            {
-                var card = new Card(tops[i].suit, value, true);
-                state.foundationStacks[i].Push(card);
-                state.cards.Add(card);
-            }
-        }
-        return state;
-    }
-
-    private static List<Card> Cards(GameState state, string deck, bool faceUp)
-    {
-        List<Card> cards = Card.GetCardsFromDeck(deck);
-        cards.ForEach(c => c.revealed = faceUp);
-        state.cards.AddRange(cards);
-        return cards;
-    }
-
-    private static void Keep(Player player, string name, object value)
-    {
-        using (FileStream stream = File.Create(player.File(name)))
-        {
-            new BinaryFormatter().Serialize(stream, value);
-        }
     }
 }
