@@ -94,7 +94,6 @@ namespace UnityEngine
 
     public class Camera : Behaviour
     {
-        public bool orthographic = true;
         public float orthographicSize = 5;
 
         public static Camera main
@@ -263,20 +262,9 @@ namespace UnityEngine
             Save();
         }
 
-        public static string GetString(string key, string defaultValue = "")
-        {
-            return Values.TryGetValue(key, out object v) && v is string s ? s : defaultValue;
-        }
-
         public static void SetString(string key, string value)
         {
             Values[key] = value;
-            Save();
-        }
-
-        public static void DeleteKey(string key)
-        {
-            Values.Remove(key);
             Save();
         }
 
@@ -391,11 +379,6 @@ namespace UnityEngine
         {
             return JsonConvert.DeserializeObject<T>(json);
         }
-
-        public static string ToJson(object obj)
-        {
-            return JsonConvert.SerializeObject(obj);
-        }
     }
 
     /// <summary>
@@ -410,11 +393,8 @@ namespace UnityEngine
 
         public WWW(string url)
         {
-            this.url = url;
             request = client.GetStringAsync(url);
         }
-
-        public string url { get; private set; }
 
         public bool isDone
         {
@@ -433,11 +413,6 @@ namespace UnityEngine
         public string text
         {
             get { return request.IsCompletedSuccessfully ? request.Result : ""; }
-        }
-
-        public string error
-        {
-            get { return request.IsFaulted ? request.Exception.GetBaseException().Message : null; }
         }
     }
 

@@ -17,11 +17,6 @@ namespace UnityEngine
             this.y = y;
         }
 
-        public static Vector2 zero
-        {
-            get { return new Vector2(0, 0); }
-        }
-
         public static implicit operator Vector3(Vector2 v)
         {
             return new Vector3(v.x, v.y);
@@ -69,11 +64,6 @@ namespace UnityEngine
         public static Vector3 Scale(Vector3 a, Vector3 b)
         {
             return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-        }
-
-        public static float Distance(Vector3 a, Vector3 b)
-        {
-            return (a - b).magnitude;
         }
 
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t)
@@ -146,11 +136,6 @@ namespace UnityEngine
         {
             get { return new Quaternion(); }
         }
-
-        public static Quaternion Euler(Vector3 euler)
-        {
-            return new Quaternion { eulerAngles = euler };
-        }
     }
 
     public struct Color
@@ -171,16 +156,6 @@ namespace UnityEngine
         public static Color white
         {
             get { return new Color(1, 1, 1, 1); }
-        }
-
-        public static Color black
-        {
-            get { return new Color(0, 0, 0, 1); }
-        }
-
-        public static Color clear
-        {
-            get { return new Color(0, 0, 0, 0); }
         }
     }
 
@@ -207,22 +182,12 @@ namespace UnityEngine
             return Math.Abs(f);
         }
 
-        public static int Abs(int i)
-        {
-            return Math.Abs(i);
-        }
-
         public static float Max(float a, float b)
         {
             return Math.Max(a, b);
         }
 
         public static int Max(int a, int b)
-        {
-            return Math.Max(a, b);
-        }
-
-        public static long Max(long a, long b)
         {
             return Math.Max(a, b);
         }
@@ -236,28 +201,6 @@ namespace UnityEngine
         {
             return Math.Min(a, b);
         }
-
-        public static float Clamp01(float f)
-        {
-            return Math.Max(0, Math.Min(1, f));
-        }
-
-        public static float Sin(float f)
-        {
-            return (float)Math.Sin(f);
-        }
-
-        public static float Cos(float f)
-        {
-            return (float)Math.Cos(f);
-        }
-
-        public static float Sqrt(float f)
-        {
-            return (float)Math.Sqrt(f);
-        }
-
-        public const float PI = (float)Math.PI;
     }
 
     public static class Random

@@ -136,8 +136,6 @@ namespace UnityEngine
 
         public string tag { get; set; }
 
-        public int layer { get; set; }
-
         public Transform transform
         {
             get { return (Transform)components[0]; }
@@ -272,11 +270,6 @@ namespace UnityEngine
         {
             return Engine.objects.FirstOrDefault(go => go.tag == tag && go.activeInHierarchy);
         }
-
-        public static GameObject[] FindGameObjectsWithTag(string tag)
-        {
-            return Engine.objects.Where(go => go.tag == tag && go.activeInHierarchy).ToArray();
-        }
     }
 
     public class Component : Object
@@ -385,19 +378,6 @@ namespace UnityEngine
             return StartCoroutine((IEnumerator)method.Invoke(this, args));
         }
 
-        public void StopCoroutine(Coroutine routine)
-        {
-            if (routine != null)
-            {
-                routine.stopped = true;
-            }
-        }
-
-        public void StopAllCoroutines()
-        {
-            Engine.StopCoroutines(this);
-        }
-
         public static void print(object message)
         {
             Debug.Log(message);
@@ -456,12 +436,6 @@ namespace UnityEngine
         {
             get { return ReferenceEquals(parentTransform, null) ? localEulerAngles : parentTransform.eulerAngles + localEulerAngles; }
             set { localEulerAngles = ReferenceEquals(parentTransform, null) ? value : value - parentTransform.eulerAngles; }
-        }
-
-        public Quaternion rotation
-        {
-            get { return Quaternion.Euler(eulerAngles); }
-            set { eulerAngles = value.eulerAngles; }
         }
 
         public int childCount
@@ -571,7 +545,6 @@ namespace UnityEngine
         {
             var copy = new GameObject(map.Count > 0 ? source.name : source.name + "(Clone)", source.activeSelf);
             copy.tag = source.tag;
-            copy.layer = source.layer;
             map[source] = copy;
             foreach (Component component in source.components)
             {
