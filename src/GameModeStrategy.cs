@@ -2,9 +2,9 @@
  * Plays a deal the way the hint button would: the deal is laid out as LevelController lays it
  * out, then each turn takes PlayStrategy's next hint, and draws from the stock (one card, or three
  * with the draw-3 option; the waste goes back once the stock is empty) when there is none. Play
- * stops where its caller wants, when a whole pass through the stock brings no hint, or after
- * MAX_MOVES turns. The QUICK mode deal is the position this play reaches when every tableau card
- * is face up; SovableCards keeps only the deals it wins.
+ * stops at a win, when a whole pass through the stock brings no hint, or after MAX_MOVES turns;
+ * SovableCards keeps only the deals it wins. The QUICK mode deal is the same layout with every
+ * tableau card face up, so that LevelController's own dealing loop shows it.
  */
 using System;
 using System.Collections.Generic;
@@ -13,24 +13,25 @@ public class GameModeStrategy {
     private const int MAX_MOVES = 1000;
 
     public static GameState GenerateQuickModeGameState(List<Card> cards) {
-        GameState state = Play(cards, AllTableauRevealed);
+        GameState state = Deal(cards);
+        foreach (List<Card> column in state.tableauStacks) {
+            foreach (Card card in column) {
+                card.revealed = true;
+            }
+        }
         state.actions = new Stack<CardAction>();
         state.gameMode = GameMode.Quick;
-        state.time = 0;
-        state.score = 0;
-        state.moves = 0;
-        state.reuseStockTimes = 0;
         return state;
     }
 
     public static bool PlayToWin(List<Card> cards) {
-        return IsWon(Play(cards, IsWon));
+        return IsWon(Play(cards));
     }
 
-    private static GameState Play(List<Card> cards, Predicate<GameState> stop) {
+    private static GameState Play(List<Card> cards) {
         GameState state = Deal(cards);
         int turnsWithoutHint = 0;
-        for (int move = 0; move < MAX_MOVES && !stop(state); move++) {
+        for (int move = 0; move < MAX_MOVES && !IsWon(state); move++) {
             CardAction action = PlayStrategy.GetNextHintAction(state.tableauStacks, state.stockCards, state.wasteCards, state.foundationStacks);
             if (action != null) {
                 RunMove(state, action);
@@ -117,17 +118,6 @@ public class GameModeStrategy {
         foreach (Stack<Card> stack in state.foundationStacks) {
             if (stack.Count != 13) {
                 return false;
-            }
-        }
-        return true;
-    }
-
-    private static bool AllTableauRevealed(GameState state) {
-        foreach (List<Card> column in state.tableauStacks) {
-            foreach (Card card in column) {
-                if (!card.revealed) {
-                    return false;
-                }
             }
         }
         return true;

@@ -1858,9 +1858,9 @@ public class LevelController : MonoBehaviour
 		if (startNewDeal)
 		{
 			Sequence s = DOTween.Sequence();
-			for (int col = 0; col < 19; col++)
+			for (int col = 0; col < 7; col++)
 			{
-				for (int k2 = 0; k2 < 7; k2++)
+				for (int k2 = col; k2 < 7; k2++)
 				{
 					List<Card> list2 = tableauStacks[k2];
 					if (col < list2.Count)

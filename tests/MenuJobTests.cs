@@ -32,24 +32,40 @@ public class MenuJobTests
         Assert.Equal("Themes/Halloween/cards/39_heart_A #3", player.At(-0.02f, 3.56f));
         Assert.Null(player.Shown(MENU_PATH + "NewButton"));
 
-        player.Play("click Canvas/BottomBar/PlayButton", MENU + "DailyButton", "wait 1", "screen", "click DailyCanvas/CloseButton",
-            "click Canvas/BottomBar/PlayButton", MENU + "RandomButton", "wait 3", "screen",
+        player.Play("screen", "click Canvas/BottomBar/PlayButton", MENU + "QuickButton", "wait 3", "screen",
+            "click Canvas/BottomBar/PlayButton", MENU + "DailyButton", "wait 1", "screen", "click DailyCanvas/CloseButton",
             "click Canvas/BottomBar/PlayButton", MENU + "VegasButton", "wait 3", "screen",
             "click Canvas/BottomBar/PlayButton", MENU + "NewButton", "wait 3", "screen",
+            "click Canvas/BottomBar/PlayButton", MENU + "RandomButton", "wait 3", "screen",
             "click Canvas/BottomBar/PlayButton", MENU + "QuickButton", "wait 3", "screen", "pause");
         Assert.Equal(new[] { "\"Daily challenge\"" }, Seen(player, "DailyCanvas/Title"));
-        Assert.Equal(new[] { "\"Random Deal\"", "\"Vegas\"", "\"Winning Deal\"", "\"QUICK\"" }, Seen(player, "Canvas/GameModePanel/GameModeText"));
-        Assert.Equal(new[] { "\"0\"", "\"0\"", "\"-52\"", "\"0\"", "\"0\"" }, Seen(player, "Canvas/TopBar/ScoreText"));
-        GameState quick = player.Load<GameState>("gs.dat");
-        Assert.Equal(GameMode.Quick, quick.gameMode);
-        string[] table = player.Cards.Split('\n').Where(l => !l.Contains(", 6.91)")).ToArray();
-        Assert.DoesNotContain(table, l => l.Contains("cardback"));
+        Assert.Equal(new[] { "\"Winning Deal\"", "\"QUICK\"", "\"Vegas\"", "\"Winning Deal\"", "\"Random Deal\"", "\"QUICK\"" },
+            Seen(player, "Canvas/GameModePanel/GameModeText"));
+        Assert.Equal(new[] { "\"0\"", "\"0\"", "\"0\"", "\"-52\"", "\"0\"", "\"0\"", "\"0\"" }, Seen(player, "Canvas/TopBar/ScoreText"));
+        string[] screens = player.Output.Split("> screen").Skip(1).ToArray();
+        AssertQuickDealOf(screens[0], screens[1]);
+        AssertQuickDealOf(screens[5], screens[6]);
+        Assert.Equal(GameMode.Quick, player.Load<GameState>("gs.dat").gameMode);
+    }
+
+    /// <summary>The tableau's cards on a screen, each as "name x #order".</summary>
+    private static string[] Tableau(string screen)
+    {
+        return Regex.Matches(screen, "\n  (\\S+/card\\S*)  \\((\\S+), (?!6\\.91)\\S+\\)  (#\\d+)")
+            .Select(m => m.Groups[1].Value + " " + m.Groups[2].Value + " " + m.Groups[3].Value).ToArray();
+    }
+
+    // QUICK deals the deal that showed before it again: its 28 tableau cards in the usual shape, all face
+    // up (those that showed lie where they lay), and the stock full.
+    private static void AssertQuickDealOf(string before, string quick)
+    {
+        string[] cards = Tableau(quick);
         float[] columns = { -4.60f, -3.07f, -1.55f, -0.02f, 1.51f, 3.03f, 4.56f };
-        for (int col = 0; col < 7; col++)
-        {
-            Assert.All(quick.tableauStacks[col], card => Assert.True(card.revealed));
-            Assert.Equal(quick.tableauStacks[col].Count, table.Count(l => l.Contains(string.Format("  ({0:F2}, ", columns[col]))));
-        }
+        var shape = columns.SelectMany((x, col) => Enumerable.Range(0, col + 1).Select(row => string.Format("{0:F2} #{1}", x, row)));
+        Assert.Equal(shape.Order(), cards.Select(c => c.Substring(c.IndexOf(' ') + 1)).Order());
+        Assert.DoesNotContain(cards, c => c.Contains("cardback"));
+        Assert.Subset(cards.ToHashSet(), Tableau(before).Where(c => !c.Contains("cardback")).ToHashSet());
+        Assert.Contains("cardback  (4.56, 6.91)  #53  (+24 under)", quick);
     }
 
     // Job 13: each switch flips its sprite and check mark and is kept in go.dat; draw 3 under Vegas asks first

@@ -94,7 +94,7 @@ public class StrategyTests
     }
 
     // A winning deal is 52 face-down cards that the hint strategy plays to a win; the QUICK deal
-    // from it has every tableau card face up and every card still in play.
+    // lays it out as dealt, every tableau card face up, with the rest in the stock.
     [Fact]
     public void WinningDealsAreWonAndQuickDealsStartFaceUp()
     {
@@ -103,13 +103,15 @@ public class StrategyTests
         Assert.All(cards, c => Assert.False(c.revealed));
         Assert.True(GameModeStrategy.PlayToWin(cards));
 
-        GameState quick = GameModeStrategy.GenerateQuickModeGameState(Card.SovableCards(false));
+        GameState quick = GameModeStrategy.GenerateQuickModeGameState(cards);
         Assert.Equal(GameMode.Quick, quick.gameMode);
         Assert.Empty(quick.actions);
+        Assert.Equal(new[] { 1, 2, 3, 4, 5, 6, 7 }, quick.tableauStacks.Select(c => c.Count));
+        Assert.Same(cards[27], quick.tableauStacks[6][6]);
         Assert.All(quick.tableauStacks.SelectMany(c => c), c => Assert.True(c.revealed));
+        Assert.Equal(cards.Skip(28), quick.stockCards);
         Assert.All(quick.stockCards, c => Assert.False(c.revealed));
-        Assert.All(quick.wasteCards, c => Assert.True(c.revealed));
-        IEnumerable<Card> all = quick.tableauStacks.SelectMany(c => c).Concat(quick.stockCards).Concat(quick.wasteCards).Concat(quick.foundationStacks.SelectMany(f => f));
-        Assert.Equal(52, all.Distinct().Count());
+        Assert.Empty(quick.wasteCards);
+        Assert.All(quick.foundationStacks, Assert.Empty);
     }
 }

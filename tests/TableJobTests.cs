@@ -172,12 +172,13 @@ public class TableJobTests
         Assert.Equal("1:40", player.Text(board + "BestTimeValue"));
     }
 
-    // No moves: the first hint only shakes the magic button, the next opens the lose dialog's choices.
+    // No moves: the first hint only shakes the magic button, the next opens the lose dialog's choices;
+    // in QUICK mode a new deal is another QUICK deal, a winnable one.
     [Fact]
     public void NoMovesLeftShakesTheMagicButtonThenOffersMagicNewDealOrReplay()
     {
         var player = new Player();
-        player.Save(Player.Deal(GameMode.Winning, "", "", "", "1131415161718191T1J1Q1/22", "1232425262728292T2J2Q2K2/23",
+        player.Save(Player.Deal(GameMode.Quick, "", "", "", "1131415161718191T1J1Q1/22", "1232425262728292T2J2Q2K2/23",
             "1333435363738393T3J3Q3K3/24", "1434445464748494T4J4K4/21", "/Q4", "/K1"));
         string[] lose = { "tap 1.51 4.58", HINT, HINT };
         player.Play("tap 1.51 4.58", HINT, "screen");
@@ -199,10 +200,13 @@ public class TableJobTests
         Assert.Equal("0", player.Text("Canvas/TopBar/ScoreText"));
         string replayed = player.Cards;
 
-        player.Play(lose.Concat(new[] { "click Canvas/LoseDialogPanel/YesButton", "wait 2", "screen" }).ToArray());
+        player.Play(lose.Concat(new[] { "click Canvas/LoseDialogPanel/YesButton", "wait 2", "screen", "pause" }).ToArray());
         Assert.Null(player.Shown("Canvas/LoseDialogPanel/Message"));
         Assert.NotEqual(replayed, player.Cards);
         Assert.Equal("0:00", player.Text("Canvas/TopBar/TimeText"));
+        Assert.Equal("QUICK", player.Text("Canvas/GameModePanel/GameModeText"));
+        Assert.Equal(28, player.Cards.Split('\n').Count(l => !l.Contains(", 6.91)") && !l.Contains("cardback")));
+        Assert.True(GameModeStrategy.PlayToWin(player.Load<GameState>("gs.dat").cards));
     }
 
     private static string[] Draw(int times, params string[] then)
