@@ -175,9 +175,13 @@ public static class Program
         bool button = t.GetComponent<Button>() != null;
         Graphic graphic = (Graphic)text ?? image;
         bool visible = (graphic == null || Alpha(t, graphic.color.a * graphic.canvasRenderer.GetAlpha()) > 0.01f) && OnScreen(t);
-        if (visible && (button || (image != null && image.sprite != null) || (text != null && text.text.Length > 0)))
+        // An image's size shows when the scene or a script gave it one other than Unity's default 100 x 100.
+        Vector2 size = image != null && t is RectTransform rect ? rect.sizeDelta : new Vector2(100, 100);
+        bool sized = size.x != 100 || size.y != 100;
+        if (visible && (button || (image != null && image.sprite != null) || sized || (text != null && text.text.Length > 0)))
         {
             Console.WriteLine("  " + path + (button ? "  [button]" : "") + (image != null && image.sprite != null ? "  " + image.sprite.name : "")
+                + (sized ? string.Format(CultureInfo.InvariantCulture, "  {0:F0} x {1:F0}", size.x, size.y) : "")
                 + (text != null && text.text.Length > 0 ? "  \"" + text.text.Replace("\n", "\\n") + "\"" : "")
                 + (t is RectTransform ? "" : string.Format(CultureInfo.InvariantCulture, "  ({0:F2}, {1:F2})", t.position.x, t.position.y)));
         }

@@ -112,6 +112,7 @@ public class DeviceJobTests
         // On the 9:16 screen nothing is stretched; the bubble rests, its light is off.
         Assert.Contains("  Themes/Halloween/background  (0.00, 0.00)  #-100\n", s[0]);
         Assert.Contains("  top_bar  (0.00, 8.90)  #-50\n", s[0]);
+        Assert.Contains("  Canvas/BottomBar  1080 x 186\n", s[0]);
         Assert.Equal("  gift_bubble  " + BUBBLE + "  #-40", Line(s[0], BUBBLE));
         Assert.Matches("gift_light .* alpha 0\\.[1-9]", Line(s[1], BUBBLE));
         Assert.Null(Line(s[2], "ScoreEffect"));
@@ -122,6 +123,16 @@ public class DeviceJobTests
         Assert.Contains("alpha 0.", Line(s[6], "highlight"));
         Assert.Null(Line(s[7], "highlight"));
         Assert.Matches("^  gift_(bubble|light) ", Line(s[8], BUBBLE));
+
+        // A 3:4 screen widens the background, the top bar and the bottom bar by 4/3 (the background
+        // in height too); taps and drags land where the screen shows the cards.
+        player = new Player { ScreenSize = "1536x2048" };
+        player.Play("tap -0.02 3.56", "drag -1.55 3.90 -4.56 6.91", "tap 4.56 6.91", "screen");
+        Assert.Equal("Themes/Halloween/background #-100  scale 1.33, 1.33", player.At(0, 0));
+        Assert.Equal("top_bar #-50  scale 1.33, 1.00", player.At(0, 8.9f));
+        Assert.NotNull(player.Shown("Canvas/BottomBar  1440 x 186"));
+        Assert.Equal("Themes/Halloween/cards/40_heart_2 #2  (+2 under)", player.At(-4.56f, 6.91f));
+        Assert.Equal("Themes/Halloween/cards/01_spade_2 #0", player.At(1.72f, 6.91f));
     }
 
     [Fact]

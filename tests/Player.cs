@@ -22,6 +22,7 @@ public sealed class Player
     public readonly string DataDir = Directory.CreateTempSubdirectory("cardgame-test").FullName;
     public string Proxy = Server.Value;
     public string Language = "en_US.UTF-8";
+    public string ScreenSize = "1080x1920";
     public string Output;
 
     /// <summary>A proxy on a closed loopback port: the card server is down.</summary>
@@ -38,6 +39,7 @@ public sealed class Player
         start.Environment["XDG_DATA_HOME"] = DataDir;
         start.Environment["http_proxy"] = Proxy;
         start.Environment["LANG"] = Language;
+        start.Environment["SCREEN_SIZE"] = ScreenSize;
         using (Process host = Process.Start(start))
         {
             var error = host.StandardError.ReadToEndAsync();

@@ -11,7 +11,9 @@ using System.Net;
 using System.Net.Http;
 using System.Runtime.CompilerServices;
 using System.Text;
+using IxriTra;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
 
 [CollectionDefinition("Game state", DisableParallelization = true)]
@@ -67,6 +69,34 @@ public class RuleTests
         Assert.Equal(4, answers.Count);
         Assert.All(answers, Assert.Null);
         Assert.Empty(errors);
+    }
+
+    // Opening the magic store shows the loading panel, and its spinner turns, until the server's time
+    // comes on a later frame; then the network error dialog, or with the server up the store.
+    [Fact]
+    public void MagicStoreShowsTheLoadingPanelUntilTheServersTimeComes()
+    {
+        SceneManager.RegisterScene("Main", MainScene.Build);
+        SceneManager.LoadScene("Main");
+        for (int i = 0; i < 150; i++)
+        {
+            Engine.Frame();
+        }
+        LevelController level = LevelController.level.GetComponent<LevelController>();
+        Transform spinner = level.loadingPanel.GetComponent<Loading>().rotateObject.transform;
+        foreach (string proxy in new[] { Player.NoServer, new Player().Proxy })
+        {
+            GameStateCollection.Proxy.Address = new Uri(proxy);
+            level.OpenMagicStore();
+            Assert.True(level.loadingPanel.activeSelf);
+            Engine.Frame();
+            Assert.NotEqual(0, spinner.eulerAngles.z);
+            Assert.False(level.loadingPanel.activeSelf);
+            Assert.NotNull(GameObject.Find(proxy == Player.NoServer ? "Canvas/NetErrorDialog" : "Canvas/MagicStorePanel"));
+        }
+        SceneManager.UnloadSceneAsync("Main");
+        Engine.Frame();
+        RewardVideoAD.OnADLoaded = RewardVideoAD.OnADFailedToLoad = RewardVideoAD.OnADClosed = RewardVideoAD.OnADRewarded = null;
     }
 
     // Job 24: the theme list and a flag's hidden themes from the card server fill the game's models

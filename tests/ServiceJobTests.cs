@@ -8,6 +8,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Xunit;
 
@@ -65,18 +66,18 @@ public class ServiceJobTests
         Assert.NotNull(player.Shown(STORE + "/Title"));
     }
 
-    // Sign-in once a day by the server's date, reward videos (five a day), the daily challenge;
-    // with the server down, the network error dialog.
+    // Sign-in once a day by the server's date (the count stays true after its fly-in), reward videos
+    // (five a day), the daily challenge; with the server down, the network error dialog.
     [Fact]
     public void MagicStoreSignsInOnceADayRewardsVideosAndNeedsTheServerTime()
     {
         var player = new Player();
         player.UseAds();
-        player.Play("click Canvas/TopBar/TopMagicButton", "wait 1", "click " + STORE + "/SignInButton", "wait 2",
+        player.Play("click Canvas/TopBar/TopMagicButton", "wait 1", "click " + STORE + "/SignInButton", "wait 2", "screen", "wait 2", "screen",
             "click " + STORE + "/VideoButton", "wait 1", "click Canvas/GetMagicPanel/OkButton", "wait 2",
             "click Canvas/TopBar/TopMagicButton", "wait 1", "screen");
         Assert.Equal(1, player.Count("ad: admob reward video video_admob shown"));
-        Assert.Equal("5", player.Text(WAND + "/MagicNumText"));
+        Assert.Equal(new[] { "4", "4", "5" }, Regex.Matches(player.Output, WAND + "/MagicNumText  \"(.*)\"").Select(m => m.Groups[1].Value));
         Assert.Equal("Videos left today: 4", player.Text(STORE + "/VideoIconAndText/CanLookAdTimeText"));
         Assert.NotNull(player.Shown(STORE + "/SignedInButton"));
         Dictionary<string, object> prefs = player.Prefs();

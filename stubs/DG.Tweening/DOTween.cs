@@ -41,7 +41,8 @@ namespace DG.Tweening
         internal object target;
         internal float delay;
         internal float duration;
-        internal float elapsed;
+        internal int frames;
+        internal float looped;
         internal int loops = 1;
         internal LoopType loopType;
         internal Ease ease = Ease.OutQuad;
@@ -285,8 +286,11 @@ namespace DG.Tweening
             return found.Count;
         }
 
-        /// <summary>Not DOTween API: advances every playing tween; the engine stand-in calls it.</summary>
-        public static void Update(float deltaTime)
+        /// <summary>
+        /// Not DOTween API: advances every playing tween by a frame, measured as the engine stand-in
+        /// measures a WaitForSeconds; the engine calls it once a frame.
+        /// </summary>
+        public static void Update()
         {
             foreach (Tween tween in tweens.ToList())
             {
@@ -295,18 +299,14 @@ namespace DG.Tweening
                     tweens.Remove(tween);
                     continue;
                 }
-                tween.elapsed += deltaTime;
-                if (!tween.Goto(tween.elapsed))
+                float elapsed = Time.Seconds(++tween.frames) - tween.looped;
+                if (!tween.Goto(elapsed))
                 {
                     continue;
                 }
                 if (tween.loops < 0 || --tween.loops > 0)
                 {
-                    tween.elapsed -= tween.Length;
-                    if (tween.Length <= 0)
-                    {
-                        tween.elapsed = 0;
-                    }
+                    tween.looped += tween.Length > 0 ? tween.Length : elapsed;
                     tween.Rewind();
                     continue;
                 }

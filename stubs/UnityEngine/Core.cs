@@ -24,18 +24,38 @@ namespace UnityEngine
         public static float time { get; internal set; }
 
         public static int frameCount { get; internal set; }
+
+        /// <summary>
+        /// Not Unity API: the game time that a number of frames take, as tweens and WaitForSeconds both
+        /// measure it: whole frames, with a little to spare, so that the float rounding of 1/60 never
+        /// puts off what ends in a frame.
+        /// </summary>
+        internal static float Seconds(int frames)
+        {
+            return frames * deltaTime + 0.0001f;
+        }
     }
 
+    /// <summary>The device's screen: 1080 x 1920, or the size that SCREEN_SIZE gives ("1536x2048").</summary>
     public static class Screen
     {
+        private static readonly int[] size = Size(Environment.GetEnvironmentVariable("SCREEN_SIZE"));
+
         public static int width
         {
-            get { return 1080; }
+            get { return size[0]; }
         }
 
         public static int height
         {
-            get { return 1920; }
+            get { return size[1]; }
+        }
+
+        private static int[] Size(string setting)
+        {
+            string[] parts = (setting ?? "").Split('x');
+            return parts.Length == 2 && int.TryParse(parts[0], out int w) && int.TryParse(parts[1], out int h)
+                ? new[] { w, h } : new[] { 1080, 1920 };
         }
     }
 
@@ -389,16 +409,22 @@ namespace UnityEngine
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private readonly Task<string> request;
+        private readonly int startFrame = Time.frameCount;
 
         public WWW(string url)
         {
             request = client.GetStringAsync(url);
         }
 
+        /// <summary>Never in the frame that starts the request; from the next one on, waits for the answer.</summary>
         public bool isDone
         {
             get
             {
+                if (Time.frameCount == startFrame)
+                {
+                    return false;
+                }
                 ((IAsyncResult)request).AsyncWaitHandle.WaitOne();
                 return true;
             }

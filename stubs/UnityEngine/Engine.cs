@@ -80,7 +80,7 @@ namespace UnityEngine
             MouseMessages();
             RunStarts();
             Broadcast("Update");
-            DG.Tweening.DOTween.Update(Time.deltaTime);
+            DG.Tweening.DOTween.Update();
             RunCoroutines();
             Broadcast("LateUpdate");
             Broadcast("OnGUI");
@@ -489,25 +489,20 @@ namespace UnityEngine
         internal bool stopped;
         internal bool done;
         private object waitingOn;
-        private float resumeAt;
-        private int resumeFrame;
+        private int waitFrom;
 
         internal void Wait(object instruction)
         {
             waitingOn = instruction;
-            resumeFrame = Time.frameCount + 1;
-            if (instruction is WaitForSeconds wait)
-            {
-                resumeAt = Time.time + wait.seconds;
-            }
+            waitFrom = Time.frameCount;
         }
 
         internal bool Ready()
         {
             switch (waitingOn)
             {
-                case WaitForSeconds _:
-                    return Time.time >= resumeAt - 0.0001f;
+                case WaitForSeconds wait:
+                    return Time.Seconds(Time.frameCount - waitFrom) >= wait.seconds;
                 case Coroutine other:
                     return other.done || other.stopped;
                 case CustomYieldInstruction custom:
@@ -515,7 +510,7 @@ namespace UnityEngine
                 case AsyncOperation operation:
                     return operation.isDone;
                 default:
-                    return Time.frameCount >= resumeFrame;
+                    return Time.frameCount > waitFrom;
             }
         }
     }
