@@ -12,12 +12,6 @@ public class DeviceJobTests
     private const string MENU = "Canvas/PlayMenuPanel/MenuDialog/";
     private const string BUBBLE = "(-4.60, 8.90)";
 
-    /// <summary>What each `screen` command printed, in order.</summary>
-    private static string[] Screens(Player player)
-    {
-        return player.Output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray();
-    }
-
     private static string Line(string screen, string text)
     {
         return screen.Split('\n').FirstOrDefault(l => l.Contains(text));
@@ -40,7 +34,7 @@ public class DeviceJobTests
 
         player.Play("click Canvas/BottomBar/OptionsButton", "screen", "click " + OPTIONS + "CloseButton", "click Canvas/BottomBar/PlayButton",
             "click " + MENU + "VegasButton", "wait 2", "tap 4.56 6.91", "screen", "pause");
-        string[] screens = Screens(player);
+        string[] screens = player.Screens;
         Assert.Equal(cards, Faces(screens[0]));
         Assert.Contains("ScoreText  \"15\"", screens[0]);
         Assert.Contains("TimeText  \"" + time + "\"", screens[0]);
@@ -64,7 +58,7 @@ public class DeviceJobTests
         var player = new Player();
         player.UseAds();
         player.Play("tap 0 -3", "screen", "tap 0 -3", "screen", "wait 11", "screen");
-        string[] screens = Screens(player);
+        string[] screens = player.Screens;
         foreach (int hidden in new[] { 0, 2 })
         {
             Assert.Contains("arrow_up  (0.00, -9.26)", screens[hidden]);
@@ -108,7 +102,7 @@ public class DeviceJobTests
             "click Canvas/BottomBar/OptionsButton", "click " + OPTIONS + "ScoreAnimationSwitch", "click " + OPTIONS + "CloseButton",
             "tap -1.55 3.90", "screen", "wait 0.55", "screen",
             "click Canvas/BottomBar/HintButton", "screen", "wait 0.25", "screen", "wait 0.5", "screen", "drag -4.6 8.9 0 0", "screen");
-        string[] s = Screens(player);
+        string[] s = player.Screens;
         // On the 9:16 screen nothing is stretched; the bubble rests, its light is off.
         Assert.Contains("  Themes/Halloween/background  (0.00, 0.00)  #-100\n", s[0]);
         Assert.Contains("  top_bar  (0.00, 8.90)  #-50\n", s[0]);

@@ -42,7 +42,7 @@ public class MenuJobTests
         Assert.Equal(new[] { "\"Winning Deal\"", "\"QUICK\"", "\"Vegas\"", "\"Winning Deal\"", "\"Random Deal\"", "\"QUICK\"" },
             Seen(player, "Canvas/GameModePanel/GameModeText"));
         Assert.Equal(new[] { "\"0\"", "\"0\"", "\"0\"", "\"-52\"", "\"0\"", "\"0\"", "\"0\"" }, Seen(player, "Canvas/TopBar/ScoreText"));
-        string[] screens = player.Output.Split("> screen").Skip(1).ToArray();
+        string[] screens = player.Screens;
         AssertQuickDealOf(screens[0], screens[1]);
         AssertQuickDealOf(screens[5], screens[6]);
         Assert.Equal(GameMode.Quick, player.Load<GameState>("gs.dat").gameMode);

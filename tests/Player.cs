@@ -63,6 +63,12 @@ public sealed class Player
         }
     }
 
+    /// <summary>What each `screen` command printed, in order.</summary>
+    public string[] Screens
+    {
+        get { return Output.Split("> screen\n").Skip(1).Select(s => s.Split("\n> ")[0]).ToArray(); }
+    }
+
     /// <summary>The cards on the table as the last `screen` showed them.</summary>
     public string Cards
     {
