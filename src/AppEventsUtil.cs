@@ -23,6 +23,7 @@ public class AppEventsUtil {
             
             if (jc != null) {
                 jc.CallStatic("logEvent", name);
+                jc.Dispose();
             }
         }
     }
@@ -33,6 +34,7 @@ public class AppEventsUtil {
             
             if (jc != null) {
                 jc.CallStatic("logDealEvent", dealCount);
+                jc.Dispose();
             }
         }
     }

@@ -83,7 +83,7 @@ public class DefaultTheme : BaseTheme {
     private string GetButtonSpriteName(ThemeButtonType buttonType) {
         string result = null;
         switch(buttonType) {
-            case(ThemeButtonType.StartValue):
+            case(ThemeButtonType.Options):
             result = "icon_options";
             break;
             case(ThemeButtonType.Theme):

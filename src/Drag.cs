@@ -11,6 +11,7 @@ public class Drag : MonoBehaviour
 	private Vector3 offset;
 	private Vector3 originPosition;
 	private bool draggingMode = false;
+	private Tween returnTween;
 
 
 	void OnMouseDown()
@@ -19,6 +20,9 @@ public class Drag : MonoBehaviour
 			return;
 
 		draggingMode = true;
+		// A glide back that is still running ends at the origin first, so the origin stays put.
+		if (returnTween != null)
+			returnTween.Kill(true);
 		originPosition = transform.position;
 		Vector3 v3 = Input.mousePosition;
 		// The offset keeps the grab point under the pointer. When OnMouseDrag adds it back, the
@@ -36,7 +40,7 @@ public class Drag : MonoBehaviour
 
 	void OnMouseUp()
 	{
-		transform.DOMove(originPosition, 0.2f);
+		returnTween = transform.DOMove(originPosition, 0.2f);
 		draggingMode = false;
 	}
 

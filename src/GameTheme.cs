@@ -52,7 +52,7 @@ public class GameTheme : MonoBehaviour {
 		// The background object must carry a SpriteRenderer.
 		backgroundObject.GetComponent<SpriteRenderer>().sprite = ThemeManager.Instance.GetBackground();
 
-		Sprite optionsSprite = ThemeManager.Instance.GetButtonSprite(ThemeButtonType.StartValue);
+		Sprite optionsSprite = ThemeManager.Instance.GetButtonSprite(ThemeButtonType.Options);
 		// A null icon leaves the image's existing sprite in place. The same applies to every
 		// button below.
 		if(optionsSprite != null) {

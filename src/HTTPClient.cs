@@ -32,7 +32,15 @@ public class HTTPClient {
         // dateString is inserted into the query as it is.
         return GET("http://api.cardserver.example/play/challenge?date=" + dateString, (www) => {
             if (callback != null) {
-                callback(JsonUtility.FromJson<ChallengeModel>(www.text));
+                ChallengeModel model = null;
+
+                try {
+                    model = JsonUtility.FromJson<ChallengeModel>(www.text);
+                } catch {
+                    model = new ChallengeModel();
+                }
+
+                callback(model);
             }
         });
     }
@@ -45,6 +53,7 @@ public class HTTPClient {
         if (callback != null) {
             callback(www);
         }
+        www.Dispose();
     }
 
     public static IEnumerator GetTheme(GetThemeCallback callback) {

@@ -234,6 +234,8 @@ public class LevelController : MonoBehaviour
 
 	private bool beforePauseIsPlayingGame;
 
+	private bool beforePauseIsTimeTicking;
+
 	private bool getTime;
 
 	private DateTime networkTime;
@@ -383,7 +385,7 @@ public class LevelController : MonoBehaviour
 		LoadNewGameAD();
 	}
 
-	private void Destroy()
+	private void OnDestroy()
 	{
 		ADBehavior.instance.SetADClickCallback(null);
 	}
@@ -622,7 +624,7 @@ public class LevelController : MonoBehaviour
 				{
 					menuAD.Dispose();
 					menuAD = null;
-					LoadMenuAD();
+					ReloadMenuAD();
 				}
 				menuADShownCount = 0;
 			}
@@ -867,6 +869,7 @@ public class LevelController : MonoBehaviour
 			isShowingDialog = true;
 			beforePauseIsPlayingGame = ((!IsPlayingGame) ? false : true);
 			IsPlayingGame = false;
+			beforePauseIsTimeTicking = isTimeTicking;
 			isTimeTicking = false;
 			MaskFadeIn();
 			pausePanel.SetActive(true);
@@ -877,7 +880,7 @@ public class LevelController : MonoBehaviour
 	{
 		isShowingDialog = false;
 		IsPlayingGame = beforePauseIsPlayingGame;
-		isTimeTicking = true;
+		isTimeTicking = beforePauseIsTimeTicking;
 		MaskFadeOut();
 		pausePanel.SetActive(false);
 	}
@@ -1228,6 +1231,7 @@ public class LevelController : MonoBehaviour
 		if (scoreTypeChanged)
 		{
 			HideOptions();
+			GameSession.currentSession.RestartAtMoves(moves);
 			AnalyticsHelper.ReportPDEvent("play_give_up", GetAnalyticsPlayDealName(), string.Empty);
 			if (GameOptions.options.IsVegasScore())
 			{
@@ -1237,7 +1241,6 @@ public class LevelController : MonoBehaviour
 			{
 				RestartGame(GameMode.Winning, false, "OptionChanged");
 			}
-			GameSession.currentSession.RestartAtMoves(moves);
 		}
 	}
 
@@ -2784,10 +2787,10 @@ public class LevelController : MonoBehaviour
 			}
 			else if (action.origin == CardPlaceType.Foundation)
 			{
-				num = 10;
+				num = 15;
 				if (gameMode != GameMode.Vegas)
 				{
-					ScoreEffectShow.score.ShowScoreEffect(10, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0f);
+					ScoreEffectShow.score.ShowScoreEffect(15, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0f);
 				}
 			}
 		}
@@ -3488,7 +3491,7 @@ public class LevelController : MonoBehaviour
 			}
 			if (CardIntersect(top, position) && PlayStrategy.CanAppendCard(lastCard, card))
 			{
-				return position.x - top.x;
+				return Mathf.Abs(position.x - top.x);
 			}
 		}
 		return null;

@@ -16,7 +16,7 @@ public class Loading : MonoBehaviour {
         foreach (var item in new List<Image>{item1, item2, item3, item4}) {
             Sequence transformSequence = DOTween.Sequence();
             transformSequence.Append(item.transform.DOLocalMove(item.transform.localPosition * 2, 0.5f));
-            transformSequence.Append(item.transform.DOLocalMove(item.transform.localPosition / 2, 0.5f));
+            transformSequence.Append(item.transform.DOLocalMove(item.transform.localPosition, 0.5f));
             transformSequence.SetLoops(-1);
         }
     }

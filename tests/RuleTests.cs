@@ -9,8 +9,10 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Threading.Tasks;
 using IxriTra;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -50,25 +52,79 @@ public class RuleTests
         language.LoadLanguage(LanguageManager.GetLanguage());
     }
 
-    // Server down: every call still answers its callback, with no data, and nothing throws.
+    // Server down, or a web page in its place: every call still answers its callback, with no
+    // data, and nothing throws.
     [Fact]
-    public void HttpCallsAnswerWithoutDataWhenTheServerIsDown()
+    public void HttpCallsAnswerWithoutDataWhenTheServerIsDownOrAnswersAPage()
     {
-        GameStateCollection.Proxy.Address = new Uri(Player.NoServer);
-        var errors = new List<string>();
-        Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
-        Application.logMessageReceived += log;
-        var answers = new List<object>();
-        Runner runner = new GameObject("http").AddComponent<Runner>();
-        runner.StartCoroutine(HTTPClient.Timestamp(m => answers.Add(m?.data)));
-        runner.StartCoroutine(HTTPClient.Challenge("2024-03-05", m => answers.Add(m?.data)));
-        runner.StartCoroutine(HTTPClient.GetTheme(m => answers.Add(m?.data)));
-        runner.StartCoroutine(HTTPClient.Flag("halloween", m => answers.Add(m?.data)));
+        var page = new TcpListener(IPAddress.Loopback, 0);
+        page.Start();
+        _ = AnswerWithAPage(page);
+        foreach (string proxy in new[] { Player.NoServer, "http://127.0.0.1:" + ((IPEndPoint)page.LocalEndpoint).Port })
+        {
+            GameStateCollection.Proxy.Address = new Uri(proxy);
+            var errors = new List<string>();
+            Application.LogCallback log = (text, stack, type) => { if (type == LogType.Exception) errors.Add(text); };
+            Application.logMessageReceived += log;
+            var answers = new List<object>();
+            Runner runner = new GameObject("http").AddComponent<Runner>();
+            runner.StartCoroutine(HTTPClient.Timestamp(m => answers.Add(m?.data)));
+            runner.StartCoroutine(HTTPClient.Challenge("2024-03-05", m => answers.Add(m?.data)));
+            runner.StartCoroutine(HTTPClient.GetTheme(m => answers.Add(m?.data)));
+            runner.StartCoroutine(HTTPClient.Flag("halloween", m => answers.Add(m?.data)));
+            Engine.Frame();
+            Application.logMessageReceived -= log;
+            Assert.Equal(4, answers.Count);
+            Assert.All(answers, Assert.Null);
+            Assert.Empty(errors);
+        }
+        page.Stop();
+    }
+
+    private static async Task AnswerWithAPage(TcpListener listener)
+    {
+        string page = "<html>Sign in first.</html>";
+        byte[] answer = Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Type: text/html\r\nContent-Length: " + page.Length + "\r\nConnection: close\r\n\r\n" + page);
+        while (true)
+        {
+            using (TcpClient client = await listener.AcceptTcpClientAsync())
+            {
+                NetworkStream stream = client.GetStream();
+                await stream.ReadAsync(new byte[4096]);
+                await stream.WriteAsync(answer);
+            }
+        }
+    }
+
+    // Job 23: the gift bubble glides back after a drag; caught again mid-glide, it still comes back
+    // to where it rests.
+    [Fact]
+    public void DraggedBubbleComesBackToWhereItRestsWhenCaughtMidGlide()
+    {
+        SceneManager.RegisterScene("Main", MainScene.Build);
+        SceneManager.LoadScene("Main");
         Engine.Frame();
-        Application.logMessageReceived -= log;
-        Assert.Equal(4, answers.Count);
-        Assert.All(answers, Assert.Null);
-        Assert.Empty(errors);
+        Transform bubble = GameObject.Find("TopBar/GiftBubble").transform;
+        Vector3 rest = bubble.position;
+        void Press(Vector3 world, bool pressed, int frames = 1)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                Input.Feed(Camera.main.WorldToScreenPoint(world), pressed);
+                Engine.Frame();
+            }
+        }
+        Press(rest, true);
+        Press(new Vector3(0, 0), true);
+        Press(new Vector3(0, 0), false, 4);
+        Assert.InRange(bubble.position.y, 0.1f, rest.y - 0.1f);
+        Press(bubble.position, true);
+        Press(new Vector3(2, -3), true);
+        Press(new Vector3(2, -3), false, 30);
+        Assert.Equal(rest, bubble.position);
+        SceneManager.UnloadSceneAsync("Main");
+        Engine.Frame();
+        RewardVideoAD.OnADLoaded = RewardVideoAD.OnADFailedToLoad = RewardVideoAD.OnADClosed = RewardVideoAD.OnADRewarded = null;
     }
 
     // Opening the magic store shows the loading panel, and its spinner turns, until the server's time

@@ -405,7 +405,7 @@ namespace UnityEngine
     /// than the clock here, so asking whether it is done waits for the answer: a request takes one
     /// frame of game time.
     /// </summary>
-    public class WWW : CustomYieldInstruction
+    public class WWW : CustomYieldInstruction, IDisposable
     {
         private static readonly HttpClient client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
         private readonly Task<string> request;
@@ -439,6 +439,10 @@ namespace UnityEngine
         {
             get { return request.IsCompletedSuccessfully ? request.Result : ""; }
         }
+
+        public void Dispose()
+        {
+        }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
@@ -471,7 +475,7 @@ namespace UnityEngine
     }
 
     /// <summary>Stands in for the game's Android activity: each call is logged.</summary>
-    public class AndroidJavaObject
+    public class AndroidJavaObject : IDisposable
     {
         protected readonly string className;
 
@@ -500,6 +504,10 @@ namespace UnityEngine
         {
             Call(methodName, args);
             return default(T);
+        }
+
+        public void Dispose()
+        {
         }
     }
 
