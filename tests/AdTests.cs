@@ -49,7 +49,8 @@ public class AdTests : IDisposable
         return log.Count(l => l.StartsWith("analytics: ") && l.EndsWith(" " + key + " request"));
     }
 
-    // Ads need adsconfig.json with a "launch" entry, and each place its own enabled entry.
+    // Ads need adsconfig.json with a "launch" entry, and each place its own enabled entry; a launch
+    // entry turned off gives no launch ad.
     [Fact]
     public void AdConfigsNeedTheFileTheLaunchEntryAndEnable()
     {
@@ -67,6 +68,10 @@ public class AdTests : IDisposable
         File.WriteAllText(path, Json("{ launch: { enable: 1, ads: [] }, " + ads + " }"));
         Assert.Equal("newgame_admob", ADControl.NewGameADConfig().ads[0].key);
         Assert.Null(ADControl.PlayMenuKey());
+        UserActiveInfo.Launch();
+        UserActiveInfo.Launch();
+        File.WriteAllText(path, Json("{ launch: { enable: 0, ads: [ { ad_network: 1, key: 'launch_fb', priority: 1 } ] } }"));
+        Assert.Null(ADControl.LaunchADConfig());
 
         File.WriteAllText(path, "{ launch: ");
         Assert.Null(ADControl.NewGameADConfig());
@@ -74,8 +79,8 @@ public class AdTests : IDisposable
         File.Delete(path);
     }
 
-    // Without a fill, the ceiling loads each level's first ad; after one, the levels around the
-    // highest filled level; a new number of levels starts over.
+    // Without a fill, the ceiling loads each level's first ad (a level with none gives none); after
+    // one, the levels around the highest filled level; a new number of levels starts over.
     [Fact]
     public void CeilingLoadsTheLevelsAroundTheHighestFill()
     {
@@ -100,13 +105,14 @@ public class AdTests : IDisposable
         CeilingADStrategy.UpdateLastHighestFillAD("b2");
         Assert.Equal("a2 b1 b2 c1", Keys(three));
         CeilingADStrategy.UpdateLastHighestFillAD("c1");
-        Assert.Equal("a2 b2 c1 c2", Keys(three));
+        Assert.Matches("^a2 b2 c1 c[23]$", Keys(three));
         Assert.Equal(2, PlayerPrefs.GetInt("ceiling_max_lvl_idx"));
         Assert.Equal("a1 b1", Keys(three.Substring(0, three.IndexOf(", ceiling_3"))));
+        Assert.Equal("a1 c1", Keys(three.Replace("{ key: 'b1' }, { key: 'b2' }", "")));
     }
 
     // Sequence loads one ad at a time by priority; concurrency loads all at once and reports the
-    // first by priority.
+    // first by priority. One asked to show on load shows then, not on its next load.
     [Fact]
     public void InterstitialsLoadInSequenceOrAllAtOnceByPriority()
     {
@@ -125,9 +131,18 @@ public class AdTests : IDisposable
             Assert.True(ad.ShowAD());
             Assert.Contains("ad: admob interstitial admob shown", log);
         }
+
+        var single = new InterstitialAD(2, "once");
+        single.LoadAD(impression, null);
+        single.ShowOnLoaded();
+        Engine.Frame();
+        single.LoadAD(impression, null);
+        Engine.Frame();
+        Assert.Equal(1, log.Count(l => l == "ad: admob interstitial once shown"));
     }
 
-    // The cache keeps the first load_type ads by priority and hands them out in that order, once.
+    // The cache keeps the first load_type ads by priority and hands them out in that order, once;
+    // the win cache that Awake adds beside it loads a native ad's icon and cover too.
     [Fact]
     public void CachedInterstitialsComeOutByPriority()
     {
@@ -140,6 +155,12 @@ public class AdTests : IDisposable
         Assert.Equal("a", cache.GetADToShow().ADKey);
         Assert.Equal("b", cache.GetADToShow().ADKey);
         Assert.Null(cache.GetADToShow());
+
+        CachableInterstitialAD.win.LoadAD(Config(1, "{ ad_network: 1, key: 'w', priority: 1, key_style: 2 }"), impression);
+        Engine.Frame();
+        Engine.Frame();
+        NativeAD native = CachableInterstitialAD.win.GetADToShow().FBNativeAD;
+        Assert.Equal(("icon:w", "cover:w"), (native.IconImage().name, native.CoverImage().name));
     }
 
     // A reward video tries the networks by priority, skips an unknown one, and fails when none is left.

@@ -104,7 +104,7 @@ namespace IxriTra {
             {
                 return null;
             }
-            if (!IsConfigLoaded() || configs == null || configs.launch == null || configs.launch.ads == null || configs.launch.enable == 0)
+            if (!IsConfigLoaded() || configs == null || configs.launch == null || configs.launch.ads == null)
             {
                 return new ADConfig() {
                     enable = 1,
@@ -112,7 +112,7 @@ namespace IxriTra {
                 };
             }
 
-            return configs.launch;
+            return configs.launch.enable == 0 ? null : configs.launch;
         }
 
         // 顶部魔法棒奖励广告
@@ -184,7 +184,7 @@ namespace IxriTra {
 
         public static ADConfig QuitGameADConfig()
         {
-            if (!IsConfigLoaded() || configs.quit_game == null || configs.quit_game.ads == null || configs.quit_game.ads.Length == 0)
+            if (!IsConfigLoaded() || configs.quit_game == null || configs.quit_game.ads == null || configs.quit_game.enable == 0 || configs.quit_game.ads.Length == 0)
             {
                 return null;
             }

@@ -143,9 +143,13 @@ namespace IxriTra
                 Debug.Log("audience banner " + adKey + " load failed");
             };
 
-            adView.AdViewWillLogImpression = () =>
+            adView.AdViewDidClick = () =>
             {
                 ADBehavior.instance.ADDidClick();
+            };
+
+            adView.AdViewWillLogImpression = () =>
+            {
                 AnalyticsHelper.ReportPDEvent("audience", adKey, "impression");
             };
             // Initiate a request to load an ad.

@@ -56,8 +56,13 @@ namespace IxriTra
 
         void Awake()
         {
+            // The win instance is added beside this one, and its own Awake leaves both in place.
+            if (newgame != null && newgame != this)
+            {
+                return;
+            }
             newgame = this;
-            win = new CachableInterstitialAD();
+            win = gameObject.AddComponent<CachableInterstitialAD>();
         }
 
         public CachableInterstitialAD()

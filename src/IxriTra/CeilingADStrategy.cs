@@ -80,11 +80,15 @@ namespace IxriTra
             ADConfig configToShow = new ADConfig();
             if (lastMaxLevelIndex < 0)
             {
-                configToShow.ads = new AD[totalLevels];
+                List<AD> firstAds = new List<AD>();
                 for(int i = 0; i < totalLevels; i ++)
                 {
-                    configToShow.ads[i] = configLevels[i].ads[0];
+                    if (configLevels[i].ads.Length > 0)
+                    {
+                        firstAds.Add(configLevels[i].ads[0]);
+                    }
                 }
+                configToShow.ads = firstAds.ToArray();
             }
             else
             {
@@ -117,7 +121,7 @@ namespace IxriTra
                     adsToLoad.Add(currentLevel.ads[0]);
                     if (currentLevel.ads.Length >= 2)
                     {
-                        int index = UnityEngine.Random.Range(1, currentLevel.ads.Length - 1);
+                        int index = UnityEngine.Random.Range(1, currentLevel.ads.Length);
                         adsToLoad.Add(currentLevel.ads[index]);
                     }
                 }

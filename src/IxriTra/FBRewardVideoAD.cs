@@ -23,6 +23,10 @@ namespace IxriTra
 
         public static void LoadVideoAD(string key, GameObject gameObject)
         {
+            if (rewardedVideoAd != null)
+            {
+                rewardedVideoAd.Dispose();
+            }
             rewardedVideoAd = new RewardedVideoAd(key);
             rewardedVideoAd.Register(gameObject);
 

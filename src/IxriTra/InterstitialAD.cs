@@ -129,6 +129,7 @@ namespace IxriTra
                     OnADLoaded(this);
                 } 
                 if (shouldShowOnLoaded) {
+                    shouldShowOnLoaded = false;
                     interstitialAd.Show();
                 }
                 AnalyticsHelper.ReportPDEvent("admob", ADKey, "fill");
@@ -167,6 +168,7 @@ namespace IxriTra
                     OnADLoaded(this);
                 }
                 if (shouldShowOnLoaded) {
+                    shouldShowOnLoaded = false;
                     interstitialAd.Show();
                 }
                 AnalyticsHelper.ReportPDEvent("audience", ADKey, "fill");

@@ -53,6 +53,12 @@ namespace IxriTra
             if (index < adStatuses.Count) {
                 adStatuses[index] = ADStatus.LoadFailure;
             }
+            if (!loaded) {
+                loaded = this.CheckLoaded();
+                if (loaded && showing) {
+                    Show();
+                }
+            }
         }
 
         public void Load(GameObject gameObject) {

@@ -128,9 +128,9 @@ namespace IxriTra
                 ad.OnADFailedToLoad = (a) => {
                     Debug.Log("AD " + index + " load failed");
                     adStatuses[index] = ADStatus.LoadFailure;
-                    this.ADFinishLoading(ad);
                     this.currentADIndex++;
                     LoadADSequently(gameObject, buttons);
+                    this.ADFinishLoading(ad);
                 };
                 if (ad.ADType == InterstitialADType.FBInterstial)
                 {

@@ -230,6 +230,7 @@ namespace AudienceNetwork
         public Action AdViewDidLoad { get; set; }
         public Action<string> AdViewDidFailWithError { get; set; }
         public Action AdViewWillLogImpression { get; set; }
+        public Action AdViewDidClick { get; set; }
 
         public void LoadAd()
         {
