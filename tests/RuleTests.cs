@@ -101,8 +101,7 @@ public class RuleTests
     [Fact]
     public void DraggedBubbleComesBackToWhereItRestsWhenCaughtMidGlide()
     {
-        SceneManager.RegisterScene("Main", MainScene.Build);
-        SceneManager.LoadScene("Main");
+        LoadMainScene();
         Engine.Frame();
         Transform bubble = GameObject.Find("TopBar/GiftBubble").transform;
         Vector3 rest = bubble.position;
@@ -122,9 +121,7 @@ public class RuleTests
         Press(new Vector3(2, -3), true);
         Press(new Vector3(2, -3), false, 30);
         Assert.Equal(rest, bubble.position);
-        SceneManager.UnloadSceneAsync("Main");
-        Engine.Frame();
-        RewardVideoAD.OnADLoaded = RewardVideoAD.OnADFailedToLoad = RewardVideoAD.OnADClosed = RewardVideoAD.OnADRewarded = null;
+        UnloadMainScene();
     }
 
     // Opening the magic store shows the loading panel, and its spinner turns, until the server's time
@@ -132,8 +129,7 @@ public class RuleTests
     [Fact]
     public void MagicStoreShowsTheLoadingPanelUntilTheServersTimeComes()
     {
-        SceneManager.RegisterScene("Main", MainScene.Build);
-        SceneManager.LoadScene("Main");
+        LoadMainScene();
         for (int i = 0; i < 150; i++)
         {
             Engine.Frame();
@@ -150,6 +146,19 @@ public class RuleTests
             Assert.False(level.loadingPanel.activeSelf);
             Assert.NotNull(GameObject.Find(proxy == Player.NoServer ? "Canvas/NetErrorDialog" : "Canvas/MagicStorePanel"));
         }
+        UnloadMainScene();
+    }
+
+    /// <summary>The main scene, built in this process as the host builds it.</summary>
+    private static void LoadMainScene()
+    {
+        SceneManager.RegisterScene("Main", MainScene.Build);
+        SceneManager.LoadScene("Main");
+    }
+
+    /// <summary>Unloads the main scene and drops the reward-video handlers its Magic set, which the ad tests don't expect.</summary>
+    private static void UnloadMainScene()
+    {
         SceneManager.UnloadSceneAsync("Main");
         Engine.Frame();
         RewardVideoAD.OnADLoaded = RewardVideoAD.OnADFailedToLoad = RewardVideoAD.OnADClosed = RewardVideoAD.OnADRewarded = null;
