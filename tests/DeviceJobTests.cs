@@ -1,6 +1,6 @@
 /*
- * Jobs 18, 20, 22, 23 and 26 (../shared/DESIGN.md): save and resume, the bottom bar, the device
- * language, the screen's effects, app events and the rating prompt, played through the host.
+ * Save and resume, the bottom bar, the device language, the screen's effects, app events and the
+ * rating prompt, played through the host.
  */
 using System.Collections.Generic;
 using System.Linq;

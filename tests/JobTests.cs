@@ -1,6 +1,6 @@
 /*
- * One test a job (../shared/DESIGN.md, "The jobs"): the game started from the host example, played
- * with the input a player would give, checked by what the screen shows or what the game keeps.
+ * One test a job: the game started from the host example, played with the input a player would
+ * give, checked by what the screen shows or what the game keeps.
  */
 using System.IO;
 using System.Linq;

@@ -1,6 +1,5 @@
 /*
- * Jobs 12-16 and 19 (../shared/DESIGN.md): the new game menu, options, pause, themes, how to play
- * and the back key, played through the host.
+ * The new game menu, options, pause, themes, how to play and the back key, played through the host.
  */
 using System.Linq;
 using System.Text.RegularExpressions;
@@ -19,7 +18,7 @@ public class MenuJobTests
         return Regex.Matches(player.Output, "\n  " + Regex.Escape(path) + "  (?:\\[button\\]  )?(.*)").Select(m => m.Groups[1].Value).ToArray();
     }
 
-    // Job 12: the menu's ad, share, replay of the same deal, the daily calendar and each kind of deal.
+    // The menu's ad, share, replay of the same deal, the daily calendar and each kind of deal.
     [Fact]
     public void PlayMenuShowsItsAdAndDealsEachKindOfGame()
     {
@@ -68,7 +67,7 @@ public class MenuJobTests
         Assert.Contains("cardback  (4.56, 6.91)  #53  (+24 under)", quick);
     }
 
-    // Job 13: each switch flips its sprite and check mark and is kept in go.dat; draw 3 under Vegas asks first
+    // Each switch flips its sprite and check mark and is kept in go.dat; draw 3 under Vegas asks first
     // (no, or the back key, closes only the question).
     [Fact]
     public void OptionsSwitchesShowAndKeepTheirStateAndDraw3UnderVegasAsksFirst()
@@ -99,7 +98,7 @@ public class MenuJobTests
         Assert.Null(player.Shown(OPTIONS + "Title"));
     }
 
-    // Job 14: the clock stops while paused; the pause switches are kept and honoured at the next start.
+    // The clock stops while paused; the pause switches are kept and honoured at the next start.
     [Fact]
     public void PauseStopsTheClockAndSwitchesSoundAndMusic()
     {
@@ -116,7 +115,7 @@ public class MenuJobTests
         Assert.Equal(0, player.Count("audio: AudioBg") + player.Count("audio: AudioPop"));
     }
 
-    // Job 15: the other theme redraws the background, the button icons, every card and the check marks.
+    // The other theme redraws the background, the button icons, every card and the check marks.
     [Fact]
     public void ThemeChangesBackgroundIconsAndCards()
     {
@@ -131,7 +130,7 @@ public class MenuJobTests
         Assert.Equal(new[] { "theme_unchecked" }, Seen(player, "Canvas/ThemePanel/ThemeDialog/Theme1Button/Check"));
     }
 
-    // Job 16: five pages by arrows and swipes, the page's text in the device language, then close.
+    // Five pages by arrows and swipes, the page's text in the device language, then close.
     [Fact]
     public void HowToPlayTurnsPagesByArrowsAndSwipesAndCloses()
     {
@@ -148,7 +147,7 @@ public class MenuJobTests
         Assert.StartsWith("Themes/Halloween/cards/39_heart_A", player.At(-4.56f, 6.91f));
     }
 
-    // Job 19: the back key closes the open panel, else asks to quit; yes saves and quits, after the quit ad if one is loaded.
+    // The back key closes the open panel, else asks to quit; yes saves and quits, after the quit ad if one is loaded.
     [Fact]
     public void BackKeyClosesPanelsThenAsksToQuitAndSaves()
     {

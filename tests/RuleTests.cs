@@ -96,7 +96,7 @@ public class RuleTests
         }
     }
 
-    // Job 23: the gift bubble glides back after a drag; caught again mid-glide, it still comes back
+    // The gift bubble glides back after a drag; caught again mid-glide, it still comes back
     // to where it rests.
     [Fact]
     public void DraggedBubbleComesBackToWhereItRestsWhenCaughtMidGlide()
@@ -164,7 +164,7 @@ public class RuleTests
         RewardVideoAD.OnADLoaded = RewardVideoAD.OnADFailedToLoad = RewardVideoAD.OnADClosed = RewardVideoAD.OnADRewarded = null;
     }
 
-    // Job 24: the theme list and a flag's hidden themes from the card server fill the game's models
+    // The theme list and a flag's hidden themes from the card server fill the game's models
     // (the time and the daily deal are read by the magic store's and the daily challenge's jobs).
     [Fact]
     public void ThemeAndFlagCallsReadTheCardServersAnswers()
@@ -183,7 +183,7 @@ public class RuleTests
         Assert.Equal("Default themes/Default/background_green.png", flag.data.themes[0].id + " " + flag.data.themes[0].background);
     }
 
-    // Job 25: the card sheet is cut into 52 sprites over frames, indexed as GetCardIndex says.
+    // The card sheet is cut into 52 sprites over frames, indexed as GetCardIndex says.
     [Fact]
     public void CardSheetSplitsIntoFiftyTwoSpritesInCardIndexOrder()
     {
@@ -211,7 +211,7 @@ public class RuleTests
         }
     }
 
-    // Job 25: compressed text comes back whole, behind a header with its UTF-8 length.
+    // Compressed text comes back whole, behind a header with its UTF-8 length.
     [Fact]
     public void CompressedTextRoundTripsBehindItsLengthHeader()
     {

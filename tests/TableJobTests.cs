@@ -1,7 +1,6 @@
 /*
- * The table's jobs (../shared/DESIGN.md, "The jobs" 2-6, 9-11), played through the host on deals
- * laid down as the game's own save. Columns are written "face-down/face-up" in deck notation,
- * foundations by their top cards.
+ * The table's jobs, played through the host on deals laid down as the game's own save. Columns are
+ * written "face-down/face-up" in deck notation, foundations by their top cards.
  */
 using System.Collections.Generic;
 using System.Linq;
