@@ -194,8 +194,7 @@ namespace IxriTra {
         // AppResumeBrowser退出应用时候的广告
         public static ADConfig AppResumeADConfig()
         {
-			bool loaded = IsConfigLoaded();
-			if (!loaded)
+			if (!IsConfigLoaded())
 			{
 				return null;
 			}
@@ -209,8 +208,7 @@ namespace IxriTra {
         // Menu界面广告的配置
         public static string PlayMenuKey()
         {
-            bool loaded = IsConfigLoaded();
-            if (!loaded)
+            if (!IsConfigLoaded())
             {
                 return null;
             }

@@ -98,8 +98,7 @@ namespace IxriTra
         /// </summary>
         public static bool IsLoaded()
         {
-            RewardBasedVideoAd rewardBasedVideo = RewardBasedVideoAd.Instance;
-            return rewardBasedVideo.IsLoaded();
+            return RewardBasedVideoAd.Instance.IsLoaded();
         }
     };
 }

@@ -38,8 +38,7 @@ namespace IxriTra
         }
 
         public bool IsValid() {
-            InterstitialAD loadedAD = LoadedInterstitialAD();
-            return loadedAD != null;
+            return LoadedInterstitialAD() != null;
         }
 
         public void LoadAD(GameObject gameObject, Button[] buttons = null) {
