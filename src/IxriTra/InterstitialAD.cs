@@ -66,8 +66,7 @@ namespace IxriTra
         }
 
         private bool IsCacheTimeValid() {
-            System.TimeSpan timeSpan = System.DateTime.Now.Subtract(loadedTime);
-            return timeSpan.TotalMinutes < 50;
+            return System.DateTime.Now.Subtract(loadedTime).TotalMinutes < 50;
         }
 
         public void LoadAD(GameObject gameObject, Button[] buttons) {
@@ -149,7 +148,7 @@ namespace IxriTra
                 interstitialAdMob = null;
             };
 
-            interstitialAd.OnAdOpening += (obj, e) => {
+            interstitialAd.OnAdOpening += (sender, e) => {
                 if (OnADOpening != null) {
                     OnADOpening(this);
                 }
@@ -197,26 +196,26 @@ namespace IxriTra
         }
 
         private void LoadFBNative(GameObject gameObject, Button[] buttons) {
-            var fBNativeAD = new NativeAD(ADKey);
-            fBNativeAD.OnADLoaded = () => {
+            var nativeAD = new NativeAD(ADKey);
+            nativeAD.OnADLoaded = () => {
                 loadedTime = System.DateTime.Now;
                 isLoaded = true;
                 if (OnADLoaded != null) {
                     OnADLoaded(this);
                 }
             };
-            fBNativeAD.OnADFailedToLoad = () => {
+            nativeAD.OnADFailedToLoad = () => {
                 if (OnADFailedToLoad != null) {
                     OnADFailedToLoad(this);
                 }
             };
-            fBNativeAD.OnADWillLogImpression = () => {
+            nativeAD.OnADWillLogImpression = () => {
                 if (OnADOpening != null) {
                     OnADOpening(this);
                 }
             };
-            fBNativeAD.LoadAD(gameObject, buttons);
-            FBNativeAD = fBNativeAD;
+            nativeAD.LoadAD(gameObject, buttons);
+            FBNativeAD = nativeAD;
         }
 
         private bool ShowAdMob() {
