@@ -104,10 +104,10 @@ namespace IxriTra
                 if (lastMaxLevelIndex > 0)
                 {
                     ADConfig levelMinus1 = configLevels[lastMaxLevelIndex - 1];
-                    int count1 = levelMinus1.ads.Length;
-                    if (count1 > 0)
+                    int adCount = levelMinus1.ads.Length;
+                    if (adCount > 0)
                     {
-                        adsToLoad.Add(levelMinus1.ads[count1 - 1]);
+                        adsToLoad.Add(levelMinus1.ads[adCount - 1]);
                     }
                 }
                 ADConfig currentLevel = configLevels[lastMaxLevelIndex];
@@ -142,8 +142,7 @@ namespace IxriTra
 			configToShow.load_type = configToShow.ads.Length;
 			for(int i = 0; i < configToShow.ads.Length; i++)
 			{
-				AD ad = configToShow.ads[i];
-				ad.priority = i + 1;
+				configToShow.ads[i].priority = i + 1;
 			}
 			return configToShow;
         }
