@@ -56,7 +56,7 @@ namespace IxriTra
             // 播放成功回调函数，一般在此函数统计广告
             rewardedVideoAd.rewardedVideoAdWillLogImpression = () =>
             {
-                AnalyticsHelper.ReportPDOnImpression(key, 7, 1);
+                AnalyticsHelper.ReportPDOnImpression(key, ADViewIDConstants.MagicVideo, 1);
                 AnalyticsHelper.ReportPDEvent("audience", key, "impression");
             };
 
