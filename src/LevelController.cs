@@ -469,17 +469,16 @@ public class LevelController : MonoBehaviour
 		{
 			return;
 		}
-		bool flag = true;
-		List<Card>[] array = tableauStacks;
-		foreach (List<Card> list in array)
+		bool allTableausEmpty = true;
+		foreach (List<Card> list in tableauStacks)
 		{
 			if (list.Count > 0)
 			{
-				flag = false;
+				allTableausEmpty = false;
 				break;
 			}
 		}
-		if (flag)
+		if (allTableausEmpty)
 		{
 			GameState.SaveGameState(null);
 		}
@@ -842,8 +841,7 @@ public class LevelController : MonoBehaviour
 		}
 		if (Magic.magic.magicNum != 0)
 		{
-			bool flag = UseMagic();
-			if (flag)
+			if (UseMagic())
 			{
 				Magic.magic.UseMagic();
 				AnalyticsHelper.ReportPDEvent("ui_bar", "button_magic", "use_magic");
@@ -867,7 +865,7 @@ public class LevelController : MonoBehaviour
 		if (!isAutoCompleting)
 		{
 			isShowingDialog = true;
-			beforePauseIsPlayingGame = ((!IsPlayingGame) ? false : true);
+			beforePauseIsPlayingGame = IsPlayingGame;
 			IsPlayingGame = false;
 			beforePauseIsTimeTicking = isTimeTicking;
 			isTimeTicking = false;
