@@ -564,7 +564,7 @@ public class LevelController : MonoBehaviour
 			floatingVideoButton.GetComponent<Image>().DOFade(0f, 0f);
 			if (!bottomBarHidden)
 			{
-				floatingVideoButton.transform.DOLocalMoveX(-415f, 0.2f);
+				floatingVideoButton.transform.DOLocalMoveX(FLOATINGVIDEO_BUTTON_X, 0.2f);
 				floatingVideoButton.GetComponent<Image>().DOFade(1f, 0.2f);
 			}
 		}
@@ -1170,18 +1170,18 @@ public class LevelController : MonoBehaviour
 	{
 		if (!(scoreAudio == null) && scoreAudioClips != null && scoreAudioClips.Length >= 10 && !GameOptions.options.soundOff)
 		{
-			int num = 0;
+			int clipIndex = 0;
 			if (lastCollectTime > 0f && Time.time - lastCollectTime < 8f)
 			{
-				num = Mathf.Min(lastCollectAudioIndex + 1, 9);
+				clipIndex = Mathf.Min(lastCollectAudioIndex + 1, 9);
 			}
 			else
 			{
-				num = 0;
+				clipIndex = 0;
 			}
-			scoreAudio.PlayOneShot(scoreAudioClips[num]);
+			scoreAudio.PlayOneShot(scoreAudioClips[clipIndex]);
 			lastCollectTime = Time.time;
-			lastCollectAudioIndex = num;
+			lastCollectAudioIndex = clipIndex;
 		}
 	}
 
@@ -1398,14 +1398,14 @@ public class LevelController : MonoBehaviour
 		}
 		else
 		{
-			nextAutoHintTime = Time.time + 15f;
+			nextAutoHintTime = Time.time + AUTO_HINT_INTERVAL;
 		}
 		autoHintCount = 0;
 	}
 
 	private void ResetAutoHideBottomTime()
 	{
-		autoHideBottomTime = Time.time + 10f;
+		autoHideBottomTime = Time.time + AUTO_HIDE_BOTTOM_INTERVAL;
 	}
 
 	private void ShowHint(bool ignoreLose)
@@ -1438,7 +1438,7 @@ public class LevelController : MonoBehaviour
 			ShowCardActionHint(new CardAction(CardActionType.UseStock, 1));
 		}
 		autoHintCount++;
-		if (autoHintCount >= 2)
+		if (autoHintCount >= AUTO_HINT_COUNT)
 		{
 			ResetAutoHintTime();
 		}
