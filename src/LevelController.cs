@@ -1473,39 +1473,39 @@ public class LevelController : MonoBehaviour
 		string value = LanguageManager.Instance.Get("dlg_done");
 		gameOverPanel.SendMessage("SetNewDealButtonText", value);
 		gameOverPanel.SendMessage("ShowPanel");
-		int num = totalScore;
-		int num2 = 0;
+		int dealScore = totalScore;
+		int timeBonus = 0;
 		if (gameMode == GameMode.Vegas)
 		{
-			num = 208;
+			dealScore = 208;
 		}
 		else if (time >= 30f)
 		{
-			num2 = 700000 / (int)time;
+			timeBonus = 700000 / (int)time;
 		}
-		GameResult value2 = new GameResult(num, time, moves, num2, gameMode == GameMode.Vegas);
-		gameOverPanel.SendMessage("SetResult", value2);
-		SetScore(num + num2);
+		GameResult result = new GameResult(dealScore, time, moves, timeBonus, gameMode == GameMode.Vegas);
+		gameOverPanel.SendMessage("SetResult", result);
+		SetScore(dealScore + timeBonus);
 		if (gameMode == GameMode.DailyChallenge && challengeInfo != null)
 		{
 			LocalDailyRecord localDailyRecord = new LocalDailyRecord();
 			localDailyRecord.deck = challengeInfo.deck;
 			localDailyRecord.id = challengeInfo.id;
-			localDailyRecord.score = num;
+			localDailyRecord.score = dealScore;
 			localDailyRecord.time = (int)time;
 			localDailyRecord.moves = moves;
-			string text = challengeInfo.dateTime.ToString("yyyy-MM-dd");
-			if (!DailyRecord.instance.IsDateSolved(text))
+			string challengeDate = challengeInfo.dateTime.ToString("yyyy-MM-dd");
+			if (!DailyRecord.instance.IsDateSolved(challengeDate))
 			{
 				Magic.magic.AddMagic(2);
 				Magic.magic.UpdateMagicNumText();
 				AnalyticsHelper.ReportPDEvent("get_magic", "challenge", string.Empty);
-				DailyRecord.instance.SetDateSolved(text, localDailyRecord);
+				DailyRecord.instance.SetDateSolved(challengeDate, localDailyRecord);
 				DailyRecord.Save();
 			}
 			if (challengeInfo.dateTime == DailyChallengeInfo.instance.today)
 			{
-				PlayerPrefs.SetString("last_challenge_date", text);
+				PlayerPrefs.SetString("last_challenge_date", challengeDate);
 			}
 		}
 		PlatformUtility.RecordGameWinForRating();
@@ -1520,8 +1520,7 @@ public class LevelController : MonoBehaviour
 
 	private void GameOverDidShow()
 	{
-		bool flag = PlatformUtility.ShowRatingIfNecessary();
-		if (!flag)
+		if (!PlatformUtility.ShowRatingIfNecessary())
 		{
 			ShowGameWinAD();
 		}
