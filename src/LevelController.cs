@@ -1589,11 +1589,11 @@ public class LevelController : MonoBehaviour
 
 	private void ShowLoseDialog()
 	{
-		string value = LanguageManager.Instance.Get("continue");
-		string value2 = LanguageManager.Instance.Get("dlg_new_deal");
-		string value3 = LanguageManager.Instance.Get("dlg_replay");
-		string value4 = LanguageManager.Instance.Get("dlg_no_moves") + ". " + LanguageManager.Instance.Get("dlg_no_moves_message");
-		string value5 = LanguageManager.Instance.Get("app_name");
+		string magicText = LanguageManager.Instance.Get("continue");
+		string newDealText = LanguageManager.Instance.Get("dlg_new_deal");
+		string replayText = LanguageManager.Instance.Get("dlg_replay");
+		string message = LanguageManager.Instance.Get("dlg_no_moves") + ". " + LanguageManager.Instance.Get("dlg_no_moves_message");
+		string title = LanguageManager.Instance.Get("app_name");
 		DialogAction magicAction = new DialogAction(delegate
 		{
 			if (Magic.magic.magicNum != 0)
@@ -1636,15 +1636,15 @@ public class LevelController : MonoBehaviour
 		});
 		SetIsShowingDialog(true);
 		loseDialogPanel.SetActive(true);
-		loseDialogPanel.SendMessage("SetTitle", value5);
-		loseDialogPanel.SendMessage("SetMessage", value4);
+		loseDialogPanel.SendMessage("SetTitle", title);
+		loseDialogPanel.SendMessage("SetMessage", message);
 		loseDialogPanel.SendMessage("SetNegtiveAction", noAction);
 		loseDialogPanel.SendMessage("SetPositiveAction", yesAction);
 		loseDialogPanel.SendMessage("SetMagicAction", magicAction);
 		loseDialogPanel.SendMessage("SetCloseAction", closeAction);
-		loseDialogPanel.SendMessage("SetNegtiveText", value3);
-		loseDialogPanel.SendMessage("SetPositiveText", value2);
-		loseDialogPanel.SendMessage("SetMagicText", value);
+		loseDialogPanel.SendMessage("SetNegtiveText", replayText);
+		loseDialogPanel.SendMessage("SetPositiveText", newDealText);
+		loseDialogPanel.SendMessage("SetMagicText", magicText);
 	}
 
 	public void ShowDraw3Dialog()
@@ -1686,21 +1686,21 @@ public class LevelController : MonoBehaviour
 		}
 		isSwitchingBar = true;
 		bottomBarHidden = !bottomBarHidden;
-		float endValue = (bottomBarHidden ? (-1062f) : (-876f));
-		bottomBar.transform.DOLocalMoveY(endValue, 0.2f).OnComplete(delegate
+		float barY = bottomBarHidden ? -1062f : BOTTOM_BAR_Y;
+		bottomBar.transform.DOLocalMoveY(barY, ANIMATION_DURATION).OnComplete(delegate
 		{
 			isSwitchingBar = false;
 		});
-		float endValue2 = (bottomBarHidden ? (-9.26f) : (-10.26f));
-		arrowUp.transform.DOLocalMoveY(endValue2, 0.2f);
-		float endValue3 = (bottomBarHidden ? 641f : 441f);
-		int endValue4 = ((!bottomBarHidden) ? 1 : 0);
-		magicbutton.transform.DOLocalMoveX(endValue3, 0.2f);
-		magicbutton.GetComponent<CanvasGroup>().DOFade(endValue4, 0.2f);
-		float endValue5 = (bottomBarHidden ? (-750) : (-415));
-		int endValue6 = ((!bottomBarHidden) ? 1 : 0);
-		gameModePanel.transform.DOLocalMoveX(endValue5, 0.2f);
-		gameModePanel.GetComponent<CanvasGroup>().DOFade(endValue6, 0.2f);
+		float arrowY = bottomBarHidden ? -9.26f : -10.26f;
+		arrowUp.transform.DOLocalMoveY(arrowY, ANIMATION_DURATION);
+		float magicButtonX = bottomBarHidden ? 641f : MAGIC_BUTTON_X;
+		int magicButtonAlpha = bottomBarHidden ? 0 : 1;
+		magicbutton.transform.DOLocalMoveX(magicButtonX, ANIMATION_DURATION);
+		magicbutton.GetComponent<CanvasGroup>().DOFade(magicButtonAlpha, ANIMATION_DURATION);
+		float gameModePanelX = bottomBarHidden ? -750 : -415;
+		int gameModePanelAlpha = bottomBarHidden ? 0 : 1;
+		gameModePanel.transform.DOLocalMoveX(gameModePanelX, ANIMATION_DURATION);
+		gameModePanel.GetComponent<CanvasGroup>().DOFade(gameModePanelAlpha, ANIMATION_DURATION);
 		if (bottomBarHidden)
 		{
 			ShowBannerAdmob();
