@@ -1754,7 +1754,7 @@ public class LevelController : MonoBehaviour
 		}
 		else if (gamemode == GameMode.Quick)
 		{
-			List<Card> cardsForTry = ((!retry) ? Card.SovableCards(lastGameWin) : cards);
+			List<Card> cardsForTry = retry ? cards : Card.SovableCards(lastGameWin);
 			GameState gameState = GameModeStrategy.GenerateQuickModeGameState(cardsForTry);
 			InitializeCards(false, gameState);
 		}
@@ -1788,7 +1788,7 @@ public class LevelController : MonoBehaviour
 		}
 		else
 		{
-			int num = 0;
+			int cardIndex = 0;
 			if (!retry || cards == null)
 			{
 				if (deck != null)
@@ -1815,13 +1815,13 @@ public class LevelController : MonoBehaviour
 			{
 				for (int k = j; k < 7; k++)
 				{
-					Card card = cards[num];
+					Card card = cards[cardIndex];
 					card.revealed = k == j;
 					tableauStacks[k].Add(card);
-					num++;
+					cardIndex++;
 				}
 			}
-			stockCards = cards.GetRange(num, cards.Count - num);
+			stockCards = cards.GetRange(cardIndex, cards.Count - cardIndex);
 			wasteCards = new List<Card>();
 			foundationStacks = new Stack<Card>[4];
 			for (int l = 0; l < 4; l++)
