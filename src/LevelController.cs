@@ -1862,10 +1862,10 @@ public class LevelController : MonoBehaviour
 			{
 				for (int k2 = col; k2 < 7; k2++)
 				{
-					List<Card> list2 = tableauStacks[k2];
-					if (col < list2.Count)
+					List<Card> tableau = tableauStacks[k2];
+					if (col < tableau.Count)
 					{
-						Card card = list2[col];
+						Card card = tableau[col];
 						card.obj = SpawnCard(card, stockPosition);
 						card.SetSortingOrder(col);
 						s.Append(card.obj.transform.DOMove(GetCardPosition(col, k2), 0.067f));
@@ -1875,8 +1875,7 @@ public class LevelController : MonoBehaviour
 							{
 								if (!ignoreNextNewGameAD)
 								{
-									bool flag2 = ShowNewGameAD();
-									if (!flag2)
+									if (!ShowNewGameAD())
 									{
 										shouldShowNewGameADOnEnd = true;
 									}
@@ -1927,7 +1926,7 @@ public class LevelController : MonoBehaviour
 		{
 			Card card3 = stockCards[k];
 			card3.obj = SpawnCard(card3, stockPosition);
-			card3.SetSortingOrder(30 + k);
+			card3.SetSortingOrder(STOCK_ORDER + k);
 		}
 		for (int l = 0; l < wasteCards.Count; l++)
 		{
@@ -1947,13 +1946,13 @@ public class LevelController : MonoBehaviour
 		for (int m = 0; m < foundationStacks.Length; m++)
 		{
 			Stack<Card> stack = foundationStacks[m];
-			Vector3 vector2 = new Vector3(foundationPos.x + 1.54f * (float)m, foundationPos.y);
-			int num = stack.Count;
-			foreach (Card item in stack)
+			Vector3 position = new Vector3(foundationPos.x + FOUNDATION_SPACE * m, foundationPos.y);
+			int sortingOrder = stack.Count;
+			foreach (Card card in stack)
 			{
-				item.obj = SpawnCard(item, vector2);
-				item.SetSortingOrder(num);
-				num--;
+				card.obj = SpawnCard(card, position);
+				card.SetSortingOrder(sortingOrder);
+				sortingOrder--;
 			}
 		}
 		isDragging = false;
