@@ -2003,24 +2003,23 @@ public class LevelController : MonoBehaviour
 	private void SetTime(float time)
 	{
 		this.time = time;
-		int num = (int)time;
-		timeText.text = string.Format("{0}:{1:D2}", num / 60, num % 60);
+		int seconds = (int)time;
+		timeText.text = string.Format("{0}:{1:D2}", seconds / 60, seconds % 60);
 	}
 
 	private void SetScore(int score)
 	{
 		totalScore = score;
-		int num = score;
+		int displayScore = score;
 		if (gameMode == GameMode.Vegas)
 		{
-			num = -52;
-			Stack<Card>[] array = foundationStacks;
-			foreach (Stack<Card> stack in array)
+			displayScore = -52;
+			foreach (Stack<Card> stack in foundationStacks)
 			{
-				num += stack.Count * 5;
+				displayScore += stack.Count * 5;
 			}
 		}
-		scoreText.text = $"{num}";
+		scoreText.text = $"{displayScore}";
 	}
 
 	private Vector3 GetStockCardPosition()
@@ -2037,15 +2036,15 @@ public class LevelController : MonoBehaviour
 			return Vector3.zero;
 		}
 		List<Card> list = tableauStacks[col];
-		float num = -4.5950003f;
-		float num2 = 4.58f;
+		float firstColumnX = -4.5950003f;
+		float y = PILE_START_Y;
 		for (int i = 0; i < row && i < list.Count; i++)
 		{
 			Card card = list[i];
-			num2 -= ((!card.revealed) ? 0.34f : 0.68f);
+			y -= card.revealed ? REVEALED_PILE_SPACE_V : PILE_SPACE_V;
 		}
-		float x = num + (float)col * 1.5250001f;
-		return new Vector3(x, num2);
+		float x = firstColumnX + col * 1.5250001f;
+		return new Vector3(x, y);
 	}
 
 	private Vector3 GetWasteTopPosition()
@@ -2053,7 +2052,7 @@ public class LevelController : MonoBehaviour
 		Vector3 result = wastePosition;
 		if (wasteCards.Count == 2)
 		{
-			result += new Vector3(0.64f, 0f);
+			result += new Vector3(WASTE_SPACE, 0f);
 		}
 		else if (wasteCards.Count >= 3)
 		{
@@ -2064,8 +2063,7 @@ public class LevelController : MonoBehaviour
 
 	private Vector3 GetFoundationCardsPosition(int index)
 	{
-		Vector3 result = new Vector3(foundationPos.x + 1.54f * (float)index, foundationPos.y);
-		return result;
+		return new Vector3(foundationPos.x + FOUNDATION_SPACE * index, foundationPos.y);
 	}
 
 	private void HandleTouchUpdate()
