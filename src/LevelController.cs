@@ -2072,7 +2072,7 @@ public class LevelController : MonoBehaviour
 		position = Camera.main.ScreenToWorldPoint(new Vector3(position.x, position.y, 0f));
 		if (!IsPlayingGame)
 		{
-			if (Input.GetMouseButtonDown(0) && position.y < 4.58f && (!isBannerADLoaded || position.y > -8.17f) && !HitBottomBar(position))
+			if (Input.GetMouseButtonDown(0) && position.y < PILE_START_Y && (!isBannerADLoaded || position.y > BANNER_TOP) && !HitBottomBar(position))
 			{
 				SwitchBottomBar();
 			}
@@ -2080,8 +2080,7 @@ public class LevelController : MonoBehaviour
 		}
 		if (Input.GetMouseButtonDown(0))
 		{
-			bool flag = HitStockCard(position);
-			if (flag)
+			if (HitStockCard(position))
 			{
 				if (stockCards.Count > 0 || (wasteCards.Count > 0 && ReuseWasteEnabled()))
 				{
@@ -2108,7 +2107,7 @@ public class LevelController : MonoBehaviour
 					for (int i = 0; i < draggingCards.Count; i++)
 					{
 						Card card = draggingCards[i];
-						card.obj.SendMessage("AddSortingOrder", 100 + i);
+						card.obj.SendMessage("AddSortingOrder", DRAG_ORDER + i);
 					}
 					isDragging = true;
 					originPosition = cardPosition;
@@ -2120,11 +2119,11 @@ public class LevelController : MonoBehaviour
 				else if (HitWasteCard(position))
 				{
 					Vector3 wasteTopPosition = GetWasteTopPosition();
-					Card item = wasteCards[wasteCards.Count - 1];
+					Card wasteCard = wasteCards[wasteCards.Count - 1];
 					wasteCards.RemoveAt(wasteCards.Count - 1);
-					item.obj.SendMessage("AddSortingOrder", 100);
+					wasteCard.obj.SendMessage("AddSortingOrder", DRAG_ORDER);
 					draggingCards = new List<Card>(1);
-					draggingCards.Add(item);
+					draggingCards.Add(wasteCard);
 					isDragging = true;
 					originPosition = wasteTopPosition;
 					draggingOffset = originPosition - position;
@@ -2134,17 +2133,17 @@ public class LevelController : MonoBehaviour
 				}
 				else
 				{
-					int? num = HitFoundationCard(position);
-					if (num.HasValue)
+					int? hitFoundation = HitFoundationCard(position);
+					if (hitFoundation.HasValue)
 					{
-						int value = num.Value;
+						int value = hitFoundation.Value;
 						Stack<Card> stack = foundationStacks[value];
 						if (stack.Count > 0)
 						{
-							Card card2 = stack.Pop();
-							card2.SetSortingOrder(100);
+							Card foundationCard = stack.Pop();
+							foundationCard.SetSortingOrder(DRAG_ORDER);
 							draggingCards = new List<Card>(1);
-							draggingCards.Add(card2);
+							draggingCards.Add(foundationCard);
 							isDragging = true;
 							originPosition = GetFoundationCardsPosition(value);
 							draggingOffset = originPosition - position;
@@ -2153,7 +2152,7 @@ public class LevelController : MonoBehaviour
 							revealAfterMoving = false;
 						}
 					}
-					else if (position.y < 4.58f && (!isBannerADLoaded || position.y > -8.17f) && !HitBottomBar(position))
+					else if (position.y < PILE_START_Y && (!isBannerADLoaded || position.y > BANNER_TOP) && !HitBottomBar(position))
 					{
 						SwitchBottomBar();
 					}
@@ -2166,29 +2165,29 @@ public class LevelController : MonoBehaviour
 		}
 		if (Input.GetMouseButtonUp(0) && isDragging)
 		{
-			CardAction cardAction2 = null;
-			Vector3 value2 = draggingCards[0].obj.transform.position - originPosition;
-			bool flag2 = false;
-			if (Time.time - mouseDownTime < 0.2f && Mathf.Abs(value2.x) < 0.1f && Mathf.Abs(value2.y) < 0.1f)
+			CardAction cardAction = null;
+			Vector3 dragDelta = draggingCards[0].obj.transform.position - originPosition;
+			bool tapped = false;
+			if (Time.time - mouseDownTime < 0.2f && Mathf.Abs(dragDelta.x) < 0.1f && Mathf.Abs(dragDelta.y) < 0.1f)
 			{
-				cardAction2 = ArrangeDraggingCardAction();
-				flag2 = true;
+				cardAction = ArrangeDraggingCardAction();
+				tapped = true;
 			}
 			else
 			{
-				cardAction2 = DropCardAction();
+				cardAction = DropCardAction();
 			}
-			if (cardAction2 == null)
+			if (cardAction == null)
 			{
 				if (!(errorAudio == null) && !GameOptions.options.soundOff)
 				{
 					errorAudio.Play();
 				}
-				PutBackDraggingCards(flag2);
+				PutBackDraggingCards(tapped);
 			}
-			if (cardAction2 != null)
+			if (cardAction != null)
 			{
-				if (flag2)
+				if (tapped)
 				{
 					tapCardCount++;
 					if (tapCardCount == 1)
@@ -2206,8 +2205,8 @@ public class LevelController : MonoBehaviour
 						AnalyticsHelper.ReportPDEvent("play", "first_action", "drag");
 					}
 				}
-				actions.Push(cardAction2);
-				RunCardAction(cardAction2, draggingCards);
+				actions.Push(cardAction);
+				RunCardAction(cardAction, draggingCards);
 				CardDidMove();
 			}
 			isDragging = false;
@@ -2219,19 +2218,19 @@ public class LevelController : MonoBehaviour
 		{
 			return;
 		}
-		Vector3 vector = position + draggingOffset;
-		if (draggingCards[0].GetSortingOrder() < 100)
+		Vector3 dragPosition = position + draggingOffset;
+		if (draggingCards[0].GetSortingOrder() < DRAG_ORDER)
 		{
 			for (int j = 0; j < draggingCards.Count; j++)
 			{
-				Card card3 = draggingCards[j];
-				card3.obj.SendMessage("AddSortingOrder", 100 + j);
+				Card card = draggingCards[j];
+				card.obj.SendMessage("AddSortingOrder", DRAG_ORDER + j);
 			}
 		}
 		for (int k = 0; k < draggingCards.Count; k++)
 		{
-			Card card4 = draggingCards[k];
-			card4.obj.transform.position = new Vector3(vector.x, vector.y - (float)k * 0.68f);
+			Card card = draggingCards[k];
+			card.obj.transform.position = new Vector3(dragPosition.x, dragPosition.y - k * REVEALED_PILE_SPACE_V);
 		}
 	}
 
