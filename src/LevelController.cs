@@ -2236,37 +2236,37 @@ public class LevelController : MonoBehaviour
 
 	private bool HitBottomBar(Vector3 pos)
 	{
-		float num = -9.6f;
-		float num2 = num + 1.86f;
-		bool flag = pos.y < num2 && pos.y > num;
+		float barBottom = -9.6f;
+		float barTop = barBottom + 1.86f;
+		bool hitBar = pos.y < barTop && pos.y > barBottom;
 		RectTransform rectTransform = magicbutton.transform as RectTransform;
-		Vector3 vector = Camera.main.ScreenToWorldPoint(rectTransform.position);
-		float num3 = vector.x - rectTransform.sizeDelta.x / 200f;
-		float num4 = vector.y + rectTransform.sizeDelta.y / 200f;
-		bool flag2 = pos.x > num3 && pos.y < num4;
-		bool flag3 = false;
+		Vector3 magicPosition = Camera.main.ScreenToWorldPoint(rectTransform.position);
+		float magicLeft = magicPosition.x - rectTransform.sizeDelta.x / 200f;
+		float magicTop = magicPosition.y + rectTransform.sizeDelta.y / 200f;
+		bool hitMagic = pos.x > magicLeft && pos.y < magicTop;
+		bool hitVideo = false;
 		if (floatingVideoButton.activeSelf)
 		{
 			RectTransform rectTransform2 = floatingVideoButton.transform as RectTransform;
-			Vector3 vector2 = Camera.main.ScreenToWorldPoint(rectTransform2.position);
-			float num5 = vector2.x - rectTransform2.sizeDelta.x / 200f;
-			float num6 = vector2.x + rectTransform2.sizeDelta.x / 200f;
-			float num7 = vector2.y + rectTransform2.sizeDelta.y / 200f;
-			float num8 = vector2.y - rectTransform2.sizeDelta.y / 200f;
-			flag3 = pos.x > num5 && pos.x < num6 && pos.y < num7 && pos.y > num8;
+			Vector3 videoPosition = Camera.main.ScreenToWorldPoint(rectTransform2.position);
+			float videoLeft = videoPosition.x - rectTransform2.sizeDelta.x / 200f;
+			float videoRight = videoPosition.x + rectTransform2.sizeDelta.x / 200f;
+			float videoTop = videoPosition.y + rectTransform2.sizeDelta.y / 200f;
+			float videoBottom = videoPosition.y - rectTransform2.sizeDelta.y / 200f;
+			hitVideo = pos.x > videoLeft && pos.x < videoRight && pos.y < videoTop && pos.y > videoBottom;
 		}
-		bool flag4 = false;
+		bool hitAutoCollect = false;
 		if (autoCollectButton.activeSelf)
 		{
 			RectTransform rectTransform3 = autoCollectButton.transform as RectTransform;
-			Vector3 vector3 = Camera.main.ScreenToWorldPoint(rectTransform3.position);
-			float num9 = vector3.x - rectTransform3.sizeDelta.x / 200f;
-			float num10 = vector3.x + rectTransform3.sizeDelta.x / 200f;
-			float num11 = vector3.y + rectTransform3.sizeDelta.y / 200f;
-			float num12 = vector3.y - rectTransform3.sizeDelta.y / 200f;
-			flag4 = pos.x > num9 && pos.x < num10 && pos.y < num11 && pos.y > num12;
+			Vector3 collectPosition = Camera.main.ScreenToWorldPoint(rectTransform3.position);
+			float collectLeft = collectPosition.x - rectTransform3.sizeDelta.x / 200f;
+			float collectRight = collectPosition.x + rectTransform3.sizeDelta.x / 200f;
+			float collectTop = collectPosition.y + rectTransform3.sizeDelta.y / 200f;
+			float collectBottom = collectPosition.y - rectTransform3.sizeDelta.y / 200f;
+			hitAutoCollect = pos.x > collectLeft && pos.x < collectRight && pos.y < collectTop && pos.y > collectBottom;
 		}
-		if ((!bottomBarHidden && (flag || flag2 || flag3)) || flag4)
+		if ((!bottomBarHidden && (hitBar || hitMagic || hitVideo)) || hitAutoCollect)
 		{
 			return true;
 		}
@@ -2277,8 +2277,8 @@ public class LevelController : MonoBehaviour
 	{
 		for (int i = 0; i < 4; i++)
 		{
-			float num = foundationPos.x + 1.54f * (float)i;
-			if (CardContainsPoint(new Vector3(num, foundationPos.y), pos))
+			float x = foundationPos.x + FOUNDATION_SPACE * i;
+			if (CardContainsPoint(new Vector3(x, foundationPos.y), pos))
 			{
 				return i;
 			}
@@ -2313,9 +2313,9 @@ public class LevelController : MonoBehaviour
 			return null;
 		}
 		List<Card> list = tableauStacks[column];
-		for (int num = list.Count - 1; num >= 0; num--)
+		for (int row = list.Count - 1; row >= 0; row--)
 		{
-			Card card = list[num];
+			Card card = list[row];
 			Vector3 position = card.obj.transform.position;
 			if (!card.revealed)
 			{
@@ -2323,7 +2323,7 @@ public class LevelController : MonoBehaviour
 			}
 			if (Mathf.Abs(position.x - pos.x) < 0.72f && Mathf.Abs(position.y - pos.y) < 1.09f)
 			{
-				return new CardIndex(num, column);
+				return new CardIndex(row, column);
 			}
 		}
 		return null;
