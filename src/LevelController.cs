@@ -2335,11 +2335,11 @@ public class LevelController : MonoBehaviour
 		{
 			return;
 		}
-		float num = (isAutoCompleting ? 0.1f : 0.2f);
+		float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
 		for (int i = 0; i < count; i++)
 		{
 			Card card = wasteCards[wasteCards.Count - 1 - i];
-			card.obj.transform.DOMove(stockPosition, num);
+			card.obj.transform.DOMove(stockPosition, duration);
 			card.FlipAndUnreveal();
 		}
 		List<Card> collection = wasteCards.GetRange(wasteCards.Count - count, count);
@@ -2371,7 +2371,7 @@ public class LevelController : MonoBehaviour
 			for (int i = 0; i < wasteCards.Count; i++)
 			{
 				Card card = wasteCards[i];
-				card.obj.transform.DOMove(wastePosition, 0.2f);
+				card.obj.transform.DOMove(wastePosition, ACTION_DURATION);
 				card.SetReveal(true);
 				card.SetSortingOrder(i);
 			}
@@ -2403,11 +2403,11 @@ public class LevelController : MonoBehaviour
 			shouldAddMoves = false;
 			return;
 		}
-		float d = ((!isAutoCompleting) ? 0.2f : 0.1f);
+		float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
 		for (int i = 0; i < wasteCards.Count; i++)
 		{
 			Card card = wasteCards[i];
-			card.obj.transform.DOMove(stockPosition, d);
+			card.obj.transform.DOMove(stockPosition, duration);
 			card.SetReveal(false);
 		}
 		stockCards = wasteCards;
@@ -2456,41 +2456,41 @@ public class LevelController : MonoBehaviour
 		if (wasteCards.Count >= 3)
 		{
 			Card card = wasteCards[wasteCards.Count - 3];
-			Card card2 = wasteCards[wasteCards.Count - 2];
-			Card card3 = wasteCards[wasteCards.Count - 1];
-			Vector3 endValue = new Vector3(wastePosition.x + 0.64f, wastePosition.y);
-			Vector3 endValue2 = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
-			float num = ((!isAutoCompleting) ? 0.2f : 0.1f);
-			card2.obj.transform.DOMove(endValue, num);
-			card3.obj.transform.DOMove(endValue2, num);
+			Card middleCard = wasteCards[wasteCards.Count - 2];
+			Card topCard = wasteCards[wasteCards.Count - 1];
+			Vector3 middlePosition = new Vector3(wastePosition.x + WASTE_SPACE, wastePosition.y);
+			Vector3 topPosition = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
+			float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
+			middleCard.obj.transform.DOMove(middlePosition, duration);
+			topCard.obj.transform.DOMove(topPosition, duration);
 		}
 	}
 
 	private void MoveToWaste(Card card)
 	{
-		Vector3 vector = wastePosition;
-		Vector3 vector2 = new Vector3(wastePosition.x + 0.64f, wastePosition.y);
-		Vector3 vector3 = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
-		Vector3 endValue = vector;
-		float num = ((!isAutoCompleting) ? 0.2f : 0.1f);
+		Vector3 firstPosition = wastePosition;
+		Vector3 secondPosition = new Vector3(wastePosition.x + WASTE_SPACE, wastePosition.y);
+		Vector3 thirdPosition = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
+		Vector3 endValue = firstPosition;
+		float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
 		if (wasteCards.Count >= 3)
 		{
 			Card card2 = wasteCards[wasteCards.Count - 3];
-			Card card3 = wasteCards[wasteCards.Count - 2];
-			Card card4 = wasteCards[wasteCards.Count - 1];
-			card3.obj.transform.DOMove(vector, num);
-			card4.obj.transform.DOMove(vector2, num);
-			endValue = vector3;
+			Card middleCard = wasteCards[wasteCards.Count - 2];
+			Card topCard = wasteCards[wasteCards.Count - 1];
+			middleCard.obj.transform.DOMove(firstPosition, duration);
+			topCard.obj.transform.DOMove(secondPosition, duration);
+			endValue = thirdPosition;
 		}
 		else if (wasteCards.Count == 2)
 		{
-			endValue = vector3;
+			endValue = thirdPosition;
 		}
 		else if (wasteCards.Count == 1)
 		{
-			endValue = vector2;
+			endValue = secondPosition;
 		}
-		card.obj.transform.DOMove(endValue, num);
+		card.obj.transform.DOMove(endValue, duration);
 		card.SetSortingOrder(wasteCards.Count);
 		wasteCards.Add(card);
 	}
