@@ -2500,14 +2500,14 @@ public class LevelController : MonoBehaviour
 		CardPlaceType target = CardPlaceType.Tableau;
 		CardIndex targetIndex = null;
 		Card card = draggingCards[0];
-		bool flag = false;
+		bool found = false;
 		if (draggingCards.Count == 1)
 		{
 			for (int i = 0; i < foundationStacks.Length; i++)
 			{
 				Stack<Card> stack = foundationStacks[i];
-				Card card2 = ((stack.Count <= 0) ? null : stack.Peek());
-				if (card2 == null && card.IsAce())
+				Card foundationTop = (stack.Count > 0) ? stack.Peek() : null;
+				if (foundationTop == null && card.IsAce())
 				{
 					if (draggingOriginType == CardPlaceType.Foundation && draggingCardIndex.col == i)
 					{
@@ -2515,22 +2515,22 @@ public class LevelController : MonoBehaviour
 					}
 					target = CardPlaceType.Foundation;
 					targetIndex = new CardIndex(0, i);
-					flag = true;
+					found = true;
 					break;
 				}
-				if (card2 != null && card2.suit == card.suit)
+				if (foundationTop != null && foundationTop.suit == card.suit)
 				{
-					if (card2.value + 1 == card.value && draggingOriginType != CardPlaceType.Foundation)
+					if (foundationTop.value + 1 == card.value && draggingOriginType != CardPlaceType.Foundation)
 					{
 						target = CardPlaceType.Foundation;
 						targetIndex = new CardIndex(stack.Count, i);
-						flag = true;
+						found = true;
 					}
 					break;
 				}
 			}
 		}
-		if (!flag)
+		if (!found)
 		{
 			for (int j = 0; j < 7; j++)
 			{
@@ -2545,24 +2545,24 @@ public class LevelController : MonoBehaviour
 					{
 						target = CardPlaceType.Tableau;
 						targetIndex = new CardIndex(0, j);
-						flag = true;
+						found = true;
 						break;
 					}
 					continue;
 				}
-				Card card3 = list[list.Count - 1];
-				if (card3.IsBlack() != card.IsBlack() && card3.value == card.value + 1)
+				Card tableauTop = list[list.Count - 1];
+				if (tableauTop.IsBlack() != card.IsBlack() && tableauTop.value == card.value + 1)
 				{
 					target = CardPlaceType.Tableau;
 					targetIndex = new CardIndex(list.Count, j);
-					flag = true;
+					found = true;
 					break;
 				}
 			}
 		}
-		if (flag)
+		if (found)
 		{
-			CardActionType type = ((!revealAfterMoving) ? CardActionType.MoveCard : CardActionType.MoveAndReveal);
+			CardActionType type = revealAfterMoving ? CardActionType.MoveAndReveal : CardActionType.MoveCard;
 			CardAction result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type);
 			return result;
 		}
@@ -2572,31 +2572,31 @@ public class LevelController : MonoBehaviour
 	private CardAction DropCardAction()
 	{
 		CardAction result = null;
-		int? num = DraggingMatchFoundation();
-		int? num2 = null;
-		if (!num.HasValue)
+		int? foundationMatch = DraggingMatchFoundation();
+		int? tableauMatch = null;
+		if (!foundationMatch.HasValue)
 		{
-			num2 = DraggingMatchTableau();
+			tableauMatch = DraggingMatchTableau();
 		}
 		CardPlaceType target = CardPlaceType.Tableau;
 		CardIndex targetIndex = null;
-		if (num.HasValue)
+		if (foundationMatch.HasValue)
 		{
-			int value = num.Value;
-			Stack<Card> stack = foundationStacks[value];
+			int foundationCol = foundationMatch.Value;
+			Stack<Card> stack = foundationStacks[foundationCol];
 			target = CardPlaceType.Foundation;
-			targetIndex = new CardIndex(stack.Count, value);
-			CardActionType type = ((!revealAfterMoving) ? CardActionType.MoveCard : CardActionType.MoveAndReveal);
+			targetIndex = new CardIndex(stack.Count, foundationCol);
+			CardActionType type = revealAfterMoving ? CardActionType.MoveAndReveal : CardActionType.MoveCard;
 			result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type);
 		}
-		else if (num2.HasValue)
+		else if (tableauMatch.HasValue)
 		{
-			int value2 = num2.Value;
-			List<Card> list = tableauStacks[value2];
+			int tableauCol = tableauMatch.Value;
+			List<Card> list = tableauStacks[tableauCol];
 			target = CardPlaceType.Tableau;
-			targetIndex = new CardIndex(list.Count, value2);
-			CardActionType type2 = ((!revealAfterMoving) ? CardActionType.MoveCard : CardActionType.MoveAndReveal);
-			result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type2);
+			targetIndex = new CardIndex(list.Count, tableauCol);
+			CardActionType type = revealAfterMoving ? CardActionType.MoveAndReveal : CardActionType.MoveCard;
+			result = new CardAction(draggingOriginType, draggingCardIndex, target, targetIndex, type);
 		}
 		return result;
 	}
