@@ -120,8 +120,7 @@ public class GameOverScript : MonoBehaviour
 
     void ResultADDidShow()
     {
-        var x = -154f;
-        newDealButton.transform.localPosition = new Vector3(x, newDealButton.transform.localPosition.y);
+        newDealButton.transform.localPosition = new Vector3(-154f, newDealButton.transform.localPosition.y);
     }
 
     void SetResult(GameResult result)
@@ -201,7 +200,7 @@ public class GameOverScript : MonoBehaviour
             // The Vegas board shows the raw score without the time bonus, while the normal board
             // shows the points, the bonus and their sum separately.
             vegasScoreValue.text = result.score.ToString();
-            vegasTimeValue.text = string.Format("{0}:{1:D2}", (Int32)(resultTime / 60), resultTime % 60);
+            vegasTimeValue.text = string.Format("{0}:{1:D2}", resultTime / 60, resultTime % 60);
             vegasMovesValue.text = result.moves.ToString();
             vegasBestTimeValue.text = string.Format("{0}:{1:D2}", record.vegasBestTime / 60, record.vegasBestTime % 60);
             vegasGamesWonValue.text = record.gamesWon.ToString();
