@@ -53,15 +53,15 @@ public class GameModeStrategy {
         for (int i = 0; i < 7; i++) {
             state.tableauStacks[i] = new List<Card>();
         }
-        int num = 0;
+        int dealt = 0;
         for (int j = 0; j < 7; j++) {
             for (int k = j; k < 7; k++) {
-                Card card = cards[num++];
+                Card card = cards[dealt++];
                 card.revealed = k == j;
                 state.tableauStacks[k].Add(card);
             }
         }
-        state.stockCards = cards.GetRange(num, cards.Count - num);
+        state.stockCards = cards.GetRange(dealt, cards.Count - dealt);
         foreach (Card card in state.stockCards) {
             card.revealed = false;
         }
