@@ -40,20 +40,20 @@ public class ThemeJobWorker : MonoBehaviour {
 
     // Slit images
     IEnumerator SetupAllSpriteFrames(Texture2D tilesTexture, ThemeLoaderCardfacesCallback callback) {
-        Vector2 pv = new Vector2(0.5f, 0.5f);
+        Vector2 pivot = new Vector2(0.5f, 0.5f);
         List<Sprite> sprites = new List<Sprite>();
         for (int y = 0; y < NUM_FRAMES_Y; y++) {
 			for (int x = 0; x < NUM_FRAMES_X; x++) {
-				float left = (float) (x * TILE_UNIT_WIDTH);
+				float left = x * TILE_UNIT_WIDTH;
 				// Unity texture rectangles are measured from the bottom edge, so row y counts down
 				// from the top. y = 0 gives bottom 3 * 218 = 654, and y = 3 gives 0.
-				float bottom = (float) ((NUM_FRAMES_Y - (y + 1)) * TILE_UNIT_HEIGHT);
-				Rect frameRect = new Rect(left, bottom, (float) TILE_UNIT_WIDTH, (float) TILE_UNIT_HEIGHT);
+				float bottom = (NUM_FRAMES_Y - (y + 1)) * TILE_UNIT_HEIGHT;
+				Rect frameRect = new Rect(left, bottom, TILE_UNIT_WIDTH, TILE_UNIT_HEIGHT);
 
 				// The pivot is centred, with 100 pixels per world unit.
-				Sprite sp = Sprite.Create(tilesTexture, frameRect, pv, 100.0f, 0, SpriteMeshType.FullRect);
+				Sprite sprite = Sprite.Create(tilesTexture, frameRect, pivot, 100.0f, 0, SpriteMeshType.FullRect);
 
-				sprites.Add(sp); 
+				sprites.Add(sprite); 
 			}
 			// Yields once per suit row to spread the slicing across frames.
 			yield return null;
