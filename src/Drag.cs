@@ -24,18 +24,18 @@ public class Drag : MonoBehaviour
 		if (returnTween != null)
 			returnTween.Kill(true);
 		originPosition = transform.position;
-		Vector3 v3 = Input.mousePosition;
+		Vector3 mousePosition = Input.mousePosition;
 		// The offset keeps the grab point under the pointer. When OnMouseDrag adds it back, the
 		// object also keeps its own z.
-		offset = transform.position - Camera.main.ScreenToWorldPoint(new Vector3(v3.x, v3.y, 0));
+		offset = transform.position - Camera.main.ScreenToWorldPoint(new Vector3(mousePosition.x, mousePosition.y, 0));
 	}
 
 	void OnMouseDrag()
 	{
-		Vector3 v3 = Input.mousePosition;
-		Vector3 screenPosition = new Vector3(v3.x, v3.y, 0);
-		Vector3 vp = Camera.main.ScreenToWorldPoint(screenPosition) + offset;
-		transform.position = vp;	
+		Vector3 mousePosition = Input.mousePosition;
+		Vector3 screenPosition = new Vector3(mousePosition.x, mousePosition.y, 0);
+		Vector3 newPosition = Camera.main.ScreenToWorldPoint(screenPosition) + offset;
+		transform.position = newPosition;	
 	}
 
 	void OnMouseUp()
