@@ -96,11 +96,11 @@ public class Magic : MonoBehaviour {
         }
         UpdateMagicNumText();
 
-        DateTime td = System.DateTime.Now;
-        if (GetDate(td) <= this.LastDate) {
+        DateTime now = System.DateTime.Now;
+        if (GetDate(now) <= this.LastDate) {
             CanLookADTime = CanLookADTime;
         }else {
-            LastDate = GetDate(td);
+            LastDate = GetDate(now);
             CanLookADTime = 5;
         }
     }
@@ -240,8 +240,8 @@ public class Magic : MonoBehaviour {
                 SwitchVideoLoadImage(false);
             }
             PlayerPrefs.SetInt("Can_Look_AD_time", canLookADTime);
-            string text = LanguageManager.Instance.Get("magic_left_time");
-            canLookAdTimeText.text = string.Format(text, CanLookADTime);
+            string format = LanguageManager.Instance.Get("magic_left_time");
+            canLookAdTimeText.text = string.Format(format, CanLookADTime);
         }
     }
 
@@ -265,8 +265,8 @@ public class Magic : MonoBehaviour {
             PlayerPrefs.SetInt("Sign_In_date", GetDate(today));
             AddMagic(2);
             StartCoroutine(ShowMagicAddAnimation(signInButtonPos, 2, 0));
-            string text = LanguageManager.Instance.Get("magic_reward_received_successfully");
-            LevelController.level.SendMessage("ShowTitle", text);
+            string message = LanguageManager.Instance.Get("magic_reward_received_successfully");
+            LevelController.level.SendMessage("ShowTitle", message);
             AnalyticsHelper.ReportPDEvent("get_magic", "sign_in", string.Empty);
             getButton.SetActive(false);
             unavailableButton.SetActive(true);
@@ -274,9 +274,9 @@ public class Magic : MonoBehaviour {
     }
 
     // 增加魔法动画
-    private IEnumerator ShowMagicAddAnimation(GameObject start, int num, float delayTime) {
+    private IEnumerator ShowMagicAddAnimation(GameObject start, int count, float delayTime) {
         yield return new WaitForSeconds(delayTime);
-        for (int i = 0; i < num; i++) {
+        for (int i = 0; i < count; i++) {
             GameObject magic = Instantiate(magicImage, canvas.transform);
             magic.transform.localScale = Vector3.one * 0.5f;
             magic.GetComponent<CanvasGroup>().alpha = 0;
