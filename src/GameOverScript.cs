@@ -179,7 +179,7 @@ public class GameOverScript : MonoBehaviour
         record.scoreRecordList.Add(new ScoreRecord(dealScore, DateTime.Now));
         // OrderByDescending is stable, so an equal score already in the list stays ahead of the
         // new one. Only one entry is added per call, so removing index 10 keeps the top ten.
-        record.scoreRecordList = record.scoreRecordList.OrderByDescending(o => o.score).ToList();
+        record.scoreRecordList = record.scoreRecordList.OrderByDescending(scoreRecord => scoreRecord.score).ToList();
         if (record.scoreRecordList.Count > 10)
         {
             record.scoreRecordList.RemoveAt(10);
