@@ -3430,36 +3430,36 @@ public class LevelController : MonoBehaviour
 	{
 		Card card = draggingCards[0];
 		Vector3 position = card.obj.transform.position;
-		int column = GetColumn(position.x - 0.72f);
-		int column2 = GetColumn(position.x + 0.72f);
-		float? num = null;
-		if (draggingOriginType != CardPlaceType.Tableau || draggingCardIndex.col != column)
+		int leftColumn = GetColumn(position.x - 0.72f);
+		int rightColumn = GetColumn(position.x + 0.72f);
+		float? leftDistance = null;
+		if (draggingOriginType != CardPlaceType.Tableau || draggingCardIndex.col != leftColumn)
 		{
-			num = DistanceMatchTableauColumn(card, column);
+			leftDistance = DistanceMatchTableauColumn(card, leftColumn);
 		}
-		float? num2 = null;
-		if (column != column2 && (draggingOriginType != CardPlaceType.Tableau || draggingCardIndex.col != column2))
+		float? rightDistance = null;
+		if (leftColumn != rightColumn && (draggingOriginType != CardPlaceType.Tableau || draggingCardIndex.col != rightColumn))
 		{
-			num2 = DistanceMatchTableauColumn(card, column2);
+			rightDistance = DistanceMatchTableauColumn(card, rightColumn);
 		}
-		if (num.HasValue && num2.HasValue)
+		if (leftDistance.HasValue && rightDistance.HasValue)
 		{
-			if (num.Value > num2.Value)
+			if (leftDistance.Value > rightDistance.Value)
 			{
-				num = null;
+				leftDistance = null;
 			}
 			else
 			{
-				num2 = null;
+				rightDistance = null;
 			}
 		}
-		if (num.HasValue)
+		if (leftDistance.HasValue)
 		{
-			return column;
+			return leftColumn;
 		}
-		if (num2.HasValue)
+		if (rightDistance.HasValue)
 		{
-			return column2;
+			return rightColumn;
 		}
 		return null;
 	}
@@ -3469,12 +3469,12 @@ public class LevelController : MonoBehaviour
 		if (col >= 0 && col < tableauStacks.Length)
 		{
 			Vector3 position = card.obj.transform.position;
-			List<Card> list = tableauStacks[col];
+			List<Card> pile = tableauStacks[col];
 			Card lastCard = null;
 			Vector3 top;
-			if (list.Count > 0)
+			if (pile.Count > 0)
 			{
-				lastCard = list[list.Count - 1];
+				lastCard = pile[pile.Count - 1];
 				top = lastCard.obj.transform.position;
 			}
 			else
