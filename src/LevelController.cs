@@ -3496,17 +3496,16 @@ public class LevelController : MonoBehaviour
 		{
 			WasteDidPop();
 		}
-		bool flag = true;
-		Stack<Card>[] array = foundationStacks;
-		foreach (Stack<Card> stack in array)
+		bool allFoundationsFull = true;
+		foreach (Stack<Card> stack in foundationStacks)
 		{
 			if (stack.Count != 13)
 			{
-				flag = false;
+				allFoundationsFull = false;
 				break;
 			}
 		}
-		if (flag)
+		if (allFoundationsFull)
 		{
 			print("Win!!!");
 			return;
@@ -3515,17 +3514,16 @@ public class LevelController : MonoBehaviour
 		{
 			return;
 		}
-		bool flag2 = true;
-		List<Card>[] array2 = tableauStacks;
-		foreach (List<Card> list in array2)
+		bool allRevealed = true;
+		foreach (List<Card> list in tableauStacks)
 		{
 			if (list.Count > 0 && !list[0].revealed)
 			{
-				flag2 = false;
+				allRevealed = false;
 				break;
 			}
 		}
-		if (flag2 && !autoCollectButton.activeSelf)
+		if (allRevealed && !autoCollectButton.activeSelf)
 		{
 			ShowAutoComplete();
 		}
@@ -3548,10 +3546,10 @@ public class LevelController : MonoBehaviour
 				}
 				else
 				{
-					StartCoroutine(RunCardActionWithCallback(actions[0], 0.1f, callback));
+					StartCoroutine(RunCardActionWithCallback(actions[0], AUTO_ACTION_DURATION, callback));
 				}
 			};
-			StartCoroutine(RunCardActionWithCallback(actions[0], 0.1f, callback));
+			StartCoroutine(RunCardActionWithCallback(actions[0], AUTO_ACTION_DURATION, callback));
 		}
 		else
 		{
@@ -3566,8 +3564,8 @@ public class LevelController : MonoBehaviour
 
 	private bool ShowGameOverIfWin()
 	{
-		bool flag = CheckIfWin();
-		if (flag)
+		bool won = CheckIfWin();
+		if (won)
 		{
 			GameSession.currentSession.winCount++;
 			isTimeTicking = false;
@@ -3577,14 +3575,13 @@ public class LevelController : MonoBehaviour
 				ShowGameOver();
 			}
 		}
-		return flag;
+		return won;
 	}
 
 	private bool CheckIfWin()
 	{
 		bool result = true;
-		Stack<Card>[] array = foundationStacks;
-		foreach (Stack<Card> stack in array)
+		foreach (Stack<Card> stack in foundationStacks)
 		{
 			if (stack.Count != 13)
 			{
