@@ -3594,80 +3594,80 @@ public class LevelController : MonoBehaviour
 
 	private List<CardAction> NextMoveActions()
 	{
-		List<CardAction> list = new List<CardAction>();
+		List<CardAction> moves = new List<CardAction>();
 		CardSuit? suitFix = null;
-		CardIndex cardIndex = null;
+		CardIndex targetIndex = null;
 		for (int i = 0; i < foundationStacks.Length; i++)
 		{
 			Stack<Card> stack = foundationStacks[i];
 			if (stack.Count == 0)
 			{
-				cardIndex = new CardIndex(0, i);
+				targetIndex = new CardIndex(0, i);
 				suitFix = null;
 				break;
 			}
-			if (cardIndex == null)
+			if (targetIndex == null)
 			{
-				cardIndex = new CardIndex(stack.Count, i);
+				targetIndex = new CardIndex(stack.Count, i);
 				suitFix = stack.Peek().suit;
 			}
-			else if (stack.Count < cardIndex.row)
+			else if (stack.Count < targetIndex.row)
 			{
-				cardIndex.row = stack.Count;
-				cardIndex.col = i;
+				targetIndex.row = stack.Count;
+				targetIndex.col = i;
 				suitFix = stack.Peek().suit;
 			}
 		}
-		int value = cardIndex.row + 1;
-		CardIndex cardIndex2 = null;
+		int nextValue = targetIndex.row + 1;
+		CardIndex originIndex = null;
 		for (int j = 0; j < tableauStacks.Length; j++)
 		{
-			List<Card> list2 = tableauStacks[j];
-			if (list2.Count <= 0)
+			List<Card> pile = tableauStacks[j];
+			if (pile.Count <= 0)
 			{
 				continue;
 			}
-			Card card = list2[list2.Count - 1];
-			if (card.value == value && (!suitFix.HasValue || card.suit == suitFix.Value))
+			Card card = pile[pile.Count - 1];
+			if (card.value == nextValue && (!suitFix.HasValue || card.suit == suitFix.Value))
 			{
-				cardIndex2 = new CardIndex(list2.Count - 1, j);
+				originIndex = new CardIndex(pile.Count - 1, j);
 				break;
 			}
 		}
-		if (cardIndex2 != null)
+		if (originIndex != null)
 		{
-			list.Add(new CardAction(CardPlaceType.Tableau, cardIndex2, CardPlaceType.Foundation, cardIndex));
+			moves.Add(new CardAction(CardPlaceType.Tableau, originIndex, CardPlaceType.Foundation, targetIndex));
 		}
 		else
 		{
 			for (int k = 0; k < wasteCards.Count; k++)
 			{
-				Card card2 = wasteCards[k];
-				if (card2.value == value && (!suitFix.HasValue || card2.suit == suitFix.Value))
+				Card wasteCard = wasteCards[k];
+				if (wasteCard.value == nextValue && (!suitFix.HasValue || wasteCard.suit == suitFix.Value))
 				{
-					cardIndex2 = new CardIndex(k, 0);
+					originIndex = new CardIndex(k, 0);
 					break;
 				}
 			}
-			for (int l = 0; cardIndex2 == null && l < stockCards.Count; l++)
+			for (int l = 0; originIndex == null && l < stockCards.Count; l++)
 			{
-				Card card3 = stockCards[l];
-				if (card3.value == value && (!suitFix.HasValue || card3.suit == suitFix.Value))
+				Card stockCard = stockCards[l];
+				if (stockCard.value == nextValue && (!suitFix.HasValue || stockCard.suit == suitFix.Value))
 				{
-					cardIndex2 = new CardIndex(wasteCards.Count + l, 0);
+					originIndex = new CardIndex(wasteCards.Count + l, 0);
 					break;
 				}
 			}
-			if (cardIndex2 != null)
+			if (originIndex != null)
 			{
-				if (cardIndex2.row != wasteCards.Count - 1)
+				if (originIndex.row != wasteCards.Count - 1)
 				{
-					list.Add(new CardAction(CardActionType.UseStock, cardIndex2.row - wasteCards.Count + 1));
+					moves.Add(new CardAction(CardActionType.UseStock, originIndex.row - wasteCards.Count + 1));
 				}
-				list.Add(new CardAction(CardPlaceType.Waste, cardIndex2, CardPlaceType.Foundation, cardIndex));
+				moves.Add(new CardAction(CardPlaceType.Waste, originIndex, CardPlaceType.Foundation, targetIndex));
 			}
 		}
-		return list;
+		return moves;
 	}
 
 	private IEnumerator RunCardActionWithCallback(CardAction action, float duration, CardActionCallback callback)
