@@ -3682,7 +3682,7 @@ public class LevelController : MonoBehaviour
 
 	private bool CardIntersect(Vector3 p1, Vector3 p2)
 	{
-		return Mathf.Abs(p1.x - p2.x) < 1.44f && Mathf.Abs(p1.y - p2.y) < 2.18f;
+		return Mathf.Abs(p1.x - p2.x) < CARD_WIDTH && Mathf.Abs(p1.y - p2.y) < CARD_HEIGHT;
 	}
 
 	private bool CardContainsPoint(Vector3 cardPos, Vector3 point)
@@ -3692,9 +3692,8 @@ public class LevelController : MonoBehaviour
 
 	private int GetColumn(float x)
 	{
-		float num = -5.315f;
-		int num2 = (int)((x - num) / 1.5250001f);
-		return num2;
+		float firstColumnLeft = -5.315f;
+		return (int)((x - firstColumnLeft) / 1.5250001f);
 	}
 
 	private void LoadNewGameAD()
@@ -3775,7 +3774,7 @@ public class LevelController : MonoBehaviour
 
 	private IEnumerator RefreshBannerAdmob()
 	{
-		yield return new WaitForSeconds((float)bannerRefreshInterval);
+		yield return new WaitForSeconds(bannerRefreshInterval);
 		isRefreshingBannerAD = false;
 		if (multiBannerAD != null)
 		{
@@ -3854,15 +3853,15 @@ public class LevelController : MonoBehaviour
 
 	private void LoadMenuAD()
 	{
-		string text = ADControl.PlayMenuKey();
-		if (text == null || isLoadingMenuAD)
+		string menuKey = ADControl.PlayMenuKey();
+		if (menuKey == null || isLoadingMenuAD)
 		{
 			return;
 		}
 		Debug.Log("menuAD is loading...");
 		isLoadingMenuAD = true;
 		menuADImpression = UnityEngine.Object.Instantiate(menuADImpressiomPrefab);
-		NativeAD nativeAD = new NativeAD(text);
+		NativeAD nativeAD = new NativeAD(menuKey);
 		nativeAD.OnADLoaded = delegate
 		{
 			isLoadingMenuAD = false;
@@ -3886,7 +3885,7 @@ public class LevelController : MonoBehaviour
 		};
 		nativeAD.OnADWillLogImpression = delegate
 		{
-			AnalyticsHelper.ReportPDOnImpression(text, 5, 1);
+			AnalyticsHelper.ReportPDOnImpression(menuKey, 5, 1);
 		};
 		nativeAD.LoadAD(menuADImpression, menuADActionButton);
 	}
