@@ -3698,29 +3698,29 @@ public class LevelController : MonoBehaviour
 
 	private void LoadNewGameAD()
 	{
-		ADConfig aDConfig = ADControl.NewGameADConfig();
-		if (aDConfig != null && aDConfig.ads != null)
+		ADConfig config = ADControl.NewGameADConfig();
+		if (config != null && config.ads != null)
 		{
-			CachableInterstitialAD.newgame.LoadAD(aDConfig, newGameImpression, new Button[3] { newGameCallToAction_Full, newGameActionButton_Full, newGameIconButton_Full });
+			CachableInterstitialAD.newgame.LoadAD(config, newGameImpression, new Button[3] { newGameCallToAction_Full, newGameActionButton_Full, newGameIconButton_Full });
 		}
 	}
 
 	private bool ShowNewGameAD()
 	{
-		InterstitialAD aDToShow = CachableInterstitialAD.newgame.GetADToShow();
-		if (aDToShow != null)
+		InterstitialAD adToShow = CachableInterstitialAD.newgame.GetADToShow();
+		if (adToShow != null)
 		{
 			ignoreNextResumeAD = true;
-			if (aDToShow.ADStyle == InterstitialADStyle.Interstial)
+			if (adToShow.ADStyle == InterstitialADStyle.Interstial)
 			{
-				aDToShow.Show();
+				adToShow.Show();
 			}
 			else
 			{
 				newGameImpression.SetActive(true);
 				MaskFadeIn();
 				newGameADPanel_Full.SetActive(true);
-				newGameADPanel_Full.SendMessage("ShowAD", aDToShow.FBNativeAD);
+				newGameADPanel_Full.SendMessage("ShowAD", adToShow.FBNativeAD);
 				SetIsShowingDialog(true);
 			}
 			return true;
@@ -3730,11 +3730,11 @@ public class LevelController : MonoBehaviour
 
 	private void LoadBanner()
 	{
-		ADConfig aDConfig = ADControl.PlayBannerADConfig();
-		if (aDConfig != null && !isBannerADLoaded)
+		ADConfig config = ADControl.PlayBannerADConfig();
+		if (config != null && !isBannerADLoaded)
 		{
-			bannerRefreshInterval = Mathf.Max(10, aDConfig.display_interval);
-			MultiBannerAD multiBannerAD = new MultiBannerAD(aDConfig);
+			bannerRefreshInterval = Mathf.Max(10, config.display_interval);
+			MultiBannerAD multiBannerAD = new MultiBannerAD(config);
 			multiBannerAD.Load(base.gameObject);
 			this.multiBannerAD = multiBannerAD;
 			isBannerADLoaded = true;
@@ -3743,10 +3743,10 @@ public class LevelController : MonoBehaviour
 
 	private void LoadBannerAdmob()
 	{
-		ADConfig aDConfig = ADControl.PlayBannerADConfig();
-		if (aDConfig != null && !isBannerADLoaded)
+		ADConfig config = ADControl.PlayBannerADConfig();
+		if (config != null && !isBannerADLoaded)
 		{
-			BannerAD bannerAD = new BannerAD(aDConfig.ads[0]);
+			BannerAD bannerAD = new BannerAD(config.ads[0]);
 			bannerAD.loadedHandler = delegate
 			{
 				isBannerADLoaded = true;
@@ -3811,23 +3811,23 @@ public class LevelController : MonoBehaviour
 
 	private void LoadGameWinAD()
 	{
-		ADConfig aDConfig = ADControl.GameWinADConfig();
-		if (aDConfig != null && aDConfig.ads != null)
+		ADConfig config = ADControl.GameWinADConfig();
+		if (config != null && config.ads != null)
 		{
-			CachableInterstitialAD.win.LoadAD(aDConfig, base.gameObject);
+			CachableInterstitialAD.win.LoadAD(config, base.gameObject);
 		}
 	}
 
 	private void ShowGameWinAD()
 	{
-		InterstitialAD aDToShow = CachableInterstitialAD.win.GetADToShow();
-		if (aDToShow != null)
+		InterstitialAD adToShow = CachableInterstitialAD.win.GetADToShow();
+		if (adToShow != null)
 		{
 			ignoreNextResumeAD = true;
 			ignoreNextNewGameAD = true;
-			if (aDToShow.ADStyle == InterstitialADStyle.Interstial)
+			if (adToShow.ADStyle == InterstitialADStyle.Interstial)
 			{
-				aDToShow.Show();
+				adToShow.Show();
 			}
 		}
 	}
@@ -3892,11 +3892,11 @@ public class LevelController : MonoBehaviour
 
 	private void LoadFlipCardAD()
 	{
-		ADConfig aDConfig = ADControl.FlipCardADConfig();
-		if (aDConfig != null && !isLoadingFlipCardAD && flipCardAD == null)
+		ADConfig config = ADControl.FlipCardADConfig();
+		if (config != null && !isLoadingFlipCardAD && flipCardAD == null)
 		{
 			isLoadingFlipCardAD = true;
-			MultiInterstitialAD ad = new MultiInterstitialAD(aDConfig);
+			MultiInterstitialAD ad = new MultiInterstitialAD(config);
 			ad.OnADLoaded = delegate
 			{
 				isLoadingFlipCardAD = false;
@@ -3923,11 +3923,11 @@ public class LevelController : MonoBehaviour
 
 	private void LoadQuitAD()
 	{
-		ADConfig aDConfig = ADControl.QuitGameADConfig();
-		if (aDConfig != null && (quitGameAD == null || !quitGameAD.IsValid()) && !isLoadingQuitAD)
+		ADConfig config = ADControl.QuitGameADConfig();
+		if (config != null && (quitGameAD == null || !quitGameAD.IsValid()) && !isLoadingQuitAD)
 		{
 			isLoadingQuitAD = true;
-			quitGameAD = new MultiInterstitialAD(aDConfig.ads, ADLoadType.Concurrency);
+			quitGameAD = new MultiInterstitialAD(config.ads, ADLoadType.Concurrency);
 			quitGameAD.OnADClosed = delegate
 			{
 				Application.Quit();
