@@ -2604,32 +2604,32 @@ public class LevelController : MonoBehaviour
 	private void PutBackDraggingCards(bool shake)
 	{
 		Vector3 dropPos = Vector3.zero;
-		int num = 1;
+		int baseOrder = 1;
 		if (draggingOriginType == CardPlaceType.Tableau)
 		{
 			List<Card> list = tableauStacks[draggingCardIndex.col];
 			dropPos = originPosition;
-			num = draggingCardIndex.row;
+			baseOrder = draggingCardIndex.row;
 			list.AddRange(draggingCards);
 		}
 		else if (draggingOriginType == CardPlaceType.Waste)
 		{
 			dropPos = originPosition;
-			num = wasteCards.Count;
+			baseOrder = wasteCards.Count;
 			wasteCards.Add(draggingCards[0]);
 		}
 		else if (draggingOriginType == CardPlaceType.Foundation)
 		{
 			dropPos = originPosition;
-			num = draggingCards[0].value;
+			baseOrder = draggingCards[0].value;
 			Stack<Card> stack = foundationStacks[draggingCardIndex.col];
 			stack.Push(draggingCards[0]);
 		}
 		for (int i = 0; i < draggingCards.Count; i++)
 		{
 			GameObject cardObj = draggingCards[i].obj;
-			int order = num + i;
-			float targetY = dropPos.y - 0.68f * (float)i;
+			int order = baseOrder + i;
+			float targetY = dropPos.y - REVEALED_PILE_SPACE_V * i;
 			if (shake)
 			{
 				cardObj.transform.DOMove(new Vector3(dropPos.x + 0.1f, targetY), 0.05f).OnComplete(delegate
@@ -2648,7 +2648,7 @@ public class LevelController : MonoBehaviour
 			}
 			else
 			{
-				cardObj.transform.DOMove(new Vector3(dropPos.x, targetY), 0.2f).OnComplete(delegate
+				cardObj.transform.DOMove(new Vector3(dropPos.x, targetY), ACTION_DURATION).OnComplete(delegate
 				{
 					cardObj.SendMessage("SetSortingOrder", order);
 				});
@@ -2673,17 +2673,16 @@ public class LevelController : MonoBehaviour
 		stockHintCount = 0;
 		if (autoCollectButton.activeSelf)
 		{
-			bool flag = true;
-			List<Card>[] array = tableauStacks;
-			foreach (List<Card> list in array)
+			bool allRevealed = true;
+			foreach (List<Card> list in tableauStacks)
 			{
 				if (list.Count > 0 && !list[0].revealed)
 				{
-					flag = false;
+					allRevealed = false;
 					break;
 				}
 			}
-			if (!flag)
+			if (!allRevealed)
 			{
 				autoCollectButton.SetActive(false);
 			}
