@@ -2747,17 +2747,17 @@ public class LevelController : MonoBehaviour
 
 	private void UndoMoveAction(CardAction action)
 	{
-		Vector3 vector = Vector3.zero;
+		Vector3 returnPos = Vector3.zero;
 		int order = 0;
-		int num = 0;
-		List<Card> list = null;
+		int scoreChange = 0;
+		List<Card> movedCards = null;
 		if (action.target == CardPlaceType.Foundation)
 		{
-			list = new List<Card>(1);
-			list.Add(foundationStacks[action.targetIndex.col].Pop());
+			movedCards = new List<Card>(1);
+			movedCards.Add(foundationStacks[action.targetIndex.col].Pop());
 			if (action.origin != CardPlaceType.Foundation)
 			{
-				num = -10;
+				scoreChange = -10;
 				if (gameMode != GameMode.Vegas)
 				{
 					ScoreEffectShow.score.ShowScoreEffect(-10, GetFoundationCardsPosition(action.targetIndex.col), 0f);
@@ -2766,12 +2766,12 @@ public class LevelController : MonoBehaviour
 		}
 		else if (action.target == CardPlaceType.Tableau)
 		{
-			List<Card> list2 = tableauStacks[action.targetIndex.col];
-			list = list2.GetRange(action.targetIndex.row, list2.Count - action.targetIndex.row);
-			list2.RemoveRange(action.targetIndex.row, list2.Count - action.targetIndex.row);
+			List<Card> targetColumn = tableauStacks[action.targetIndex.col];
+			movedCards = targetColumn.GetRange(action.targetIndex.row, targetColumn.Count - action.targetIndex.row);
+			targetColumn.RemoveRange(action.targetIndex.row, targetColumn.Count - action.targetIndex.row);
 			if (action.origin == CardPlaceType.Waste)
 			{
-				num = -5;
+				scoreChange = -5;
 				if (gameMode != GameMode.Vegas)
 				{
 					ScoreEffectShow.score.ShowScoreEffect(-5, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0f);
@@ -2779,7 +2779,7 @@ public class LevelController : MonoBehaviour
 			}
 			else if (action.origin == CardPlaceType.Foundation)
 			{
-				num = 15;
+				scoreChange = 15;
 				if (gameMode != GameMode.Vegas)
 				{
 					ScoreEffectShow.score.ShowScoreEffect(15, GetCardPosition(action.targetIndex.row, action.targetIndex.col), 0f);
@@ -2788,52 +2788,52 @@ public class LevelController : MonoBehaviour
 		}
 		if (action.type == CardActionType.MoveAndReveal)
 		{
-			num += -5;
+			scoreChange += -5;
 			if (gameMode != GameMode.Vegas)
 			{
 				ScoreEffectShow.score.ShowScoreEffect(-5, GetCardPosition(action.originIndex.row, action.originIndex.col), 0.2f);
 			}
 		}
-		if (num != 0)
+		if (scoreChange != 0)
 		{
-			SetScore(totalScore + num);
+			SetScore(totalScore + scoreChange);
 		}
 		if (action.type == CardActionType.MoveAndReveal)
 		{
-			List<Card> list3 = tableauStacks[action.originIndex.col];
-			if (list3.Count > action.originIndex.row - 1)
+			List<Card> originColumn = tableauStacks[action.originIndex.col];
+			if (originColumn.Count > action.originIndex.row - 1)
 			{
-				Card card = list3[action.originIndex.row - 1];
+				Card card = originColumn[action.originIndex.row - 1];
 				card.FlipAndUnreveal();
 			}
 		}
 		if (action.origin == CardPlaceType.Waste)
 		{
-			MoveToWaste(list[0]);
+			MoveToWaste(movedCards[0]);
 			return;
 		}
 		else if (action.origin == CardPlaceType.Foundation)
 		{
 			int col = action.originIndex.col;
 			Stack<Card> stack = foundationStacks[col];
-			vector = foundationPos + new Vector3(1.54f * (float)col, 0f);
+			returnPos = foundationPos + new Vector3(FOUNDATION_SPACE * col, 0f);
 			order = stack.Count + 1;
-			stack.Push(list[0]);
+			stack.Push(movedCards[0]);
 		}
 		else if (action.origin == CardPlaceType.Tableau)
 		{
-			List<Card> list4 = tableauStacks[action.originIndex.col];
-			vector = GetCardPosition(action.originIndex.row, action.originIndex.col);
-			order = list4.Count;
-			list4.AddRange(list);
+			List<Card> originColumn = tableauStacks[action.originIndex.col];
+			returnPos = GetCardPosition(action.originIndex.row, action.originIndex.col);
+			order = originColumn.Count;
+			originColumn.AddRange(movedCards);
 		}
-		for (int i = 0; i < list.Count; i++)
+		for (int i = 0; i < movedCards.Count; i++)
 		{
-			GameObject cardObj = list[i].obj;
-			int order2 = order + i;
-			cardObj.transform.DOMove(new Vector3(vector.x, vector.y - 0.68f * (float)i), 0.2f).OnComplete(delegate
+			GameObject cardObj = movedCards[i].obj;
+			int cardOrder = order + i;
+			cardObj.transform.DOMove(new Vector3(returnPos.x, returnPos.y - REVEALED_PILE_SPACE_V * i), ACTION_DURATION).OnComplete(delegate
 			{
-				cardObj.SendMessage("SetSortingOrder", order2);
+				cardObj.SendMessage("SetSortingOrder", cardOrder);
 			});
 		}
 	}
@@ -2940,8 +2940,8 @@ public class LevelController : MonoBehaviour
 					boomParticleSystem.GetComponent<Renderer>().sortingLayerName = "Particle";
 					boomParticleSystem.Play();
 					card.SetReveal(true);
-					Vector3 endValue = foundationPos + new Vector3(1.54f * (float)action.targetIndex.col, 0f);
-					card.SetSortingOrder(100);
+					Vector3 endValue = foundationPos + new Vector3(FOUNDATION_SPACE * action.targetIndex.col, 0f);
+					card.SetSortingOrder(DRAG_ORDER);
 					card.obj.transform.DOMove(endValue, 0.4f).OnComplete(delegate
 					{
 						card.SetSortingOrder(order);
@@ -2992,7 +2992,7 @@ public class LevelController : MonoBehaviour
 				stockCards.Insert(row, card);
 			}
 			endValue = stockPosition;
-			order = 30 + row;
+			order = STOCK_ORDER + row;
 		}
 		else if (action.origin == CardPlaceType.Waste)
 		{
@@ -3000,27 +3000,27 @@ public class LevelController : MonoBehaviour
 			{
 				wasteCards.Insert(row, card);
 			}
-			int num = 0;
+			int wasteSlot = 0;
 			if (wasteCards.Count > 2)
 			{
 				if (row == wasteCards.Count - 1)
 				{
-					num = 2;
+					wasteSlot = 2;
 				}
 				else if (row == wasteCards.Count - 2)
 				{
-					num = 1;
+					wasteSlot = 1;
 				}
 			}
 			else if (wasteCards.Count == 2 && row == 1)
 			{
-				num = 1;
+				wasteSlot = 1;
 			}
-			endValue = new Vector3(wastePosition.x + 0.64f * (float)num, wastePosition.y);
+			endValue = new Vector3(wastePosition.x + WASTE_SPACE * wasteSlot, wastePosition.y);
 			order = row;
 			shouldUnrevealSelf = false;
 		}
-		card.obj.transform.DOMove(endValue, 0.2f).OnComplete(delegate
+		card.obj.transform.DOMove(endValue, ACTION_DURATION).OnComplete(delegate
 		{
 			card.SetSortingOrder(order);
 			if (gameMode != GameMode.Vegas)
