@@ -3049,37 +3049,36 @@ public class LevelController : MonoBehaviour
 			}
 			if (list.Count > 0)
 			{
-				Card card2 = list[list.Count - 1];
-				if (!card2.revealed)
+				Card topCard = list[list.Count - 1];
+				if (!topCard.revealed)
 				{
-					card2.FlipAndReveal();
+					topCard.FlipAndReveal();
 				}
 			}
 		}
 		else if (action.origin == CardPlaceType.Waste)
 		{
-			float d = 0.1f;
-			Vector3 vector = new Vector3(wastePosition.x + 0.64f, wastePosition.y);
-			Vector3 vector2 = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
+			float duration = 0.1f;
+			Vector3 middlePos = new Vector3(wastePosition.x + WASTE_SPACE, wastePosition.y);
+			Vector3 rightPos = new Vector3(wastePosition.x + 1.28f, wastePosition.y);
 			if (wasteCards.Count > 0)
 			{
-				Card card3 = wasteCards[Math.Max(0, wasteCards.Count - 3)];
-				card3.obj.transform.DOMove(wastePosition, d);
+				Card leftCard = wasteCards[Math.Max(0, wasteCards.Count - 3)];
+				leftCard.obj.transform.DOMove(wastePosition, duration);
 				if (wasteCards.Count > 1)
 				{
-					Card card4 = wasteCards[Math.Max(1, wasteCards.Count - 2)];
-					card4.obj.transform.DOMove(vector, d);
+					Card middleCard = wasteCards[Math.Max(1, wasteCards.Count - 2)];
+					middleCard.obj.transform.DOMove(middlePos, duration);
 					if (wasteCards.Count > 2)
 					{
-						Card card5 = wasteCards[wasteCards.Count - 1];
-						card5.obj.transform.DOMove(vector2, d);
+						Card rightCard = wasteCards[wasteCards.Count - 1];
+						rightCard.obj.transform.DOMove(rightPos, duration);
 					}
 				}
 			}
 			for (int j = action.originIndex.row; j < wasteCards.Count; j++)
 			{
-				Card card6 = wasteCards[j];
-				card6.SetSortingOrder(j);
+				wasteCards[j].SetSortingOrder(j);
 			}
 		}
 	}
@@ -3094,30 +3093,30 @@ public class LevelController : MonoBehaviour
 				for (int i = 0; i < cardsToMove.Count; i++)
 				{
 					Card card = cardsToMove[i];
-					card.SetSortingOrder(100 + i);
+					card.SetSortingOrder(DRAG_ORDER + i);
 				}
 			}
 		}
-		float num = (isAutoCompleting ? 0.1f : 0.2f);
+		float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
 		Vector3 targetPos = Vector3.zero;
 		int order = 0;
-		int num2 = 0;
-		bool flag = false;
+		int scoreChange = 0;
+		bool scoredOnFoundation = false;
 		if (action.target == CardPlaceType.Foundation)
 		{
 			int col = action.targetIndex.col;
 			Stack<Card> stack = foundationStacks[col];
-			targetPos = foundationPos + new Vector3(1.54f * (float)col, 0f);
+			targetPos = foundationPos + new Vector3(FOUNDATION_SPACE * col, 0f);
 			order = stack.Count + 1;
 			stack.Push(cardsToMove[0]);
 			if (action.origin != CardPlaceType.Foundation)
 			{
-				num2 = 10;
+				scoreChange = 10;
 				if (gameMode != GameMode.Vegas)
 				{
-					ScoreEffectShow.score.ShowScoreEffect(10, GetFoundationCardsPosition(action.targetIndex.col), num);
+					ScoreEffectShow.score.ShowScoreEffect(10, GetFoundationCardsPosition(action.targetIndex.col), duration);
 				}
-				flag = true;
+				scoredOnFoundation = true;
 			}
 			else
 			{
@@ -3126,54 +3125,54 @@ public class LevelController : MonoBehaviour
 		}
 		else if (action.target == CardPlaceType.Tableau)
 		{
-			List<Card> list = tableauStacks[action.targetIndex.col];
+			List<Card> targetColumn = tableauStacks[action.targetIndex.col];
 			targetPos = GetCardPosition(action.targetIndex.row, action.targetIndex.col);
-			order = list.Count;
-			list.AddRange(cardsToMove);
+			order = targetColumn.Count;
+			targetColumn.AddRange(cardsToMove);
 			if (action.origin == CardPlaceType.Foundation)
 			{
-				num2 = ((totalScore < 15) ? (-totalScore) : (-15));
+				scoreChange = (totalScore < 15) ? -totalScore : -15;
 				if (gameMode != GameMode.Vegas)
 				{
-					ScoreEffectShow.score.ShowScoreEffect(num2, GetCardPosition(action.targetIndex.row, action.targetIndex.col), num);
+					ScoreEffectShow.score.ShowScoreEffect(scoreChange, GetCardPosition(action.targetIndex.row, action.targetIndex.col), duration);
 				}
 			}
 			else if (action.origin == CardPlaceType.Waste)
 			{
-				num2 = 5;
+				scoreChange = 5;
 				if (gameMode != GameMode.Vegas)
 				{
-					ScoreEffectShow.score.ShowScoreEffect(5, GetCardPosition(action.targetIndex.row, action.targetIndex.col), num);
+					ScoreEffectShow.score.ShowScoreEffect(5, GetCardPosition(action.targetIndex.row, action.targetIndex.col), duration);
 				}
 			}
 		}
 		if (action.type == CardActionType.MoveAndReveal)
 		{
-			num2 += 5;
+			scoreChange += 5;
 			if (gameMode != GameMode.Vegas)
 			{
 				ScoreEffectShow.score.ShowScoreEffect(5, GetCardPosition(action.originIndex.row, action.originIndex.col), 0f);
 			}
 		}
-		if (num2 != 0)
+		if (scoreChange != 0)
 		{
-			SetScore(totalScore + num2);
+			SetScore(totalScore + scoreChange);
 		}
 		for (int j = 0; j < cardsToMove.Count; j++)
 		{
 			GameObject cardObj = cardsToMove[j].obj;
-			int order2 = order + j;
-			cardObj.transform.DOMove(new Vector3(targetPos.x, targetPos.y - 0.68f * (float)j), num).OnComplete(delegate
+			int cardOrder = order + j;
+			cardObj.transform.DOMove(new Vector3(targetPos.x, targetPos.y - REVEALED_PILE_SPACE_V * j), duration).OnComplete(delegate
 			{
-				cardObj.SendMessage("SetSortingOrder", order2);
+				cardObj.SendMessage("SetSortingOrder", cardOrder);
 			});
 		}
 		if (action.type == CardActionType.MoveAndReveal)
 		{
-			List<Card> list2 = tableauStacks[action.originIndex.col];
-			if (list2.Count > 0)
+			List<Card> originColumn = tableauStacks[action.originIndex.col];
+			if (originColumn.Count > 0)
 			{
-				Card card = list2[list2.Count - 1];
+				Card card = originColumn[originColumn.Count - 1];
 				if (!card.revealed)
 				{
 					card.FlipAndReveal();
@@ -3184,7 +3183,7 @@ public class LevelController : MonoBehaviour
 		{
 			return;
 		}
-		if (flag)
+		if (scoredOnFoundation)
 		{
 			if (!isAutoCompleting)
 			{
