@@ -3217,13 +3217,13 @@ public class LevelController : MonoBehaviour
 		{
 			if (stockCards.Count > 0)
 			{
-				int num = 1;
+				int drawCount = 1;
 				if (GameOptions.options.draw3)
 				{
-					num = Mathf.Min(3, stockCards.Count);
+					drawCount = Mathf.Min(3, stockCards.Count);
 				}
-				action.popCount = num;
-				PopStockStack(num);
+				action.popCount = drawCount;
+				PopStockStack(drawCount);
 			}
 			else if (wasteCards.Count > 0)
 			{
@@ -3236,18 +3236,18 @@ public class LevelController : MonoBehaviour
 		}
 		else
 		{
-			int num2 = wasteCards.Count - 1 + action.popCount;
+			int lastKeptIndex = wasteCards.Count - 1 + action.popCount;
 			if (action.popCount < 0)
 			{
-				float num3 = (isAutoCompleting ? 0.1f : 0.2f);
-				for (int i = num2 + 1; i < wasteCards.Count; i++)
+				float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
+				for (int i = lastKeptIndex + 1; i < wasteCards.Count; i++)
 				{
 					Card card = wasteCards[i];
-					card.obj.transform.DOMove(stockPosition, num3);
+					card.obj.transform.DOMove(stockPosition, duration);
 					card.SetReveal(false);
 				}
-				stockCards.AddRange(wasteCards.GetRange(num2 + 1, -action.popCount));
-				wasteCards.RemoveRange(num2 + 1, -action.popCount);
+				stockCards.AddRange(wasteCards.GetRange(lastKeptIndex + 1, -action.popCount));
+				wasteCards.RemoveRange(lastKeptIndex + 1, -action.popCount);
 			}
 			else
 			{
@@ -3259,15 +3259,14 @@ public class LevelController : MonoBehaviour
 			if (reuseStockTimes == 0 && stockCards.Count == 6)
 			{
 				LoadFlipCardAD();
-				int num4 = stockCards.Count + wasteCards.Count;
-				showFlipCardIndex = UnityEngine.Random.Range(1, num4);
+				showFlipCardIndex = UnityEngine.Random.Range(1, stockCards.Count + wasteCards.Count);
 			}
 			if (reuseStockTimes == 1 && (stockCards.Count == showFlipCardIndex || (GameOptions.options.draw3 && showFlipCardIndex >= stockCards.Count - 1 && showFlipCardIndex <= stockCards.Count + 1)))
 			{
 				ShowFlipCardAD();
 			}
 		}
-		if (!(stockclickAudio == null) && !GameOptions.options.soundOff && !isAutoCompleting)
+		if (stockclickAudio != null && !GameOptions.options.soundOff && !isAutoCompleting)
 		{
 			stockclickAudio.Play();
 		}
@@ -3293,46 +3292,46 @@ public class LevelController : MonoBehaviour
 		for (int i = 0; i < movableCardsFromAction.Count; i++)
 		{
 			Card card = movableCardsFromAction[i];
-			GameObject gameObject = SpawnCard(card, card.obj.transform.position);
-			gameObject.SendMessage("SetSortingOrder", 100 + i);
+			GameObject cardObj = SpawnCard(card, card.obj.transform.position);
+			cardObj.SendMessage("SetSortingOrder", DRAG_ORDER + i);
 			if (i == 0)
 			{
-				topCardObj = gameObject;
+				topCardObj = cardObj;
 			}
 			else
 			{
-				gameObject.transform.SetParent(topCardObj.transform);
+				cardObj.transform.SetParent(topCardObj.transform);
 			}
-			cardObjs.Add(gameObject);
+			cardObjs.Add(cardObj);
 		}
 		Vector3 endValue = Vector3.zero;
 		if (action.target == CardPlaceType.Foundation)
 		{
 			int col = action.targetIndex.col;
-			endValue = foundationPos + new Vector3(1.54f * (float)col, 0f);
+			endValue = foundationPos + new Vector3(FOUNDATION_SPACE * col, 0f);
 		}
 		else if (action.target == CardPlaceType.Tableau)
 		{
 			endValue = GetCardPosition(action.targetIndex.row, action.targetIndex.col);
 		}
-		if (!(topCardObj != null))
+		if (topCardObj == null)
 		{
 			return;
 		}
 		GameObject highlight = SpawnHighlight(topCardObj.transform.position);
 		highlight.transform.SetParent(topCardObj.transform);
 		highlight.SendMessage("FadeIn", 0.2f);
-		highlight.SendMessage("SetSortingOrder", 100 + movableCardsFromAction.Count);
-		float num = 2.48f + 0.68f * (float)(movableCardsFromAction.Count - 1);
-		float num2 = (num - 2.48f) / 2f;
-		highlight.transform.position = new Vector3(highlight.transform.position.x, highlight.transform.position.y - num2);
-		SpriteRenderer component = highlight.GetComponent<SpriteRenderer>();
-		component.size = new Vector2(component.size.x, num);
-		float num3 = Mathf.Abs(endValue.x - topCardObj.transform.position.x);
-		float endValue2 = ((!(num3 > 2f)) ? 0.4f : 0.6f);
+		highlight.SendMessage("SetSortingOrder", DRAG_ORDER + movableCardsFromAction.Count);
+		float highlightHeight = CARD_HIGHLIGHT_HEIGHT + REVEALED_PILE_SPACE_V * (movableCardsFromAction.Count - 1);
+		float highlightShift = (highlightHeight - CARD_HIGHLIGHT_HEIGHT) / 2f;
+		highlight.transform.position = new Vector3(highlight.transform.position.x, highlight.transform.position.y - highlightShift);
+		SpriteRenderer highlightRenderer = highlight.GetComponent<SpriteRenderer>();
+		highlightRenderer.size = new Vector2(highlightRenderer.size.x, highlightHeight);
+		float distanceX = Mathf.Abs(endValue.x - topCardObj.transform.position.x);
+		float moveDuration = (distanceX > 2f) ? 0.6f : 0.4f;
 		Sequence sequence = DOTween.Sequence();
 		sequence.AppendInterval(0.1f);
-		sequence.Append(topCardObj.transform.DOMove(endValue, endValue2));
+		sequence.Append(topCardObj.transform.DOMove(endValue, moveDuration));
 		sequence.AppendInterval(0.1f);
 		sequence.AppendCallback(delegate
 		{
@@ -3365,8 +3364,8 @@ public class LevelController : MonoBehaviour
 		GameObject cardObj = SpawnCard(new Card(CardSuit.Spade, 1, false), stockPosition);
 		cardObj.SendMessage("SetSortingOrder", 101);
 		highlight.transform.SetParent(cardObj.transform);
-		int num = ((wasteCards.Count <= 2) ? wasteCards.Count : 2);
-		Vector3 endValue = new Vector3(wastePosition.x + 0.64f * (float)num, wastePosition.y);
+		int wasteSlot = (wasteCards.Count <= 2) ? wasteCards.Count : 2;
+		Vector3 endValue = new Vector3(wastePosition.x + WASTE_SPACE * wasteSlot, wastePosition.y);
 		highlight.SendMessage("FadeIn", 0.15f);
 		cardObj.transform.DOMove(endValue, 0.4f).OnComplete(delegate
 		{
