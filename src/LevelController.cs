@@ -3388,32 +3388,32 @@ public class LevelController : MonoBehaviour
 		}
 		Card card = draggingCards[0];
 		Vector3 position = card.obj.transform.position;
-		bool flag = card.IsAce();
+		bool isAce = card.IsAce();
 		int? result = null;
 		for (int i = 0; i < 4; i++)
 		{
-			float num = foundationPos.x + 1.54f * (float)i;
-			if (!CardIntersect(new Vector3(num, foundationPos.y), position))
+			float foundationX = foundationPos.x + FOUNDATION_SPACE * i;
+			if (!CardIntersect(new Vector3(foundationX, foundationPos.y), position))
 			{
 				continue;
 			}
 			if (foundationStacks[i].Count > 0)
 			{
-				Card card2 = foundationStacks[i].Peek();
-				if (card2.suit == card.suit && card2.value + 1 == card.value && draggingOriginType != CardPlaceType.Foundation)
+				Card topCard = foundationStacks[i].Peek();
+				if (topCard.suit == card.suit && topCard.value + 1 == card.value && draggingOriginType != CardPlaceType.Foundation)
 				{
 					return i;
 				}
 			}
-			else if (flag)
+			else if (isAce)
 			{
 				if (!result.HasValue)
 				{
 					result = i;
 					continue;
 				}
-				float num2 = foundationPos.x + 1.54f * (float)result.Value;
-				if (num - position.x > position.x - num2)
+				float firstEmptyX = foundationPos.x + FOUNDATION_SPACE * result.Value;
+				if (foundationX - position.x > position.x - firstEmptyX)
 				{
 					return result;
 				}
