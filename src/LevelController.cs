@@ -2607,10 +2607,9 @@ public class LevelController : MonoBehaviour
 		int baseOrder = 1;
 		if (draggingOriginType == CardPlaceType.Tableau)
 		{
-			List<Card> list = tableauStacks[draggingCardIndex.col];
 			dropPos = originPosition;
 			baseOrder = draggingCardIndex.row;
-			list.AddRange(draggingCards);
+			tableauStacks[draggingCardIndex.col].AddRange(draggingCards);
 		}
 		else if (draggingOriginType == CardPlaceType.Waste)
 		{
@@ -2622,8 +2621,7 @@ public class LevelController : MonoBehaviour
 		{
 			dropPos = originPosition;
 			baseOrder = draggingCards[0].value;
-			Stack<Card> stack = foundationStacks[draggingCardIndex.col];
-			stack.Push(draggingCards[0]);
+			foundationStacks[draggingCardIndex.col].Push(draggingCards[0]);
 		}
 		for (int i = 0; i < draggingCards.Count; i++)
 		{
@@ -2674,9 +2672,9 @@ public class LevelController : MonoBehaviour
 		if (autoCollectButton.activeSelf)
 		{
 			bool allRevealed = true;
-			foreach (List<Card> list in tableauStacks)
+			foreach (List<Card> column in tableauStacks)
 			{
-				if (list.Count > 0 && !list[0].revealed)
+				if (column.Count > 0 && !column[0].revealed)
 				{
 					allRevealed = false;
 					break;
@@ -2860,11 +2858,11 @@ public class LevelController : MonoBehaviour
 		}
 		else if (placeType == CardPlaceType.Tableau)
 		{
-			List<Card> list = tableauStacks[cardIndex.col];
-			result = list[cardIndex.row];
+			List<Card> column = tableauStacks[cardIndex.col];
+			result = column[cardIndex.row];
 			if (remove)
 			{
-				list.RemoveAt(cardIndex.row);
+				column.RemoveAt(cardIndex.row);
 			}
 		}
 		else if (placeType == CardPlaceType.Stock)
@@ -2902,11 +2900,11 @@ public class LevelController : MonoBehaviour
 		}
 		else if (action.origin == CardPlaceType.Tableau)
 		{
-			List<Card> list = tableauStacks[action.originIndex.col];
-			result = list.GetRange(action.originIndex.row, list.Count - action.originIndex.row);
+			List<Card> column = tableauStacks[action.originIndex.col];
+			result = column.GetRange(action.originIndex.row, column.Count - action.originIndex.row);
 			if (remove)
 			{
-				list.RemoveRange(action.originIndex.row, list.Count - action.originIndex.row);
+				column.RemoveRange(action.originIndex.row, column.Count - action.originIndex.row);
 			}
 		}
 		return result;
@@ -2972,17 +2970,17 @@ public class LevelController : MonoBehaviour
 		int col = action.originIndex.col;
 		if (action.origin == CardPlaceType.Tableau)
 		{
-			List<Card> list = tableauStacks[col];
-			if (row <= list.Count)
+			List<Card> column = tableauStacks[col];
+			if (row <= column.Count)
 			{
-				list.Insert(row, card);
+				column.Insert(row, card);
 			}
 			endValue = GetCardPosition(row, col);
 			order = row;
-			shouldUnrevealSelf = row != list.Count - 1;
+			shouldUnrevealSelf = row != column.Count - 1;
 			if (action.type == CardActionType.MagicMoveAndReveal)
 			{
-				list[list.Count - 2].FlipAndUnreveal();
+				column[column.Count - 2].FlipAndUnreveal();
 			}
 		}
 		else if (action.origin == CardPlaceType.Stock)
@@ -3040,16 +3038,16 @@ public class LevelController : MonoBehaviour
 	{
 		if (action.origin == CardPlaceType.Tableau)
 		{
-			List<Card> list = tableauStacks[action.originIndex.col];
-			for (int i = 0; i < list.Count; i++)
+			List<Card> column = tableauStacks[action.originIndex.col];
+			for (int i = 0; i < column.Count; i++)
 			{
-				Card card = list[i];
+				Card card = column[i];
 				card.obj.transform.DOMove(GetCardPosition(i, action.originIndex.col), 0.1f);
 				card.SetSortingOrder(i);
 			}
-			if (list.Count > 0)
+			if (column.Count > 0)
 			{
-				Card topCard = list[list.Count - 1];
+				Card topCard = column[column.Count - 1];
 				if (!topCard.revealed)
 				{
 					topCard.FlipAndReveal();
