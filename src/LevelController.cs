@@ -1649,11 +1649,11 @@ public class LevelController : MonoBehaviour
 
 	public void ShowDraw3Dialog()
 	{
-		string value = LanguageManager.Instance.Get("dlg_no");
-		string value2 = LanguageManager.Instance.Get("dlg_yes");
-		string value3 = LanguageManager.Instance.Get("app_name");
-		string value4 = LanguageManager.Instance.Get("dlg_draw3_message");
-		DialogAction negtiveAction = new DialogAction(delegate
+		string noText = LanguageManager.Instance.Get("dlg_no");
+		string yesText = LanguageManager.Instance.Get("dlg_yes");
+		string title = LanguageManager.Instance.Get("app_name");
+		string message = LanguageManager.Instance.Get("dlg_draw3_message");
+		DialogAction yesAction = new DialogAction(delegate
 		{
 			draw3DialogOpen = false;
 			RestartGame(GameMode.Vegas, false, "Draw3");
@@ -1662,20 +1662,20 @@ public class LevelController : MonoBehaviour
 			autoCompletePanel.SetActive(false);
 			HideOptions();
 		});
-		DialogAction dialogAction = new DialogAction(delegate
+		DialogAction noAction = new DialogAction(delegate
 		{
 			draw3DialogOpen = false;
 			autoCompletePanel.SetActive(false);
 		});
 		draw3DialogOpen = true;
 		autoCompletePanel.SetActive(true);
-		autoCompletePanel.SendMessage("SetTitle", value3);
-		autoCompletePanel.SendMessage("SetMessage", value4);
-		autoCompletePanel.SendMessage("SetNegtiveAction", dialogAction);
-		autoCompletePanel.SendMessage("SetPositiveAction", negtiveAction);
-		autoCompletePanel.SendMessage("SetNegtiveText", value);
-		autoCompletePanel.SendMessage("SetPositiveText", value2);
-		autoCompletePanel.SendMessage("SetCloseAction", dialogAction);
+		autoCompletePanel.SendMessage("SetTitle", title);
+		autoCompletePanel.SendMessage("SetMessage", message);
+		autoCompletePanel.SendMessage("SetNegtiveAction", noAction);
+		autoCompletePanel.SendMessage("SetPositiveAction", yesAction);
+		autoCompletePanel.SendMessage("SetNegtiveText", noText);
+		autoCompletePanel.SendMessage("SetPositiveText", yesText);
+		autoCompletePanel.SendMessage("SetCloseAction", noAction);
 	}
 
 	private void SwitchBottomBar(bool playSound = true)
@@ -1907,9 +1907,9 @@ public class LevelController : MonoBehaviour
 				List<Card> list = tableauStacks[i];
 				for (int j = 0; j < list.Count; j++)
 				{
-					Card card2 = list[j];
-					card2.obj = SpawnCard(card2, GetCardPosition(j, i));
-					card2.SetSortingOrder(j);
+					Card card = list[j];
+					card.obj = SpawnCard(card, GetCardPosition(j, i));
+					card.SetSortingOrder(j);
 				}
 			}
 			ignoreNextNewGameAD = false;
@@ -1924,24 +1924,24 @@ public class LevelController : MonoBehaviour
 		showMagicHintBeforeLose = true;
 		for (int k = 0; k < stockCards.Count; k++)
 		{
-			Card card3 = stockCards[k];
-			card3.obj = SpawnCard(card3, stockPosition);
-			card3.SetSortingOrder(STOCK_ORDER + k);
+			Card card = stockCards[k];
+			card.obj = SpawnCard(card, stockPosition);
+			card.SetSortingOrder(STOCK_ORDER + k);
 		}
 		for (int l = 0; l < wasteCards.Count; l++)
 		{
-			Vector3 vector = wastePosition;
+			Vector3 position = wastePosition;
 			if (wasteCards.Count > 2 && l == wasteCards.Count - 1)
 			{
-				vector += new Vector3(1.28f, 0f);
+				position += new Vector3(1.28f, 0f);
 			}
 			else if ((wasteCards.Count == 2 && l == 1) || (wasteCards.Count > 2 && l == wasteCards.Count - 2))
 			{
-				vector += new Vector3(0.64f, 0f);
+				position += new Vector3(WASTE_SPACE, 0f);
 			}
-			Card card4 = wasteCards[l];
-			card4.obj = SpawnCard(card4, vector);
-			card4.SetSortingOrder(l);
+			Card card = wasteCards[l];
+			card.obj = SpawnCard(card, position);
+			card.SetSortingOrder(l);
 		}
 		for (int m = 0; m < foundationStacks.Length; m++)
 		{
@@ -2455,7 +2455,6 @@ public class LevelController : MonoBehaviour
 	{
 		if (wasteCards.Count >= 3)
 		{
-			Card card = wasteCards[wasteCards.Count - 3];
 			Card middleCard = wasteCards[wasteCards.Count - 2];
 			Card topCard = wasteCards[wasteCards.Count - 1];
 			Vector3 middlePosition = new Vector3(wastePosition.x + WASTE_SPACE, wastePosition.y);
@@ -2475,7 +2474,6 @@ public class LevelController : MonoBehaviour
 		float duration = isAutoCompleting ? AUTO_ACTION_DURATION : ACTION_DURATION;
 		if (wasteCards.Count >= 3)
 		{
-			Card card2 = wasteCards[wasteCards.Count - 3];
 			Card middleCard = wasteCards[wasteCards.Count - 2];
 			Card topCard = wasteCards[wasteCards.Count - 1];
 			middleCard.obj.transform.DOMove(firstPosition, duration);
@@ -3880,7 +3878,7 @@ public class LevelController : MonoBehaviour
 		};
 		nativeAD.OnADWillLogImpression = delegate
 		{
-			AnalyticsHelper.ReportPDOnImpression(menuKey, 5, 1);
+			AnalyticsHelper.ReportPDOnImpression(menuKey, ADViewIDConstants.PlayMenu, 1);
 		};
 		nativeAD.LoadAD(menuADImpression, menuADActionButton);
 	}
